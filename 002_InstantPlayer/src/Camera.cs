@@ -1,0 +1,67 @@
+using System;
+
+namespace InstantPlayer
+{
+    /// <summary>
+    /// One record per camera: address, login, video and protocol details, and the view and 360°
+    /// lens settings kept with it.
+    /// </summary>
+    public class Camera
+    {
+        public int No { get; set; }
+        public string Name { get; set; }
+        public string Ip { get; set; }
+        public string Mac { get; set; }
+        public int Port { get; set; }
+        public string Desc { get; set; }
+        public string Manufacture { get; set; }
+        public string Model { get; set; }
+        public string VideoType { get; set; }
+        public string Protocol { get; set; }
+        public string Id { get; set; }
+        public string Pw { get; set; }
+
+        public bool bOpenCamera { get; set; }
+
+        public bool bUseIMV { get; set; }
+
+        public eCameraPosition CameraPosition { get; set; }
+
+        public eViewType ViewType { get; set; }
+
+        /// <summary>
+        /// Pan, tilt and zoom are stored in four numbered sets, 1 to 4, one set per lens view.
+        /// </summary>
+        public float imvPan1 { get; set; }
+
+        public float imvTilt1 { get; set; }
+
+        public float imvZoom1 { get; set; }
+
+        public float imvPan2 { get; set; }
+
+        public float imvTilt2 { get; set; }
+
+        public float imvZoom2 { get; set; }
+
+        public float imvPan3 { get; set; }
+
+        public float imvTilt3 { get; set; }
+
+        public float imvZoom3 { get; set; }
+
+        public float imvPan4 { get; set; }
+
+        public float imvTilt4 { get; set; }
+
+        public float imvZoom4 { get; set; }
+
+        /// <summary>
+        /// Window handle the camera's video is drawn into; IntPtr.Zero until one is assigned.
+        /// </summary>
+        public IntPtr HWnd { get; set; }
+
+
+
+    }
+}

@@ -1,0 +1,6 @@
+using XnetModel;
+using NVRClient.Server;
+
+namespace NVRClient
+{
+}
