@@ -89,8 +89,17 @@ namespace TimeBarUserControl
             panelCursor.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelCursorMouseMove);
             panelButton.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelButtonMouseMove);
             panelBottom.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelBottomMouseMove);
+            panelCursorPoint.MouseDown += new System.Windows.Forms.MouseEventHandler(this.panelCursorPointMouseDown);
+            panelCursorPoint.MouseMove += new System.Windows.Forms.MouseEventHandler(this.panelCursorPointMouseMove);
+            panelCursorPoint.MouseUp += new System.Windows.Forms.MouseEventHandler(this.panelCursorPointMouseUp);
             panelVirtualLine.Hide();
 
+            // Channel up/down buttons sit right of the scroll bar in panelButton; range up/down
+            // buttons sit in the empty left margin of panelBottom.
+            this.buttonUp = AddButton(panelButton, "▲", 22, 0, this.buttonUp_Click);
+            this.buttonDown = AddButton(panelButton, "▼", 22, 22, this.buttonDown_Click);
+            this.buttonRDown = AddButton(panelBottom, "+", marginName - 48, 0, this.buttonRDown_Click);
+            this.buttonRUp = AddButton(panelBottom, "-", marginName - 24, 0, this.buttonRUp_Click);
 
             // HScroller
             this.hScroller = new System.Windows.Forms.HScrollBar();
@@ -117,6 +126,42 @@ namespace TimeBarUserControl
         public event EventHandler Event_panelButtonChannelDown; //チャンネルダウンボタンイベント
         public event EventHandler Event_panelButtonRangeUp;    //レンジアップボタンイベント
         public event EventHandler Event_panelButtonRangeDown; //レンジダウンボタンイベント     
+
+        // Properties the hosts' designers set; Value raises ValueChanged when it changes.
+        public enum HairlineAlignment { CenterRight }
+        public bool AutoOrientation { get; set; }
+        public int Borderwidth { get; set; }
+        public string DisplayString { get; set; }
+        public bool FatMode { get; set; }
+        public bool OscilloscopeMode { get; set; }
+        public bool ShowBorder { get; set; }
+        public HairlineAlignment TimeIndicatorAlign { get; set; }
+        public event EventHandler ValueChanged;
+        private int m_nValue;
+        public int Value
+        {
+            get { return m_nValue; }
+            set
+            {
+                if (m_nValue == value)
+                    return;
+                m_nValue = value;
+                if (ValueChanged != null)
+                    ValueChanged(this, EventArgs.Empty);
+            }
+        }
+
+        private Button AddButton(Control parent, string text, int x, int y, EventHandler click)
+        {
+            Button button = new Button();
+            button.Text = text;
+            button.Font = new Font(this.Font.FontFamily, 7F);
+            button.Location = new System.Drawing.Point(x, y);
+            button.Size = new System.Drawing.Size(22, 20);
+            button.Click += click;
+            parent.Controls.Add(button);
+            return button;
+        }
 		
 		/// <summary>
 		/// This is a value type: fields must be written through data[i] itself, because changing a
@@ -1968,6 +2013,49 @@ namespace TimeBarUserControl
           }
         }
 
+        // The time indicator can be dragged along the axis; on release the cursor takes the minute
+        // under it and Event_panelCursorMouseDrag is raised.
+        private void panelCursorPointMouseDown(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            m_bpanelCursorPoint = true;
+        }
+
+        private void panelCursorPointMouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (m_bpanelCursorPoint == false)
+            {
+                return;
+            }
+            int x = System.Math.Max(marginName, System.Math.Min(marginName + panelAxis.Width - 1, panelCursorPoint.Location.X + e.X));
+            panelCursorPoint.Location = new Point(x - panelCursorPoint.Width / 2, panelCursorPoint.Location.Y);
+            panelSeek.Location = new Point(x - panelSeek.Width / 2, panelCursor.Height);
+            panelVirtualLine.Location = panelSeek.Location;
+            panelCursor.Invalidate();
+        }
+
+        private void panelCursorPointMouseUp(object sender, System.Windows.Forms.MouseEventArgs e)
+        {
+            if (m_bpanelCursorPoint == false)
+            {
+                return;
+            }
+            m_bpanelCursorPoint = false;
+            try
+            {
+                int X = panelCursorPoint.Location.X - marginName + panelCursorPoint.Size.Width / 2;
+                timeDataIndex = m_npPix2Time[findTimeToPix(timeDataDispIndex) + X];
+                panelCursor.Invalidate();
+
+                if (Event_panelCursorMouseDrag != null)
+                {
+                    Event_panelCursorMouseDrag(this, e);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+
         private volatile bool m_bLimitDoubleClick = false;
         private void panelAxisMouseClick(object sender, System.Windows.Forms.MouseEventArgs e)
         {
@@ -2405,6 +2493,10 @@ namespace TimeBarUserControl
 
         private ToolTip toolTip2;
         private System.Windows.Forms.Button buttonRange;
+        private System.Windows.Forms.Button buttonUp;
+        private System.Windows.Forms.Button buttonDown;
+        private System.Windows.Forms.Button buttonRUp;
+        private System.Windows.Forms.Button buttonRDown;
 
         #endregion
     }
