@@ -101,8 +101,8 @@ internal class Recorder
     }
 
     /// <summary>
-    /// The camera names of device.xml in channel order, and the sensor and alarm inputs its root
-    /// declares.
+    /// The camera names of device.xml by channel (index ChNo - 1; "" for a channel it lacks), and
+    /// the sensor and alarm inputs its root declares.
     /// </summary>
     public List<string> GetCameras(out int maxSensor, out int maxAlarm)
     {
@@ -115,8 +115,15 @@ internal class Recorder
                 return names;
             int.TryParse(doc.DocumentElement.GetAttribute("sensors"), out maxSensor);
             int.TryParse(doc.DocumentElement.GetAttribute("alarms"), out maxAlarm);
-            foreach (XmlNode dev in doc.SelectNodes("//device"))
-                names.Add(dev["CamName"] != null ? dev["CamName"].InnerText : "");
+            foreach (XmlNode dev in doc.DocumentElement.SelectNodes("device"))
+            {
+                int no;
+                if (dev["ChNo"] == null || dev["CamName"] == null || !int.TryParse(dev["ChNo"].InnerText, out no) || no < 1 || no > 64)
+                    continue;
+                while (names.Count < no)
+                    names.Add("");
+                names[no - 1] = dev["CamName"].InnerText;
+            }
         }
         return names;
     }
