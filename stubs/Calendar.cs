@@ -185,6 +185,9 @@ namespace Pabo.Calendar
             Weeknumbers = new TextStyle();
             Month = new MonthStyle();
             MaxSelectionCount = 1;
+            // At the usual 8.25 pt, Mono's calendar draws no day numbers (their line is taller than
+            // its cells); at 8 pt it does.
+            Font = new Font(FontFamily.GenericSansSerif, 8f);
             m_nShownYear = ActiveMonth.Year;
             m_nShownMonth = ActiveMonth.Month;
         }
