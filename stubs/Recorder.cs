@@ -19,7 +19,9 @@ using System.Xml;
 /// </summary>
 internal class Recorder
 {
-    public static readonly string DataDir = Path.Combine(Path.GetDirectoryName(typeof(Recorder).Assembly.Location), "recorder");
+    /// <summary>recorder/ beside Stubs.dll (CodeBase: where it was loaded from, even when the test
+    /// runner runs a shadow copy).</summary>
+    public static readonly string DataDir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Recorder).Assembly.CodeBase).LocalPath), "recorder");
     static readonly Dictionary<string, Recorder> s_recorders = new Dictionary<string, Recorder>();
 
     public readonly string Folder;

@@ -1,6 +1,6 @@
 /* Stand-in for NVRLog.dll, the log library DebugView.cs declares (Log_Write). Each call appends one
    line to <app>_<yyyymmdd>.log in the folder "log" beside this library (created when missing).
-   The strings arrive as the runtime marshals char[] without a CharSet: one byte a character. */
+   The three strings are read up to their terminating NUL byte. */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <stdio.h>
