@@ -9,7 +9,7 @@ public static class MediaRS
 
     public static void Open()
     {
-        s_link.Open();
+        // The library's thread starts with the first request.
     }
 
     public static void Close()

@@ -8,7 +8,7 @@ public static class NetRS
 
     public static void Open()
     {
-        s_link.Open();
+        // The library's thread starts with the first request.
     }
 
     public static void Close()

@@ -12,7 +12,7 @@ public static class NetSDVR
 
     public static void Open(int cid)
     {
-        s_link.Open();
+        // The library's thread starts with the first request.
     }
 
     public static void Close(int cid)

@@ -334,10 +334,6 @@ internal class SdkLink
         }
     }
 
-    public void Open()
-    {
-    }
-
     /// <summary>
     /// Drops every connection and every pending callback; the client frees its callbacks next.
     /// </summary>
