@@ -298,12 +298,12 @@ namespace InstantPlayer
             if (result == "Open")
             {
                 Console.WriteLine("Camera Open -- >", SelectedCamera.No);
-                SelectedCamera.bOpenCamera = true;
+                SelectedCamera.OpenCamera = true;
             }
             else if (result == "Close")
             {
                 Console.WriteLine("Camera Close -- >", SelectedCamera.No);
-                SelectedCamera.bOpenCamera = false;
+                SelectedCamera.OpenCamera = false;
             }
             m_WaitProcess.Set();
         }
@@ -1165,7 +1165,7 @@ namespace InstantPlayer
                         netFS.ReOpenCamera(SelectedCamera);
                     }
 
-                    if (SelectedCamera.bOpenCamera)
+                    if (SelectedCamera.OpenCamera)
                     {
                         GetMonthInfo(selYear, selMonth);
                         DateTime dt = new DateTime(selYear, selMonth, selDay);

@@ -1,13 +1,83 @@
 using System;
 using System.Runtime.InteropServices;
 
-using XnetModel;
 using NVRClient.Server;
 
 namespace NVRClient
 {
     public enum PLAYCTRL { PLAY, STOP, FAST, SLOW, NEXT, PREV_I, BACK, NEXT_I };
     public enum MODE { MODE_LIVE, MODE_SEARCH };
+
+    // 서버 종류: 0 = 릴레이 NVR (NetRS), 1000 이상 = SDVR 장비 (NetSDVR)
+    public enum COMPANY_ID { SERVERBASE = 0, NETSDVR_IMV = 1000, NETSDVR = 2000, PXD = 3000, QTUM = 4000 };
+    public enum MultiCompany { NVR = 0, Dahua = 1000, ISONAS = 2000, Onlylook = 3000, Hanwha = 4000 };
+
+    public static class NetAPIWrapper
+    {
+        // PlayControl 명령: PLAYCTRL 값 다음, 현재 시각부터 다시 읽기
+        public enum NVRCMD { NVRCMD_READ = 8 };
+    }
+
+    public enum Schedule { OFF = 0 };
+    public enum DispViewModeForQuadView { PATNO = 1 };     // 한 화면 보기
+
+    public enum NVRNET_CMD_TYPE
+    {
+        NVRNET_REQUEST_OPEN_FILESYSTEM = 3001, NVRNET_REQUEST_SEARCH_DEVICE_OPEN = 3103,
+        NVRNET_RESULT_OPEN_CAMERA = 3101, NVRNET_RESULT_CLOSE_CAMERA = 3102
+    };
+
+    /// <summary>
+    /// Rights checked by CheckPermission / CheckPermissionServer. 0-6 are the SetupCheck flags of
+    /// the recorder's user.xml in their order, searchEventData its search tab; 8 and 9 (client
+    /// setup and client users, passed as literals) and FuncName are the client's own functions.
+    /// </summary>
+    public static class USER_ATB
+    {
+        public const int serverSetDevice = 0;
+        public const int serverSetStorageInfo = 1;
+        public const int serverSetSchedule = 2;
+        public const int serverSetNetwork = 3;
+        public const int serverSetCameraInfo = 4;
+        public const int serverSetCameraCondition = 5;
+        public const int serverSetUserAdmin = 6;
+        public const int searchEventData = 7;
+    }
+
+    public static class FuncName
+    {
+        public const int EventViewer = 10;
+        public const int EmapEdit = 11;
+        public const int FindEventViewer = 12;
+        public const int AdminSetup = 13;
+    }
+
+    public enum UserLevel { PTZControlEnable = 14 };
+
+    /// <summary>
+    /// PTZ commands ("cmd=" of the PTZ query). A start code is its stop code less one, and in the
+    /// camera's menu mode every code is 1024 higher (zoom wide stops with 54, 1078 in the menu).
+    /// The wheel values are mouse wheel deltas for the fisheye zoom.
+    /// </summary>
+    public enum Command
+    {
+        ptzHome = 1, ptzMenuUp, ptzMenuDown, ptzMenuLeft, ptzMenuRight, ptzMenuOn, ptzMenuOff, ptzMenuClick,
+        ptzPresetSet, ptzPresetDel, ptzPresetGo, ptzPattenRecord, ptzPattenStop, ptzPattenRun, ptzSwing, ptzGroup, ptzStop,
+        ptzZoomWide = 53, ptzZoomTele = 55, ptzFocusFar = 57, ptzFocusNear = 59, ptzIrisOpen = 61, ptzIrisClose = 63,
+        ptzTiltUpA = 65, ptzTiltDownA = 67, ptzPanLeftA = 69, ptzPanRightA = 71,
+        ptzLeftUpA = 73, ptzRightUpA = 75, ptzLeftDownA = 77, ptzRightDownA = 79,
+        ptzZoomOutA = 1077, ptzZoomInA = 1079, ptzFocusFarA = 1081, ptzFocusNearA = 1083, ptzIrisOpenA = 1085, ptzIrisCloseA = 1087,
+        ptzMenuUpA = 1089, ptzMenuDownA = 1091, ptzMenuLeftA = 1093, ptzMenuRightA = 1095,
+        ptzMenuLeftUpA = 1097, ptzMenuRightUpA = 1099, ptzMenuLeftDownA = 1101, ptzMenuRightDownA = 1103,
+        dwWheelMouseUp = 120, dwWheelMouseDown = -120
+    };
+
+    public static class ptButtonState
+    {
+        public const int FRONT = 0;
+        public const int KEYBOARD = 1;
+        public const int MOUSE = 2;
+    }
 
     public enum eCameraPosition { E_CPOS_WALL, E_CPOS_CEILING, E_CPOS_GROUND };
     public enum eCoordinates { E_COOR_ABSOLUTE, E_COOR_RELATIVE };
@@ -88,6 +158,4 @@ namespace NVRClient
         unsafe public void* data;
     }
 
-    public delegate void SubItemEndEditingEventHandler(object sender, SubItemEndEditingEventArgs e);
-    public delegate void SubItemEventHandler(object sender, SubItemEventArgs e);
 }

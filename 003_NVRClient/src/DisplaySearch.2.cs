@@ -313,8 +313,8 @@ namespace NVRClient
             foreach (var dialog in m_displayList)
                 dialog.SetFullScreenStatus((bool)sender);
 
-            if(be != null)
-                be(sender, e);
+            if(Event_FullScreen != null)
+                Event_FullScreen(sender, e);
         }
 
         public void SetFullScreenStatus(bool bEnable)
@@ -343,8 +343,8 @@ namespace NVRClient
                         dlg.lbAudio_On();
                     }
 
-                    if (bd != null)
-                        bd(dlg.m_csCamera, e);
+                    if (Event_FocusCamera != null)
+                        Event_FocusCamera(dlg.m_csCamera, e);
                 }
                 else
                 {

@@ -6,7 +6,6 @@ using System.Threading;
 
 using System.Security.Cryptography;
 using System.Management;
-using NVRClient.Properties;
 
 namespace NVRClient
 {

@@ -8,12 +8,9 @@ using System.Runtime.InteropServices;
 using System.Diagnostics;
 using NVRClient.Server;
 using NVRClient;
-using Framework.Controls.ProgressBar;
 using System.Threading;
 using TimeBarUserControl;
 using System.Net.Sockets;
-using NetAPIWrapper2;
-using NVRClient.Properties;
 using System.Media;
 using System.Resources;
 namespace NVRClient

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using NVRProtocol;
 using NVRClient.Server;
 using System.Threading;
-using NVRClient.Troot;
-using NVRClient.vms;
 using System.Collections.Concurrent;
 using System.Management;
 using System.Runtime.InteropServices.ComTypes;
@@ -223,7 +220,7 @@ namespace NVRClient
                 // The channel time comes from the local timestamp at whole-second resolution,
                 // because milliseconds are not passed. An invalid date throws and lands in the
                 // catch, which leaves m_nChError unchanged.
-                m_dbChTime[nIdx] = ConvertToUnixTimestamp(new DateTime(m_ChDataRef[nIdx].tmLocal.year, m_ChDataRef[nIdx].tmLocal.month, m_ChDataRef[nIdx].tmLocal.day, m_ChDataRef[nIdx].tmLocal.hour, m_ChDataRef[nIdx].tmLocal.minute, m_ChDataRef[nIdx].tmLocal.second));
+                m_dbChTime[nIdx] = CTime.ConvertToUnixTimestamp(new DateTime(m_ChDataRef[nIdx].tmLocal.year, m_ChDataRef[nIdx].tmLocal.month, m_ChDataRef[nIdx].tmLocal.day, m_ChDataRef[nIdx].tmLocal.hour, m_ChDataRef[nIdx].tmLocal.minute, m_ChDataRef[nIdx].tmLocal.second));
                 // The error is cleared only after a successful parse. Block_Align skips channels
                 // whose error is still set.
                 m_nChError[nIdx] = 0;

@@ -8,12 +8,6 @@ using OPCODE = System.UInt16;
 using SEQ = System.UInt64;
 using HCHANNEL = System.UInt16;
 
-using DataCenter;
-using NVRUDPCTL;
-using ImageViewer;
-using NeoASPLib;
-using DivXEncDec;
-using XFireArgs;
 using System.Diagnostics;
 using System.Resources;
 using NVRClient.Server;
@@ -397,5 +391,31 @@ namespace NVRClient
         private byte[,] m_byMap_29;
         private byte[,] m_byMap_30;
         private byte[,] m_byMap_31;
+
+        public DisplaySearch()
+        {
+            InitializeComponent();
+        }
+
+        public void PlayControl(int nCtrl) { }
+        public void Close() { }
+        public void Thread_Reinit() { }
+        private void Thread_Init() { }
+        private void SyncBuffer_Init() { }
+        private void SyncBuffer_Reset() { }
+        private void SyncBuffer_Clear(int nBuffIdx) { }
+        private void Timebar_Update_Thread() { }
+        private void Calendar_Update_Thread() { }
+        private void ResetControl() { }
+        private NVRClient.Server.Server GetServerBySockIdx(int cid, int iSockIdx) { return null; }
+        private void timeBar1_ValueChanged(object sender, EventArgs e) { }
+
+        private delegate void SafenetSearchCmd_Event_Disconnected(object sender, EventArgs e);
+        private delegate void Safetest();
+        private delegate void SafeSetTimebar(object sender, EventArgs e);
+        private delegate void SafenetSearchFS_Result_1DayMinute(object sender, EventArgs e);
+        private delegate void SafenetCmd_Event_PlaybackRecordData(object sender, EventArgs e);
+        private delegate void SafeSetMarkCalendar(object sender, EventArgs e);
+        private delegate void SafeGetHours();
     }
 }

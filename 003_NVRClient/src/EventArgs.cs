@@ -83,4 +83,37 @@ namespace NVRClient
         {
         }
     }
+    /// <summary>
+    /// A search reply: its code, the camera it names and the text after the camera.
+    /// </summary>
+    internal class NetSearchCmdRelayArgs : EventArgs
+    {
+        public int Cmd;
+        public int CompanyID;
+        public int iSockIdx;
+        public string strCamera;
+        public string strPacket;
+    }
+
+    /// <summary>
+    /// One recorded frame: its header as received and its data.
+    /// </summary>
+    internal class NetSearchDataRelayArgs : EventArgs
+    {
+        public int CamNo;       // 1-based
+        public int Size;
+        public byte[] Buffer;
+        public byte[] Header;
+        public int iSockIdx;
+        public int CompanyID;
+    }
+
+    /// <summary>
+    /// The two tiles a drag has swapped.
+    /// </summary>
+    public class SwapEventArgs : EventArgs
+    {
+        public LiveOne orgOne;
+        public LiveOne newOne;
+    }
 }

@@ -13,7 +13,6 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.Threading;
 using System.Net.Sockets;
-using NVRClient.Setup;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Resources;
@@ -23,10 +22,8 @@ using System.Management;
 using System.Diagnostics;
 using System.Runtime.InteropServices.ComTypes;
 using System.ComponentModel;
-using NVRClient.Properties;
 using NVRClient.Server;
 using System.Security.Cryptography;
-using EventViewerX;
 
 namespace NVRClient
 {

@@ -7,8 +7,6 @@ using System.Threading;
 using System.Diagnostics;
 
 using System.Runtime.InteropServices;
-using Log;
-using GlobalUtils;
 using System.Net.NetworkInformation;
 using System.ServiceProcess;
 using NVRClient.EMap;
@@ -144,7 +142,7 @@ namespace NVRClient
                     // be called once per qualifying server in a single pass.
                     if (s.CompanyID == 0 && s.bAutoConnect && !s.bMediaConnected && curMenu == "Search" && !s.IsAuthReject)
                     {
-                        ConnectServersWithMedia();
+                        displaySearch.ConnectServersWithMedia();
                     }
 
                     if (s.bConnected && s.cameras != null)

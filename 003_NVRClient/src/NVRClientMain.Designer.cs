@@ -563,5 +563,65 @@ namespace NVRClient
         }
 
         #endregion
+
+        /// <summary>
+        /// 사용 중인 모든 리소스를 정리합니다.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && (components != null))
+            {
+                components.Dispose();
+            }
+            base.Dispose(disposing);
+        }
+
+        private System.ComponentModel.IContainer components = null;
+        private System.Windows.Forms.SplitContainer splitContainer1;
+        private System.Windows.Forms.ToolStrip toolStripTop;
+        private System.Windows.Forms.ContextMenuStrip debugMenu;
+        private System.Windows.Forms.ToolStripMenuItem tsmiAutoSwitchingMode;
+        private System.Windows.Forms.ToolStripMenuItem errorMessageToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem noSendEmapEventListToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem noDecoToolStripMenuItem;
+        private System.Windows.Forms.ToolStripButton tsBtnExit;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator4;
+        private System.Windows.Forms.ToolStripSplitButton tsBtnMenu;
+        private System.Windows.Forms.ToolStripMenuItem searchToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem backupToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem setupToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem eMapToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem eventListToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem tsmiEventViewer;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator3;
+        private System.Windows.Forms.ToolStripMenuItem systemInfoToolStripMenuItem;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator6;
+        private System.Windows.Forms.ToolStripMenuItem exitToolStripMenuItem;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator8;
+        private System.Windows.Forms.ToolStripButton tsBtnAddServer;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator5;
+        private System.Windows.Forms.ToolStripButton tsBtnLive;
+        private System.Windows.Forms.ToolStripButton tsBtnSearch;
+        private System.Windows.Forms.ToolStripButton tsBtnEmap;
+        private System.Windows.Forms.ToolStripButton tsBtnMenuHideShow;
+        private System.Windows.Forms.ToolStripButton tsBtnFullScreen;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator1;
+        private System.Windows.Forms.ToolStripButton tsBtnEmergency;
+        private System.Windows.Forms.ToolStripButton tsBtnDALTALINLogo;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator7;
+        private System.Windows.Forms.ToolStripButton tsb4View;
+        private System.Windows.Forms.ToolStripButton tsb6View;
+        private System.Windows.Forms.ToolStripButton tsb8View;
+        private System.Windows.Forms.ToolStripButton tsb9View;
+        private System.Windows.Forms.ToolStripButton tsb10View;
+        private System.Windows.Forms.ToolStripButton tsb12View;
+        private System.Windows.Forms.ToolStripButton tsb16View;
+        private System.Windows.Forms.ToolStripButton tsb25View;
+        private System.Windows.Forms.ToolStripButton tsb32View;
+        private System.Windows.Forms.ToolStripButton tsb36View;
+        private System.Windows.Forms.ToolStripButton tsb64View;
+        private System.Windows.Forms.ToolStripLabel toolStripAlertLabel;
+        private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
+        private System.Windows.Forms.ToolStripButton tsBtnLayout;
     }
 }

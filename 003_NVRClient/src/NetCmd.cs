@@ -13,6 +13,21 @@ namespace NVRClient
 {
     public class NetCmd
     {
+        /// <summary>
+        /// Codes of the relay commands and their replies (the first four characters of a packet).
+        /// </summary>
+        public enum CmdType1200
+        {
+            RequestXml = 1000, NotifyChanged = 1001, RequestOneFile = 1002,
+            IFRAME = 1200, CurrentPreset = 1203, Resolution = 1204, SCHEDULE_TYPE = 1205, MANUAL_TRANSFER = 1207,
+            CameraStatus = 1209, CameraStatusAll = 1211, ResponseImportXml = 1212, DeviceRoutineStatus = 1213,
+            DeviceAdd = 1221, DeviceDelete = 1222, DeviceUpdate = 1223, DeviceEmergency = 1224,
+            StorageInit = 1225, StorageRead = 1226, StorageWrite = 1227, ScheduleRead = 1228, ScheduleWrite = 1229,
+            NetworkSettingRead = 1231, NetworkSettingWrite = 1232, UserSettingWrite = 1233,
+            UserAdd = 1236, UserDelete = 1237, UserChange = 1238, UserGroupChange = 1239,
+            CameraSettingGet = 1242, CameraSettingSet = 1243, DeviceConnect = 1244, ExceptionReceive = 1999
+        };
+
         #region Delegates
 
         public static ConnectResult connectResult = null;

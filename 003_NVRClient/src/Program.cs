@@ -172,7 +172,7 @@ namespace NVRClient
         /// </summary>
         /// <param name="strFileName"></param>
         /// <param name="bFullPath"></param>
-        private static void backupSetupFile(string strFileName, bool bFullPath)
+        public static void backupSetupFile(string strFileName, bool bFullPath)
         {
             // With bFullPath true, strFileName is already a full path and is used as the source as
             // given.
@@ -203,7 +203,7 @@ namespace NVRClient
         /// </summary>
         /// <param name="strFileName"></param>
         /// <param name="bFullPath"></param>
-        private static void restoreSetupFile(string strFileName, bool bFullPath)
+        public static void restoreSetupFile(string strFileName, bool bFullPath)
         {
             string source = @"C:\ProgramData\XnetPRO\Backup\Client\" + strFileName;
 

@@ -1356,8 +1356,8 @@ namespace NVRClient
 								if (strSelectChannel == "")
 									return;
 
-								string strCamName = Program.mainWnd.GetSelectedCameraInfo();
-								if ((strCamName == "MPC1070PN") && (Program.mainWnd.GetDispCurrentViewmode() == (short)DispViewModeForQuadView.PATNO))
+								string strCamName = Program.mainWnd.displayLive.GetSelectedDisp_ModelName_ByOneViewer();
+								if ((strCamName == "MPC1070PN") && (Program.mainWnd.displayLive.GetDispCurrentViewmode() == (short)DispViewModeForQuadView.PATNO))
 								{
 									int nSelectview = -1;
 									int.TryParse(strSelectChannel, out nSelectview);
@@ -1367,7 +1367,7 @@ namespace NVRClient
 										// numbers are reported as inactive.
 										if (nSelectview > 0 && nSelectview < 5)
 										{
-											Program.mainWnd.SetSelectInsideChannel(nSelectview);
+											Program.mainWnd.displayLive.SetSelectInsideChannel(nSelectview);
 											Program.mainWnd.displayLive.SelectDisplayCameraByArg(nSelectview);
 
 											Program.mainWnd.SetImportNotify(string.Format("{0} ", "Selected the view of"), strSelectChannel);
@@ -1525,7 +1525,7 @@ namespace NVRClient
 						{
 							if (bPTZButtonClick == false)
 							{
-								string strCamName = Program.mainWnd.GetSelectedCameraInfo();
+								string strCamName = Program.mainWnd.displayLive.GetSelectedDisp_ModelName_ByOneViewer();
 								if (strCamName == "MPC1070PN")
 								{
 									if (Program.mainWnd.m_imvCtrlForm.Visible == true)
@@ -1587,7 +1587,7 @@ namespace NVRClient
 									Program.mainWnd.SetImportNotify(string.Format("{0}  ", "Toggle view mode"), "");
 								}
 
-								Program.mainWnd.SelectdispViewmodeToggle();
+								Program.mainWnd.displayLive.SelectedDisplayViewmodeToggle();
 							}
 						}
 						else if (listPtzArray[i].ptzString == "F2")
@@ -1601,7 +1601,7 @@ namespace NVRClient
 																		12, 16,25, 32
 																	};
 								int nChangeView = 0x00;
-								int mode = Program.mainWnd.GetDispCurrentViewmode();
+								int mode = Program.mainWnd.displayLive.GetDispCurrentViewmode();
 								if (mode == (short)DispViewModeForQuadView.PATNO)
 								{
 									nChangeView = 4;
@@ -1625,7 +1625,7 @@ namespace NVRClient
 								}
 
 								Program.mainWnd.SetImportNotify(string.Format("{0}  ", "Rotate view mode"), "");
-								Program.mainWnd.SetDispCurrentViewmode(nChangeView);
+								Program.mainWnd.displayLive.SetDispCurrentViewmode(nChangeView);
 							}
 						}
 					}

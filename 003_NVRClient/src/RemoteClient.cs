@@ -1,4 +1,3 @@
-using XnetModel;
 using NVRClient.Server;
 
 namespace NVRClient

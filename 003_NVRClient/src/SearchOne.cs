@@ -2117,6 +2117,45 @@ namespace NVRClient
             return this.imvErrorCode;
         }
 
+        private GCHandle imvInHandle;
+        private GCHandle imvOutHandle;
+
+        /// <summary>
+        /// Hands the decoded YV12 picture (nWidth x nHeight in byBuffer) to the fisheye library as
+        /// its input: the buffer is pinned and imvInPtr points to its IMV_Buffer.
+        /// </summary>
+        private unsafe void SetInputBuffer(int nWidth, int nHeight, byte[] byBuffer)
+        {
+            if (this.imvInHandle.IsAllocated)
+                this.imvInHandle.Free();
+            this.imvInHandle = GCHandle.Alloc(byBuffer, GCHandleType.Pinned);
+            this.imvInputBuf.width = this.imvInputBuf.frameWidth = (uint) nWidth;
+            this.imvInputBuf.height = this.imvInputBuf.frameHeight = (uint) nHeight;
+            this.imvInputBuf.frameX = this.imvInputBuf.frameY = 0;
+            this.imvInputBuf.data = this.imvInHandle.AddrOfPinnedObject().ToPointer();
+            if (this.imvInPtr == IntPtr.Zero)
+                this.imvInPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IMV_Buffer)));
+            Marshal.StructureToPtr(this.imvInputBuf, this.imvInPtr, false);
+        }
+
+        /// <summary>
+        /// The dewarped picture (imvVideo, YV12) has the size of the input picture.
+        /// </summary>
+        private unsafe void SetOutputBuffer()
+        {
+            if (this.imvOutHandle.IsAllocated)
+                this.imvOutHandle.Free();
+            this.imvVideo = new byte[(this.imvInputBuf.width * this.imvInputBuf.height * 3) / 2];
+            this.imvOutHandle = GCHandle.Alloc(this.imvVideo, GCHandleType.Pinned);
+            this.imvOutputBuf.width = this.imvOutputBuf.frameWidth = this.imvInputBuf.width;
+            this.imvOutputBuf.height = this.imvOutputBuf.frameHeight = this.imvInputBuf.height;
+            this.imvOutputBuf.frameX = this.imvOutputBuf.frameY = 0;
+            this.imvOutputBuf.data = this.imvOutHandle.AddrOfPinnedObject().ToPointer();
+            if (this.imvOutPtr == IntPtr.Zero)
+                this.imvOutPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IMV_Buffer)));
+            Marshal.StructureToPtr(this.imvOutputBuf, this.imvOutPtr, false);
+        }
+
         public unsafe void initImvQuadPos(bool bForce)
         {
             DebugView.Out(string.Format("initImvQuadPos....{0}", bForce));

@@ -10,7 +10,6 @@ using System.Net;
 using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
-using UtilityClass;
 
 namespace NVRClient
 {

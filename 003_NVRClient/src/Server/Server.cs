@@ -5,7 +5,6 @@ using System.Xml.Linq;
 using System.IO;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
-using XnetModel;
 
 namespace NVRClient.Server
 {
@@ -198,7 +197,7 @@ namespace NVRClient.Server
 
                 // Skips the backup during startup, before the main window exists.
                 if (Program.mainWnd != null)
-                    Program.mainWnd.backupSetupFile(datFile, true);
+                    Program.backupSetupFile(datFile, true);
             }
             catch (Exception ex)
             {
@@ -270,5 +269,4 @@ namespace NVRClient.Server
 
 namespace NVRClient
 {
-    public delegate void NetworkStatusChangedHandler(object sender, NetworkStatusChangedArgs e);
 }

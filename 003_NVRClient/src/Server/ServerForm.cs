@@ -11,7 +11,6 @@ using System.Windows.Forms;
 using System.Diagnostics;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
-using Framework.Controls;
 
 using System.Threading;
 using System.Xml;

@@ -1,6 +1,6 @@
 using System;
 
-namespace InstantPlayer
+namespace NVRClient
 {
     /// <summary>
     /// One record per camera: address, login, video and protocol details, and the view and 360°
@@ -21,7 +21,7 @@ namespace InstantPlayer
         public string Id { get; set; }
         public string Pw { get; set; }
 
-        public bool bOpenCamera { get; set; }
+        public bool OpenCamera { get; set; }
 
         public bool bUseIMV { get; set; }
 
@@ -60,6 +60,40 @@ namespace InstantPlayer
         /// Window handle the camera's video is drawn into; IntPtr.Zero until one is assigned.
         /// </summary>
         public IntPtr HWnd { get; set; }
+
+        /// <summary>
+        /// The server the camera belongs to; set when the camera list of a server is built.
+        /// </summary>
+        public Server.Server server { get; set; }
+
+        public bool Connected { get; set; }
+        public bool Emergency { get; set; }
+        public bool NoDecoding { get; set; }
+        public bool NoRequestData { get; set; }
+        public bool AudioPermission { get; set; }
+        public bool Show { get; set; }
+        public bool bDeinterace { get; set; }
+        public bool bInsertEvent { get; set; }
+        public bool bLivePlay { get; set; }
+        public bool bMainStream { get; set; }
+        public bool bVideoLoss { get; set; }
+
+        /// <summary>
+        /// Tile index in the live view and in the second live window; -1 when not shown.
+        /// </summary>
+        public int DisplayPos { get; set; } = -1;
+        public int DisplayPos2nd { get; set; } = -1;
+
+        public int EventType { get; set; }
+        public int PostEventValue { get; set; }
+        public int MotionEventKeepTime { get; set; }
+        public int SensorEventKeepTime { get; set; }
+        public int AlarmEventKeepTime { get; set; }
+        public int OrgWidth { get; set; }
+        public int OrgHeight { get; set; }
+        public int PtzId { get; set; }
+        public int RecordType { get; set; }
+        public int nVideoLossState { get; set; }
 
 
 
