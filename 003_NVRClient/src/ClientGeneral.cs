@@ -251,7 +251,7 @@ namespace NVRClient
                 ret = TopMostMessageBox.Show(resManager.GetString("MSG_PTZKEYBOARD_INSTALL"), resManager.GetString("SU_PTZKEYBOARD_INSTALL"), MessageBoxButtons.YesNo);	
                 if (ret.ToString() == "Yes")
                 {
-                    System.Diagnostics.Process.Start( "C:\\ProgramData\\GaltaLix\\Backup\\CDM v2.10.00 WHQL Certified.exe");
+                    System.Diagnostics.Process.Start( System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "CDM v2.10.00 WHQL Certified.exe"));
                     ckPTZKeyboardEn.Checked = false;
                 }
             }
@@ -301,7 +301,7 @@ namespace NVRClient
                 return;
             }
 
-            string strPool = "C:\\ProgramData\\\\GaltaLix\\";
+            string strPool = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix") + System.IO.Path.DirectorySeparatorChar;
 
             if( false == CheckRestoreFile(strPool) )
             {
@@ -315,27 +315,27 @@ namespace NVRClient
             {
                 System.IO.Directory.CreateDirectory(strdest);
             }
-            Program.mainWnd.CopyFolder(strPool + "Remote", strdest + "\\" + "Remote");
+            Program.mainWnd.CopyFolder(strPool + "Remote", System.IO.Path.Combine(strdest, "Remote"));
 
-            if (!System.IO.Directory.Exists(strdest + "\\" + "NVRClient"))
+            if (!System.IO.Directory.Exists(System.IO.Path.Combine(strdest, "NVRClient")))
             {
-                System.IO.Directory.CreateDirectory(strdest + "\\" + "NVRClient");
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(strdest, "NVRClient"));
             }
-            System.IO.File.Copy(strPool + "\\NVRClient\\" + "LastScreen.xml", strdest + "\\" + "NVRClient\\" + "LastScreen.xml", true);
-            System.IO.File.Copy(strPool + "\\NVRClient\\" + "Setup.xml", strdest + "\\" + "NVRClient\\" + "Setup.xml", true);
+            System.IO.File.Copy(System.IO.Path.Combine(strPool, "NVRClient", "LastScreen.xml"), System.IO.Path.Combine(strdest, "NVRClient", "LastScreen.xml"), true);
+            System.IO.File.Copy(System.IO.Path.Combine(strPool, "NVRClient", "Setup.xml"), System.IO.Path.Combine(strdest, "NVRClient", "Setup.xml"), true);
 
-            if (!System.IO.Directory.Exists(strdest + "\\" + "emap"))
+            if (!System.IO.Directory.Exists(System.IO.Path.Combine(strdest, "emap")))
             {
-                System.IO.Directory.CreateDirectory(strdest + "\\" + "emap");
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(strdest, "emap"));
             }
 
-            if(System.IO.Directory.Exists(strPool + "emap\\xml"))
+            if(System.IO.Directory.Exists(System.IO.Path.Combine(strPool, "emap", "xml")))
             {
-                Program.mainWnd.CopyFolder(strPool + "emap\\xml", strdest + "\\" + "emap\\xml");
+                Program.mainWnd.CopyFolder(System.IO.Path.Combine(strPool, "emap", "xml"), System.IO.Path.Combine(strdest, "emap", "xml"));
             }
-            if (System.IO.Directory.Exists(strPool + "emap\\Maps"))
+            if (System.IO.Directory.Exists(System.IO.Path.Combine(strPool, "emap", "Maps")))
             {
-                Program.mainWnd.CopyFolder(strPool + "emap\\Maps", strdest + "\\" + "emap\\Maps");
+                Program.mainWnd.CopyFolder(System.IO.Path.Combine(strPool, "emap", "Maps"), System.IO.Path.Combine(strdest, "emap", "Maps"));
             }
 
             TopMostMessageBox.Show(Program.mainWnd.m_ResourceManager.GetString("MSG_SUCCESS"));
@@ -403,28 +403,28 @@ namespace NVRClient
 
         public void restoreFile(string strSrcPath, string strCheck)
         {
-            string strPool = "C:\\ProgramData\\\\GaltaLix\\";
+            string strPool = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix") + System.IO.Path.DirectorySeparatorChar;
 
             //views.xml
             if (strCheck[1] == '1')
             {
-                string fileName2 = strPool + "\\Remote\\views.xml";
+                string fileName2 = System.IO.Path.Combine(strPool, "Remote", "views.xml");
                 System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(fileName2);
                 fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
                 System.IO.File.SetAccessControl(fileName2, fSecurity);
-                System.IO.File.Copy(strSrcPath + "\\Remote\\views.xml", strPool + "\\Remote\\views.xml", true);
+                System.IO.File.Copy(System.IO.Path.Combine(strSrcPath, "Remote", "views.xml"), System.IO.Path.Combine(strPool, "Remote", "views.xml"), true);
             }
 
             //Remote
             if (strCheck[2] == '1')
             { 
-                string[] files = System.IO.Directory.GetFiles(strSrcPath + "\\Remote");
-                string[] subDir = System.IO.Directory.GetDirectories(strSrcPath + "\\Remote");
+                string[] files = System.IO.Directory.GetFiles(System.IO.Path.Combine(strSrcPath, "Remote"));
+                string[] subDir = System.IO.Directory.GetDirectories(System.IO.Path.Combine(strSrcPath, "Remote"));
 
                 foreach (string file in files)
                 {
                     string name = System.IO.Path.GetFileName(file);
-                    string dest = System.IO.Path.Combine(strPool + "Remote\\", name);
+                    string dest = System.IO.Path.Combine(strPool, "Remote", name);
 
                     if(name.Contains(".dat"))
                     {
@@ -444,19 +444,19 @@ namespace NVRClient
             //NVRClient
             if (strCheck[3] == '1')
             {
-                Program.mainWnd.CopyFolder(strSrcPath + "\\" + "NVRClient", strPool + "\\" + "NVRClient");
+                Program.mainWnd.CopyFolder(System.IO.Path.Combine(strSrcPath, "NVRClient"), System.IO.Path.Combine(strPool, "NVRClient"));
             }
 
             //Screen
             if (strCheck[4] == '1')
             {
-                string[] files = System.IO.Directory.GetFiles(strSrcPath + "\\Remote");
-                string[] subDir = System.IO.Directory.GetDirectories(strSrcPath + "\\Remote");
+                string[] files = System.IO.Directory.GetFiles(System.IO.Path.Combine(strSrcPath, "Remote"));
+                string[] subDir = System.IO.Directory.GetDirectories(System.IO.Path.Combine(strSrcPath, "Remote"));
                 
                 foreach (string folder in subDir)
                 {
                     string name = System.IO.Path.GetFileName(folder);
-                    string dest = System.IO.Path.Combine(strPool + "Remote\\", name);
+                    string dest = System.IO.Path.Combine(strPool, "Remote", name);
 
                     Program.mainWnd.CopyFolder(folder, dest);
                 }
@@ -464,7 +464,7 @@ namespace NVRClient
             //emap
             if (strCheck[5] == '1')
             {
-                Program.mainWnd.CopyFolder(strSrcPath + "\\emap", strPool + "\\" + "emap");
+                Program.mainWnd.CopyFolder(System.IO.Path.Combine(strSrcPath, "emap"), System.IO.Path.Combine(strPool, "emap"));
             }
         }
     }

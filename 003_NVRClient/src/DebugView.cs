@@ -15,8 +15,8 @@ namespace NVRClient
 	public class DebugView
 	{
        
-		static public string NVR_LOGPATH	= "C:\\ProgramData\\\\GaltaLix\\log\\";
-		static public string NVR_DEBUGLOGPATH = "C:\\ProgramData\\\\GaltaLix\\logD\\";
+		static public string NVR_LOGPATH	= Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "log") + Path.DirectorySeparatorChar;
+		static public string NVR_DEBUGLOGPATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "logD") + Path.DirectorySeparatorChar;
 		/// <summary>
 		/// Kept negative because it is passed to AddDays; -30 means files last written more than 30
 		/// days ago are removed.
@@ -39,7 +39,7 @@ namespace NVRClient
 		};
 
         [DllImport("NVRLog.dll")]
-        public static extern int Log_Write(char[] szAppName, int eType, char[] szStringID, char[] szArg);	            
+        public static extern int Log_Write(string szAppName, int eType, string szStringID, string szArg);	            
 
 
 		public static void Init(int nSavedDays)
@@ -77,24 +77,24 @@ namespace NVRClient
 
 				if (os.Version.Major == 5) // XP!! In case of Vista || Windows 7 OR high, there is no needs.
 				{
-					NVR_LOGPATH = "c:\\ProgramData\\GaltaLix\\log\\";
+					NVR_LOGPATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "log") + Path.DirectorySeparatorChar;
 					
 				}				
 
-				if( !Directory.Exists("c:\\ProgramData\\") )
+				if( !Directory.Exists(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData)) )
 				{
-					Directory.CreateDirectory("c:\\ProgramData\\");
+					Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData));
 				}
 
-				if( !Directory.Exists("c:\\ProgramData\\GaltaLix\\") )
+				if( !Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix")) )
 				{
-					Directory.CreateDirectory("c:\\ProgramData\\GaltaLix\\");
+					Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix"));
 
 				}
 
-				if( !Directory.Exists("c:\\ProgramData\\GaltaLix\\Remote") )
+				if( !Directory.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote")) )
 				{
-					Directory.CreateDirectory("c:\\ProgramData\\GaltaLix\\Remote");
+					Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote"));
 				}
 	
 
@@ -173,7 +173,7 @@ namespace NVRClient
 				{
 					if(di.LastWriteTime.CompareTo(saveDate) < 0)
 					{
-						DeleteOldLog(di.FullName + "\\");
+						DeleteOldLog(di.FullName + Path.DirectorySeparatorChar);
 						DebugView.Out("Delete Directory......." + di.FullName); 
 					}
 				}
@@ -217,7 +217,7 @@ namespace NVRClient
 			// Before Init the message still goes to Trace but not to the native log.
 			if(processName != null)
 			{
-				Log_Write(processName.ToCharArray(), (int)m_nLogType, StringID.ToCharArray(), msg.ToCharArray());
+				Log_Write(processName, (int)m_nLogType, StringID, msg);
 			}			    		
 		}
 

@@ -645,13 +645,13 @@ namespace NVRClient
 				if (camera == null)
 					return;
 
-				var jpgPath = "C:\\ProgramData\\\\GaltaLix\\Remote\\jpg\\";
+				var jpgPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", "jpg");
 				if (!Directory.Exists(jpgPath))
 					Directory.CreateDirectory(jpgPath);
 
 				// One file per camera, overwritten by each snapshot. For example, camera 5 is
 				// written to C05.jpg.
-				var fileName = $@"{jpgPath}\C{camera.No:00}.jpg";
+				var fileName = Path.Combine(jpgPath, $"C{camera.No:00}.jpg");
 				using (var fs = File.Open(fileName, FileMode.Create, FileAccess.Write))
 				{
 					fs.Write(data, 0, jpgSize);

@@ -229,7 +229,7 @@ namespace NVRClient
             UpdateLanguage();
             LoadSkins();
             
-            string template_path = NVR_REMOTEPATH + "jpg\\";
+            string template_path = Path.Combine(NVR_REMOTEPATH, "jpg") + Path.DirectorySeparatorChar;
 
             if (Directory.Exists(template_path) == false)
             {
@@ -406,13 +406,13 @@ namespace NVRClient
             {
                 tsBtnDALTALINLogo.Visible = true;
                 tsBtnDALTALINLogo.Image = Image.FromFile(NVRCLIENT_SKINSPATH + "tsBtnLogo.png");
-                if (File.Exists(NVR_PATH + @"NVRClient" + "\\WebSite.txt") == true)
+                if (File.Exists(Path.Combine(NVR_PATH, "NVRClient", "WebSite.txt")) == true)
                 {
                     string linkUrl = "";
                     try
                     {
                         string line;
-                        using (StreamReader file = new StreamReader(NVR_PATH + @"NVRClient" + "\\WebSite.txt"))
+                        using (StreamReader file = new StreamReader(Path.Combine(NVR_PATH, "NVRClient", "WebSite.txt")))
                         {
                             while ((line = file.ReadLine()) != null)
                             {

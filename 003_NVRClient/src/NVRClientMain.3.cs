@@ -1078,12 +1078,12 @@ namespace NVRClient
         {
             // The first line of WebSite.txt that contains "http" is opened. If no line matches,
             // runExplore gets an empty string.
-            if (File.Exists(NVR_PATH + @"NVRClient\WebSite.txt") == false)
+            if (File.Exists(Path.Combine(NVR_PATH, "NVRClient", "WebSite.txt")) == false)
                 return;
             try
             {
                 string str = "";
-                using (StreamReader file = new StreamReader(NVR_PATH + @"NVRClient\WebSite.txt"))
+                using (StreamReader file = new StreamReader(Path.Combine(NVR_PATH, "NVRClient", "WebSite.txt")))
                 {
                     string line;
                     while ((line = file.ReadLine()) != null)

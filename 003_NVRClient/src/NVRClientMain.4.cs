@@ -29,7 +29,7 @@ namespace NVRClient
             }
             try
             {
-                string devicexml =NVR_REMOTEPATH + s.IP + "_" + s.Port + "\\device.xml";
+                string devicexml = Path.Combine(NVR_REMOTEPATH + s.IP + "_" + s.Port, "device.xml");
                 
                 List<Camera> mycamera = s.cameras != null ? s.cameras : null;
                 GetCameraInfo(devicexml, s);
@@ -523,7 +523,7 @@ namespace NVRClient
         {
             try
             {
-                string path = string.Format("C:\\ProgramData\\GaltaLix\\Remote\\{0}_{1}\\", s.IP, s.Port);
+                string path = Path.Combine(NVR_REMOTEPATH, string.Format("{0}_{1}", s.IP, s.Port)) + Path.DirectorySeparatorChar;
                 string sPath = path + "device.xml";
                 if (!Directory.Exists(path))
                 {
@@ -667,7 +667,7 @@ namespace NVRClient
                     Directory.CreateDirectory(pathtocopy);
                 }
                 string sPath = string.Format("{0}.xml", pathto);
-                string dPath = string.Format("{0}\\{1}", pathtocopy, s.RequestXml);
+                string dPath = Path.Combine(pathtocopy, s.RequestXml);
                 if (IsInsideFolder(pathtocopy, dPath))
                 {
                     if (File.Exists(dPath))
@@ -799,7 +799,7 @@ namespace NVRClient
                     Directory.CreateDirectory(pathtocopy);
                 }
                 string sPath = string.Format("{0}.xml", pathto);
-                string dPath = string.Format("{0}\\{1}", pathtocopy, s.RequestXml);
+                string dPath = Path.Combine(pathtocopy, s.RequestXml);
 
                 if (!IsInsideFolder(pathtocopy, dPath))
                 {
@@ -962,15 +962,15 @@ namespace NVRClient
             try
             {
                 DebugView.Out(string.Format("----before copy {0}", file));
-                string remoteXMLPath = "C:\\ProgramData\\" + "\\GaltaLix\\Web\\xml";
+                string remoteXMLPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Web", "xml");
                 string localXMLPath = NVR_REMOTEPATH + SelectedServer.IP + "_" + SelectedServer.Port;
                 if (!Directory.Exists(localXMLPath))
                 {
                     Directory.CreateDirectory(localXMLPath);
                 }
 
-                string sPath = remoteXMLPath + "\\" + file;
-                string dPath = localXMLPath + "\\" + file;
+                string sPath = Path.Combine(remoteXMLPath, file);
+                string dPath = Path.Combine(localXMLPath, file);
                 if (File.Exists(dPath))
                 {
                     File.Delete(dPath);

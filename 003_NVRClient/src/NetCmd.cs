@@ -679,7 +679,7 @@ namespace NVRClient
 						// Commands 1000 and 1002 carry an XML document, which is also written to a
 						// file named after the server's IP and port.
 						nArgs.strPacket = strData.Substring(dataBegin, strData.Length - dataBegin);
-						string strFileName = "C:\\ProgramData\\\\GaltaLix\\Remote\\" + s.IP + "_" + s.Port + ".xml";
+						string strFileName = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", s.IP + "_" + s.Port + ".xml");
 						using (FileStream fs = File.Open(strFileName, FileMode.Create, FileAccess.Write))
 						{
 							fs.Write(CmdBuff, dataBegin, (int)(size - dataBegin));

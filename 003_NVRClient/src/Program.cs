@@ -176,12 +176,12 @@ namespace NVRClient
         {
             // With bFullPath true, strFileName is already a full path and is used as the source as
             // given.
-            string source = @"C:\ProgramData\XnetPRO\Remote\" + strFileName;
+            string source = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote") + Path.DirectorySeparatorChar + strFileName;
 
             if (bFullPath == true)
                 source = strFileName;
 
-            string target = @"C:\ProgramData\XnetPRO\Backup\Client\";
+            string target = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "Client") + Path.DirectorySeparatorChar;
             
             if (!Directory.Exists(target))
                 Directory.CreateDirectory(target);
@@ -205,12 +205,12 @@ namespace NVRClient
         /// <param name="bFullPath"></param>
         public static void restoreSetupFile(string strFileName, bool bFullPath)
         {
-            string source = @"C:\ProgramData\XnetPRO\Backup\Client\" + strFileName;
+            string source = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "Client") + Path.DirectorySeparatorChar + strFileName;
 
             // For a full path, the backup is looked up by file name only, matching how
             // backupSetupFile stored it.
             if (bFullPath == true)
-                source = @"C:\ProgramData\XnetPRO\Backup\Client\" + Path.GetFileName(strFileName);
+                source = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "Client") + Path.DirectorySeparatorChar + Path.GetFileName(strFileName);
 
             // The restore target is strFileName as passed, so callers must pass the full path they
             // load from.

@@ -499,7 +499,7 @@ namespace NVRClient
             this.m_bStillCapture = true;
             if ((this.m_csCamera.server.CompanyID >= 0x3e8) && (this.m_csCamera.server.CompanyID != 0xfa0))
             {
-                string path = string.Format(@"C:\ProgramData\GaltaLix\{0}_{1}_{2}.bmp", this.m_csCamera.server.IP, this.m_csCamera.No, this.m_csCamera.server.SockIdx);
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", string.Format("{0}_{1}_{2}.bmp", this.m_csCamera.server.IP, this.m_csCamera.No, this.m_csCamera.server.SockIdx));
                 if (File.Exists(path))
                 {
                     File.Delete(path);

@@ -68,7 +68,7 @@ namespace NVRClient
 	    public void Init()
 	    {
 		    // Init sets this fixed path. The public field can be changed afterwards.
-		    this.xmlFile = "C:\\ProgramData\\\\GaltaLix\\NVRClient\\Setup.xml";
+		    this.xmlFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "NVRClient", "Setup.xml");
 	    }
         
         /// <summary>
@@ -188,7 +188,7 @@ namespace NVRClient
         }
         public void Init()
         {
-            this.xmlFile = "C:\\ProgramData\\\\GaltaLix\\NVRClient\\LastScreen.xml";
+            this.xmlFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "NVRClient", "LastScreen.xml");
         }
 
         /// <summary>
@@ -313,6 +313,6 @@ namespace NVRClient
         /// <summary>
         /// The constructor's Init runs after this initializer and sets the same path again.
         /// </summary>
-        public string xmlFile = @"C:\ProgramData\\GaltaLix\NVRClient\LastScreen.xml";
+        public string xmlFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "NVRClient", "LastScreen.xml");
     };
 }

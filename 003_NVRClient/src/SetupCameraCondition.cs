@@ -51,7 +51,7 @@ namespace NVRClient
 
         #endregion
 
-        private string strDefaultPage = "C:\\ProgramData\\GaltaLix\\NVRClient\\Skins\\default.html";
+        private string strDefaultPage = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "NVRClient", "Skins", "default.html");
 
         public SetupCameraCondition(NVRClientMain clinetMain)
         {
@@ -59,7 +59,7 @@ namespace NVRClient
             InitializeComponent();
             BackColor = Color.White;
 
-            m_strXMLpath = "C:\\ProgramData\\";
+            m_strXMLpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Path.DirectorySeparatorChar;
 
             listDiffCameraModel.Add("IDC4000T");
             listDiffCameraWebAddr.Add("/s_status.htm");
@@ -166,8 +166,8 @@ namespace NVRClient
         {
             ShowDefaultPage();
             //------ update XML File
-            string path = "C:\\ProgramData\\\\GaltaLix\\Remote\\" + main.SelectedServer.IP 
-                        + "_" + main.SelectedServer.Port + "\\device.xml";
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP 
+                        + "_" + main.SelectedServer.Port, "device.xml");
             LoadXMLCameraInfo(path);
             ControlUsed(true);
         }

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Drawing;
 using System.Text;
+using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Serialization;
@@ -300,7 +301,7 @@ namespace NVRClient
 
             dataGridViewCameraMain.CellMouseDown += new DataGridViewCellMouseEventHandler(dataGridViewCameraMain_CellMouseDown);
             dataGridViewCameraMain.CellContentClick += new DataGridViewCellEventHandler(dataGridViewCameraMain_CellEnter);
-            m_strXMLpath = @"C:\ProgramData\";
+            m_strXMLpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Path.DirectorySeparatorChar;
             // With no resolver, external DTDs and entities named in the loaded files are not
             // fetched.
             xmlDoc.XmlResolver = null;
@@ -456,7 +457,7 @@ namespace NVRClient
             if (m_strResolutionTable == null) strRet = null;
             else
             {
-                string path = @"C:\ProgramData\" + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
                 path += "cameraSetting.xml";
 
                 string strPath = path;
@@ -888,7 +889,7 @@ namespace NVRClient
                 return;
             }
 
-            string path = @"C:\ProgramData\" + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
             path += "cameraSetting.xml";
 
             string strPath = path;
@@ -1056,7 +1057,7 @@ namespace NVRClient
         {
             if (main.SelectedServer.RequestXml == "device.xml")
             {
-                string path = @"C:\ProgramData\" + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
                 path += "device.xml";
 
 
@@ -1069,7 +1070,7 @@ namespace NVRClient
             }
             else if (main.SelectedServer.RequestXml == "cameraSetting.xml")
             {
-                string path = @"C:\ProgramData\" + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+                string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
                 path += "cameraSetting.xml";
 
                 LoadXML2CameraSetting(path);
@@ -1094,7 +1095,7 @@ namespace NVRClient
                         // both loaders read it. The device load fills names and models before the
                         // grid is built from them.
                         ParserMainSetting(strRet);
-                        string path = @"C:\ProgramData\" + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+                        string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
                         string path1 = path + "device.xml";
                         LoadXML2CameraSettingDevice(path1);
 
@@ -1346,7 +1347,7 @@ namespace NVRClient
                 return;
             }
 
-            string path = @"C:\ProgramData\" + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
             path += "cameraSetting.xml";
             string strGrid = "1243";
             string strRet;
@@ -1491,7 +1492,7 @@ namespace NVRClient
 
         private void ChangeCodec2ComboBox(string codec)
         {
-            string path = m_strXMLpath + @"\GaltaLix\Remote\" + main.SelectedServer.IP + "_" + main.SelectedServer.Port + @"\";
+            string path = Path.Combine(m_strXMLpath, "GaltaLix", "Remote", main.SelectedServer.IP + "_" + main.SelectedServer.Port) + Path.DirectorySeparatorChar;
             path += "cameraSetting.xml";
 
             string strPath = path;

@@ -5,6 +5,7 @@ using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Text;
+using System.IO;
 using System.Windows.Forms;
 using System.Xml;
 
@@ -126,7 +127,7 @@ namespace NVRClient
 
             StorageResize();
 
-            m_strXMLpath = @"C:\ProgramData\";
+            m_strXMLpath = Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData) + Path.DirectorySeparatorChar;
 
             // 30000 ms is 30 s. The timer runs only after ControlUsed(false) and stops itself on
             // its first tick.
@@ -373,7 +374,7 @@ namespace NVRClient
         public void UpdateStorageFile( NVRClient.Server.Server s, bool bDisplay )
         {
             // Files are read from one folder per server, named "<IP>_<Port>".
-            String path = @"C:\ProgramData\\GaltaLix\Remote\" + s.IP + "_" + s.Port + "\\";
+            String path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", s.IP + "_" + s.Port) + Path.DirectorySeparatorChar;
 
             if ( s.RequestXml == "storage.xml" )
             {

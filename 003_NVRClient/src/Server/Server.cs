@@ -115,8 +115,8 @@ namespace NVRClient.Server
         public void Init( string userID )
         {
             // The user ID becomes part of the file name, so each user gets separate files.
-            this.xmlFile = String.Format(@"C:\ProgramData\XnetPRO\Remote\ServerList_{0}.xml", userID );
-            this.datFile = String.Format(@"C:\ProgramData\XnetPRO\Remote\ServerList_{0}.dat", userID );
+            this.xmlFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", String.Format("ServerList_{0}.xml", userID));
+            this.datFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", String.Format("ServerList_{0}.dat", userID));
 
             serverList = new List<Server>();
         }
@@ -237,7 +237,7 @@ namespace NVRClient.Server
         public uint GetNvrServerPort()
         {
             //c:\programdata\xnetpro\web\xml\system.xml 파일에서 정보를 읽어와 적용 시킨다
-            string filename = @"C:\ProgramData\XnetPRO\Web\xml\system.xml";
+            string filename = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Web", "xml", "system.xml");
             // Returned when the settings file is missing, has no root, or cannot be read.
             uint serverPort = 7500; // 기본 값
             if (!File.Exists(filename))

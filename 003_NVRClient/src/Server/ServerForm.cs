@@ -921,7 +921,7 @@ namespace NVRClient.Server
         {
 
             listDVR.Clear();
-            string strPath = "C:\\ProgramData\\\\XnetPRO\\Web\\xml\\dvrDB.xml";
+            string strPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Web", "xml", "dvrDB.xml");
             XmlDocument doc = new XmlDocument();
             // Throws if the file is missing or not well-formed XML. The constructor calls this, so
             // the dialog cannot be built without it.
