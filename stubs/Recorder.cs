@@ -17,7 +17,7 @@ using System.Xml;
 /// One recorder, named by its loopback address and its port (the port the control link connects
 /// to; the media link connects to that port + 2).
 /// </summary>
-internal class Recorder
+internal partial class Recorder
 {
     /// <summary>recorder/ beside Stubs.dll (CodeBase: where it was loaded from, even when the test
     /// runner runs a shadow copy).</summary>

@@ -11,5 +11,7 @@ namespace NVRClient
         public event EventHandler Event_SendPtzCommand;
 
         public void setPtzId(int nCameraNo, int nPtzId) { }
+
+        private void InitPtzPage() { }
     }
 }

@@ -17,5 +17,7 @@ namespace NVRClient
         public void ResetCalendar() { }
         public void ClearSelectionCalendar() { }
         public void ClearTvSearch() { }
+
+        private void InitSearchPage() { }
     }
 }

@@ -23,5 +23,7 @@ namespace NVRClient
         public void tvSetup_ExpandAll(Server.Server s, string strPage) { }
         public void tvSetup_ImageInit() { }
         public void tvSetup_PageCheckDVR() { }
+
+        private void InitSetupPage() { }
     }
 }
