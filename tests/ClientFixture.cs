@@ -1,0 +1,115 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using NVRClient;
+using Xunit;
+
+/// <summary>
+/// Runs NVRClient once for the whole test run, the way a user starts it (Program.Main), on its own
+/// UI thread, logged in as root through the auto-login user of Users.xml, connected to the
+/// recorder stand-ins. Tests reach the main window through Run, which executes on its UI thread.
+/// </summary>
+public class ClientFixture : IDisposable
+{
+    public static readonly string DataRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix");
+    static readonly string OutDir = Path.GetDirectoryName(new Uri(typeof(ClientFixture).Assembly.CodeBase).LocalPath);
+    readonly string m_strUsersFile = Path.Combine(DataRoot, "NVRClient", "Users.xml");
+    readonly string m_strUsersBackup;
+    readonly Thread m_uiThread;
+
+    public NVRClientMain Main { get { return Program.mainWnd; } }
+
+    public ClientFixture()
+    {
+        InstallData(Path.Combine(OutDir, "data"), DataRoot);
+        m_strUsersBackup = File.Exists(m_strUsersFile) ? File.ReadAllText(m_strUsersFile) : null;
+        File.WriteAllText(m_strUsersFile,
+            "<Users><User><ID>root</ID><PW>admin</PW><AutoLogin>True</AutoLogin>" +
+            "<ServerAccount><Name>LocalServer</Name><ID>root</ID><PW>admin</PW></ServerAccount></User></Users>");
+
+        m_uiThread = new Thread(() =>
+        {
+            try
+            {
+                typeof(Program).GetMethod("Main", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { new string[0] });
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex);
+            }
+        });
+        m_uiThread.SetApartmentState(ApartmentState.STA);
+        m_uiThread.IsBackground = true;
+        m_uiThread.Start();
+        WaitUntil(() => Program.mainWnd != null && Program.mainWnd.IsHandleCreated && Program.mainWnd.serverList != null, 60);
+    }
+
+    /// <summary>
+    /// Copies the program's data files into the data root where they are missing, as the start
+    /// command does.
+    /// </summary>
+    public static void InstallData(string strSrc, string strDest)
+    {
+        Directory.CreateDirectory(strDest);
+        foreach (string file in Directory.GetFiles(strSrc))
+        {
+            string dest = Path.Combine(strDest, Path.GetFileName(file));
+            if (!File.Exists(dest))
+                File.Copy(file, dest);
+        }
+        foreach (string dir in Directory.GetDirectories(strSrc))
+            InstallData(dir, Path.Combine(strDest, Path.GetFileName(dir)));
+    }
+
+    /// <summary>
+    /// Runs f on the main window's UI thread and returns its result.
+    /// </summary>
+    public T Run<T>(Func<T> f)
+    {
+        return (T)Main.Invoke(f);
+    }
+
+    public void Run(Action a)
+    {
+        Main.Invoke(a);
+    }
+
+    /// <summary>
+    /// Waits up to nSeconds for the condition, checked on the UI thread; fails the test when it
+    /// does not come true.
+    /// </summary>
+    public void WaitUntil(Func<bool> condition, int nSeconds)
+    {
+        DateTime end = DateTime.Now.AddSeconds(nSeconds);
+        string strError = "";
+        while (DateTime.Now < end)
+        {
+            try
+            {
+                if (Program.mainWnd != null && Program.mainWnd.IsHandleCreated ? Run(condition) : condition())
+                    return;
+            }
+            catch (Exception ex)
+            {
+                strError = ex.Message;
+            }
+            Thread.Sleep(100);
+        }
+        Assert.True(false, "timed out " + strError);
+    }
+
+    public void Dispose()
+    {
+        if (m_strUsersBackup != null)
+            File.WriteAllText(m_strUsersFile, m_strUsersBackup);
+        else
+            File.Delete(m_strUsersFile);
+    }
+}
+
+[CollectionDefinition("Client")]
+public class ClientCollection : ICollectionFixture<ClientFixture>
+{
+}
