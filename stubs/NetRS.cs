@@ -66,5 +66,6 @@ public static class NetRS
 
     public static void SendTranscodingType(int sock, int camera, int type)
     {
+        s_link.SetTranscoding(sock, camera, type);
     }
 }

@@ -102,17 +102,23 @@ public static class NetSDVR
         s_link.SelectChannel(sock, mask);
     }
 
+    /// <summary>
+    /// Starts live video of channel (0-based): drawn into hWnd, or through the video callback when
+    /// hWnd is zero.
+    /// </summary>
     public static int LivePlay(int cid, int sock, int channel, IntPtr hWnd, int stream)
     {
-        return 0;
+        return s_link.LivePlay(sock, channel, hWnd);
     }
 
     public static void LiveStop(int cid, int sock, int channel)
     {
+        s_link.LiveStop(sock, channel);
     }
 
     public static void LiveStopAll(int cid, int sock)
     {
+        s_link.LiveStop(sock, -1);
     }
 
     public static void AudioPlay(int cid, int sock, int channel, int flag)

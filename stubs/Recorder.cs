@@ -167,7 +167,7 @@ internal partial class Recorder
 /// <summary>
 /// One connection of a client to a recorder, through one library.
 /// </summary>
-internal class Session
+internal partial class Session
 {
     public readonly SdkLink Link;
     public readonly int Sock;
@@ -211,7 +211,7 @@ internal delegate void CB_DeviceInfo(int cid, int iSockidx, int maxCamera, int m
 /// One library of the SDK (NetRS, NetSDVR or MediaRS): the callbacks the client registered, the
 /// connections it holds, and the thread it calls back from.
 /// </summary>
-internal class SdkLink
+internal partial class SdkLink
 {
     /// <summary>Every answer arrives this long after the request, as over a network.</summary>
     const int LatencyMs = 30;
@@ -429,5 +429,6 @@ internal class SdkLink
         Session s = Find(sock);
         if (s != null)
             s.Mask = mask;
+        StartLive();
     }
 }

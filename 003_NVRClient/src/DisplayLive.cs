@@ -2419,8 +2419,13 @@ namespace NVRClient
 
 		public void LoadFirstLastScreen()
 		{
-			viewMode = Program.mainWnd.setup.lastScreen.ViewMode;
+			// A last screen saved without a layout or page (a new one) keeps the layout just
+			// computed, on its first page.
+			if (Program.mainWnd.setup.lastScreen.ViewMode > 0)
+				viewMode = Program.mainWnd.setup.lastScreen.ViewMode;
 			curMask = Program.mainWnd.setup.lastScreen.CurMask;
+			if (curMask == 0)
+				curMask = viewMode >= 64 ? ulong.MaxValue : ((ulong)1 << viewMode) - 1;
 
 			SetPosDisplayWnd(curMask, viewMode);
 		}
