@@ -34,7 +34,16 @@ namespace NVRClient
 
             foreach (Process process in processes)
             {
-                if (process.ProcessName.ToString().Equals(assemblyName))
+                string processName;
+                try
+                {
+                    processName = process.ProcessName;
+                }
+                catch (InvalidOperationException)
+                {
+                    continue; // it ended since GetProcesses
+                }
+                if (processName.Equals(assemblyName))
                 {
                     // FindWindow searches by window title, so this finds the other copy only while
                     // its top-level window title equals the assembly name.
