@@ -123,6 +123,7 @@ namespace NVRClient
             this.tsb32View,
             this.tsb36View,
             this.tsb64View,
+            this.tsBtnLayout,
             this.toolStripAlertLabel,
             this.toolStripSeparator2});
             this.toolStripTop.Location = new System.Drawing.Point(0, 0);

@@ -54,6 +54,7 @@ namespace NVRClient
             base.StartPosition = FormStartPosition.Manual;
             base.TopMost = true;
             base.Load += new EventHandler(this.ViewModeForm_Load);
+            base.VisibleChanged += new EventHandler(this.ViewModeForm_VisibleChanged);
             base.Deactivate += new EventHandler(this.ViewModeForm_Deactivate);
             base.FormClosing += new FormClosingEventHandler(this.ViewModeForm_FormClosing);
             base.ResumeLayout(false);
@@ -77,6 +78,17 @@ namespace NVRClient
             {
                 DebugView.Out(ex.Message + Environment.NewLine + ex.StackTrace);
             }
+        }
+
+        /// <summary>
+        /// In Search, as on the toolbar, only the layouts up to MAX_SEARCH_CH tiles.
+        /// </summary>
+        private void ViewModeForm_VisibleChanged(object sender, EventArgs e)
+        {
+            if (!this.Visible || Program.mainWnd == null)
+                return;
+            foreach (Button btn in this.panelLayouts.Controls)
+                btn.Visible = !Program.mainWnd.curMenu.Equals("Search") || (int)btn.Tag <= Program.mainWnd.MAX_SEARCH_CH;
         }
 
         private void btnLayout_Click(object sender, EventArgs e)
