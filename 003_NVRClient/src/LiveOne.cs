@@ -464,12 +464,14 @@ namespace NVRClient
                 DxDraw.SetRatio(this.m_nDecoderIdx, this.m_bRatio ? 1 : 0);
                 DxDraw.SetDZoomInfo(this.m_nDecoderIdx, this.m_nZoomStep, this.m_nZoomStep, this.m_nZoomStep);
             }
-            if (!this.m_bShowVideo)
-                this.ShowVideo(true);
             if (DxDraw.DrawImage3(this.m_nDecoderIdx, this.m_nWidth, this.m_nHeight, (byte*)uPtrY, (byte*)uPtrU, (byte*)uPtrV, nPitchY) == 0)
             {
                 DebugView.Out(string.Format("Live DrawImage3 error......{0}", this.m_nDecoderIdx));
                 this.FreeDrawSurface();
+            }
+            else if (!this.m_bShowVideo)
+            {
+                this.ShowVideo(true);
             }
         }
 

@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using NVRClient;
+using NVRClient.Server;
+using Xunit;
+
+/// <summary>
+/// The live view against the recorder stand-in: cameras ticked as the Site page's tree ticks them
+/// (LeftMenu.SelectedCameras, then the main window's Event_CameraSelected handler) reach their
+/// tiles through NetCmd and DisplayLive; layouts, pages, swaps, single view, the last screen and
+/// the focused tile's audio.
+/// </summary>
+[Collection("Client")]
+public class LiveTests : IDisposable
+{
+    readonly ClientFixture m_client;
+    readonly string m_strLastScreen = Path.Combine(ClientFixture.DataRoot, "NVRClient", "LastScreen.xml");
+    readonly string m_strLastScreenSaved;
+
+    public LiveTests(ClientFixture client)
+    {
+        m_client = client;
+        m_strLastScreenSaved = File.Exists(m_strLastScreen) ? File.ReadAllText(m_strLastScreen) : null;
+        m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8, 30);
+    }
+
+    public void Dispose()
+    {
+        Select();
+        if (m_strLastScreenSaved != null)
+            File.WriteAllText(m_strLastScreen, m_strLastScreenSaved);
+        m_client.Run(() => { Main.setup.lastScreen = new LastScreenXml().LoadLastScreen(); });
+    }
+
+    NVRClientMain Main
+    {
+        get { return m_client.Main; }
+    }
+
+    Server Local()
+    {
+        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
+    }
+
+    Camera Cam(int no)
+    {
+        return Local().cameras.First(c => c.No == no);
+    }
+
+    static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+    }
+
+    /// <summary>
+    /// Ticks the cameras numbered nos, placed in that order, as the tree does.
+    /// </summary>
+    void Select(params int[] nos)
+    {
+        m_client.Run(() =>
+        {
+            List<Camera> list = new List<Camera>();
+            foreach (Camera c in Local().cameras)
+                c.DisplayPos = -1;
+            for (int i = 0; i < nos.Length; i++)
+            {
+                Cam(nos[i]).DisplayPos = i;
+                list.Add(Cam(nos[i]));
+            }
+            Main.leftMenu1.SelectedCameras = list;
+            Call(Main, "leftMenu1_Event_CameraSelected", Main.leftMenu1, EventArgs.Empty);
+        });
+    }
+
+    /// <summary>
+    /// Clicks the toolbar button of the layout with nTiles tiles.
+    /// </summary>
+    void ClickLayout(int nTiles)
+    {
+        m_client.Run(() =>
+        {
+            object button = typeof(NVRClientMain).GetField("tsb" + nTiles + "View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main);
+            Call(Main, "tsbViewMode_Click", button, EventArgs.Empty);
+        });
+    }
+
+    /// <summary>
+    /// Starts from the first page of the layout with nTiles tiles, whatever was shown before.
+    /// </summary>
+    void FirstPage(int nTiles)
+    {
+        ClickLayout(nTiles == 16 ? 4 : 16);
+        ClickLayout(nTiles);
+    }
+
+    LiveOne Tile(Camera c)
+    {
+        return Main.displayLive.Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == c);
+    }
+
+    int[] ShownCameras()
+    {
+        return m_client.Run(() => Main.displayLive.Controls.OfType<LiveOne>().Where(t => t.Visible && t.camera != null).Select(t => t.camera.No).OrderBy(n => n).ToArray());
+    }
+
+    bool ShowsVideo(params int[] nos)
+    {
+        return nos.All(no => Tile(Cam(no)) != null && Tile(Cam(no)).Visible && Tile(Cam(no)).getfpsCount() > 0 && Tile(Cam(no)).GetshowNoVideo() == 1);
+    }
+
+    [Fact]
+    public void TickedCamerasShowTheirLiveVideoWithTheirNames()
+    {
+        Select(1, 2, 3, 4);
+        FirstPage(4);
+        m_client.WaitUntil(() => ShowsVideo(1, 2, 3, 4), 30);
+        Assert.Equal(0xFUL, m_client.Run(() => Local().FirstMask));
+        foreach (int no in new[] { 1, 2, 3, 4 })
+            Assert.Contains(Cam(no).Name, m_client.Run(() => Tile(Cam(no)).Controls["lbTitle"].Text));
+
+        // Unticked, a camera's tile is empty and the recorder stops sending it.
+        Select(1, 2);
+        m_client.WaitUntil(() => Tile(Cam(3)) == null && Local().FirstMask == 0x3UL && ShowsVideo(1, 2), 30);
+    }
+
+    [Fact]
+    public void LayoutsPageThroughTheCamerasAndSelectTheirChannels()
+    {
+        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        FirstPage(4);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
+        Assert.Equal(0x0FUL, m_client.Run(() => Local().FirstMask));
+
+        // The current layout again: the next page, then (no camera further on) the first again.
+        ClickLayout(4);
+        Assert.Equal(new[] { 5, 6, 7, 8 }, ShownCameras());
+        Assert.Equal(0xF0UL, m_client.Run(() => Local().FirstMask));
+        ClickLayout(4);
+        Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
+        m_client.WaitUntil(() => ShowsVideo(1, 2, 3, 4), 30);
+
+        // Tiles a quarter of the source's height or less ask for the 480-line stream.
+        ClickLayout(64);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, ShownCameras());
+        Assert.Equal(0xFFUL, m_client.Run(() => Local().FirstMask));
+        Assert.Equal(2, m_client.Run(() => Tile(Cam(1)).nTranscodingType));
+        m_client.WaitUntil(() => ShowsVideo(1, 2, 3, 4, 5, 6, 7, 8), 30);
+    }
+
+    [Fact]
+    public void DraggingATileOntoAnotherSwapsThemAndDoubleClickShowsOneAndBack()
+    {
+        Select(1, 2, 3, 4);
+        FirstPage(4);
+        m_client.WaitUntil(() => ShowsVideo(1, 4), 30);
+        m_client.Run(() =>
+        {
+            LiveOne first = Tile(Cam(1)), last = Tile(Cam(4));
+            System.Drawing.Point place = last.Location;
+            Cam(1).Connected = true;    // as the recorder's camera states report it
+            Call(first, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+            Call(first, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, place.X - first.Left + 10, place.Y - first.Top + 10, 0));
+            Assert.Equal(place, first.Location);
+        });
+        Assert.Equal(3, Cam(1).DisplayPos);
+        Assert.Equal(0, Cam(4).DisplayPos);
+        Assert.Equal(4, new LastScreenXml().LoadLastScreen().ViewMode);
+        m_client.WaitUntil(() => ShowsVideo(1, 4), 30);
+
+        // A resize lays the tiles out again on the next tick, single view or not.
+        m_client.WaitUntil(() => !(bool)typeof(DisplayLive).GetField("bResizeWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main.displayLive), 10);
+        m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
+        Assert.Equal(new[] { 2 }, ShownCameras());
+        Assert.Equal(m_client.Run(() => Main.displayLive.Height - 1), m_client.Run(() => Tile(Cam(2)).Height));
+        m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
+        Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
+    }
+
+    [Fact]
+    public void TheLastScreenKeepsTheLayoutAndPageForTheNextStart()
+    {
+        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        FirstPage(4);
+        ClickLayout(4);
+        LastScreen last = new LastScreenXml().LoadLastScreen();
+        Assert.Equal(4, last.ViewMode);
+        Assert.Equal(0xF0UL, last.CurMask);
+
+        // The next start: the first ticked cameras come up in the saved layout and page.
+        ClickLayout(16);
+        m_client.Run(() =>
+        {
+            Main.setup.lastScreen = last;
+            Main.bLoadFirstLastScreen = true;
+        });
+        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        Assert.Equal(new[] { 5, 6, 7, 8 }, ShownCameras());
+        // Saved again (a swap, a full screen), it keeps what is on screen.
+        m_client.Run(() => Main.SaveLastScreen());
+        Assert.Equal(4, new LastScreenXml().LoadLastScreen().ViewMode);
+
+        // A new last screen has no page yet: its layout's first page.
+        m_client.Run(() =>
+        {
+            Main.setup.lastScreen.ViewMode = 9;
+            Main.setup.lastScreen.CurMask = 0;
+        });
+        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, ShownCameras());
+        Assert.Equal(0x1FFUL, m_client.Run(() => Main.displayLive.curMask));
+    }
+
+    [Fact]
+    public void OnlyTheFocusedTileWithItsAudioOnIsHeard()
+    {
+        Select(1, 2);
+        FirstPage(4);
+        m_client.WaitUntil(() => ShowsVideo(1, 2) && Tile(Cam(1)).Controls["lbAudio"].Visible, 30);
+        m_client.Run(() =>
+        {
+            Call(Tile(Cam(1)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+            Call(Tile(Cam(1)), "lbAudio_Click", Tile(Cam(1)), EventArgs.Empty);
+        });
+        Assert.True(Tile(Cam(1)).PlayAudio);
+        long played = AUDIO.BytesPlayed;
+        m_client.WaitUntil(() => AUDIO.BytesPlayed > played, 30);
+
+        // Focus on another tile silences it.
+        m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0)));
+        Assert.False(Tile(Cam(1)).PlayAudio);
+        System.Threading.Thread.Sleep(1500);
+        played = AUDIO.BytesPlayed;
+        System.Threading.Thread.Sleep(1500);
+        Assert.Equal(played, AUDIO.BytesPlayed);
+    }
+}
