@@ -171,11 +171,10 @@ public class LiveTests : IDisposable
         Assert.Equal(4, new LastScreenXml().LoadLastScreen().ViewMode);
         m_client.WaitUntil(() => ShowsVideo(1, 4), 30);
 
-        // A resize lays the tiles out again on the next tick, single view or not.
-        m_client.WaitUntil(() => !(bool)typeof(DisplayLive).GetField("bResizeWindow", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main.displayLive), 10);
         m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
         Assert.Equal(new[] { 2 }, ShownCameras());
-        Assert.Equal(m_client.Run(() => Main.displayLive.Height - 1), m_client.Run(() => Tile(Cam(2)).Height));
+        // The window system confirms the new size a moment later.
+        m_client.WaitUntil(() => Tile(Cam(2)).Height == Main.displayLive.Height - 1, 10);
         m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
         Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
     }
@@ -236,5 +235,33 @@ public class LiveTests : IDisposable
         played = AUDIO.BytesPlayed;
         System.Threading.Thread.Sleep(1500);
         Assert.Equal(played, AUDIO.BytesPlayed);
+    }
+
+    [Fact]
+    public void PopupCameraAndPopupViewShowLiveVideoInTheirOwnWindows()
+    {
+        Select(1);
+        m_client.Run(() => Main.leftMenu1.PopupCamera(Cam(6)));
+        m_client.WaitUntil(() => Main.liveOneForm != null && Main.liveOneForm.GetCamera() == Cam(6), 30);
+        Assert.Equal(1UL << 5, m_client.Run(() => Local().ThirdMask));
+        LiveOne popup = m_client.Run(() => Main.liveOneForm.Controls.OfType<LiveOne>().Single());
+        m_client.WaitUntil(() => popup.getfpsCount() > 0 && popup.GetshowNoVideo() == 1, 30);
+        m_client.Run(() => Main.liveOneForm.Close());
+        Assert.Null(Main.liveOneForm);
+        Assert.Equal(0UL, Local().ThirdMask);
+
+        m_client.Run(() => Main.leftMenu1.PopupView(Local(), new List<Camera> { Cam(5), Cam(7) }));
+        LiveMultiForm multi = Main.leftMenu1.multiForm;
+        Func<int, LiveOne> tile = no => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == Cam(no));
+        m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible && tile(no).getfpsCount() > 0), 30);
+        Assert.Equal(0x50UL, m_client.Run(() => Local().SecondMask));
+        LastScreen last = new LastScreenXml().LoadLastScreen();
+        Assert.True(last.MultiView);
+        Assert.Equal("LocalServer:" + Cam(5).Name + ":5,LocalServer:" + Cam(7).Name + ":7,", last.MultiCameras);
+
+        m_client.Run(() => multi.Close());
+        Assert.Null(Main.leftMenu1.multiForm);
+        Assert.Equal(0UL, Local().SecondMask);
+        Assert.False(new LastScreenXml().LoadLastScreen().MultiView);
     }
 }

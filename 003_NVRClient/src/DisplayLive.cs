@@ -1036,9 +1036,9 @@ namespace NVRClient
 				// Cameras of disconnected servers are neither placed nor counted.
 				if (cam.server.bConnected && !cam.server.bExceptionDisconnected)
 				{
-					if (max < cam.DisplayPos)
-						max = cam.DisplayPos;
 					searchPosition = bDual ? cam.DisplayPos2nd : cam.DisplayPos;
+					if (max < searchPosition)
+						max = searchPosition;
 					if (searchPosition != -1)
 					{
 						liveList[searchPosition].Tag = searchPosition;
@@ -1106,7 +1106,8 @@ namespace NVRClient
 			DebugView.Out($"leave SetPosDisplayWnd mask:{mask}- viewMode:{viewMode}...");
 			Ready = true;
 
-			if (Program.mainWnd.bLoadFirstLastScreen)
+			// The last screen is the first display's.
+			if (Program.mainWnd.bLoadFirstLastScreen && !bDual)
 				LoadFirstLastScreen();
 		}
 

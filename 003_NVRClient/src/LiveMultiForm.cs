@@ -404,6 +404,19 @@ namespace NVRClient
             }
         }
 
+        /// <summary>
+        /// The cameras shown, as SetInfo reads them: "server:name:No," each.
+        /// </summary>
+        public string GetViewCameras()
+        {
+            System.Text.StringBuilder sb = new System.Text.StringBuilder();
+            foreach (Camera cam in SelectedCameras)
+            {
+                sb.AppendFormat("{0}:{1}:{2},", cam.server.Name, cam.Name, cam.No);
+            }
+            return sb.ToString();
+        }
+
         public void setMinimized(bool bMinimized)
         {
             // Ignored while the live view is hidden or the window is closing.

@@ -798,6 +798,7 @@ namespace NVRClient
                         // saved mode, the captured layout is reapplied below.
                         int ViewMode = setup.lastScreen.ViewMode;
                         displayLive.SetAutoVideoSize(setup.lastScreen.AutoVideoSize);
+                        leftMenu1.LoadMultiScreen(setup.lastScreen);
                         leftMenu1.LoadLastScreen(setup.lastScreen);
                         bFullScreen = setup.lastScreen.FullScreen;
 
@@ -820,6 +821,7 @@ namespace NVRClient
                     {
                         int ViewMode = setup.lastScreen.ViewMode;
                         displayLive.SetAutoVideoSize(setup.lastScreen.AutoVideoSize);
+                        leftMenu1.LoadMultiScreen(setup.lastScreen);
                         leftMenu1.LoadLastScreen(setup.lastScreen);
 
                         // A full screen state that is already on takes precedence over the saved

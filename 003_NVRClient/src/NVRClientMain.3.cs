@@ -227,6 +227,7 @@ namespace NVRClient
 
             // Free liveOneForm
             if (liveOneForm != null) liveOneForm.Close();
+            if (leftMenu1.multiForm != null) leftMenu1.multiForm.Close();
 			
 			#region "Free EventForm"			
             if( eventForm != null ) {
