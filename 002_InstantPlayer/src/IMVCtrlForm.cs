@@ -6,6 +6,7 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using CydaVan;
 using System.Runtime.InteropServices;
+using NVRClient;
 
 namespace InstantPlayer
 {

@@ -12,6 +12,8 @@ using System.Globalization;
 
 using TimeBarUserControl;
 using Pabo.Calendar;
+using NVRClient;
+using InstantPlay = NVRClient.Splash;
 
 namespace InstantPlayer
 {
@@ -59,8 +61,8 @@ namespace InstantPlayer
            new System.Resources.ResourceManager("InstantPlayer.LangRes.Lang",
                                        System.Reflection.Assembly.GetExecutingAssembly());
 
-		public string SKINSPATH = @"C:\ProgramData\\GaltaLix\InstantPlayer\Skins\";
-        public string NVRCLIENT_PATH = @"C:\ProgramData\\GaltaLix\NVRClient\";
+		public string SKINSPATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "InstantPlayer", "Skins") + Path.DirectorySeparatorChar;
+        public string NVRCLIENT_PATH = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "NVRClient") + Path.DirectorySeparatorChar;
 
         private bool bRemote;
 
@@ -194,7 +196,7 @@ namespace InstantPlayer
                 netCmd.Event_CameraInfo += new EventHandler(netCmd_Event_CameraInfo);
             }
 
-            string path = @"C:\ProgramData\\GaltaLix\Remote";
+            string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", Server_IP + "_" + Server_LivePort);
             if (!Directory.Exists(path))
             {
                 Directory.CreateDirectory(path);
@@ -256,13 +258,13 @@ namespace InstantPlayer
         {
             string strPath = Path.GetDirectoryName(System.Windows.Forms.Application.ExecutablePath);
             string path = "";
-            if (Directory.Exists(strPath + @"\Styles"))
+            if (Directory.Exists(Path.Combine(strPath, "Styles")))
             {
-                path = strPath + @"\Styles\";
+                path = Path.Combine(strPath, "Styles") + Path.DirectorySeparatorChar;
             }
             else
             {
-                path = strPath + @"\Styles\";
+                path = Path.Combine(strPath, "Styles") + Path.DirectorySeparatorChar;
             }
             return path;
         }
@@ -684,14 +686,14 @@ namespace InstantPlayer
                 this.Invoke(method, new object[] { });
                 return;
             }
-            string strPath = "C:\\ProgramData\\\\GaltaLix\\Remote\\" + Server_IP + "_" + Server_LivePort + "\\device.xml";
+            string strPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", Server_IP + "_" + Server_LivePort, "device.xml");
             if (!File.Exists(strPath))
             {
                 MessageBox.Show( "Not found files." + strPath);
                 return;
             }
 			CameraInfo caminfo = new CameraInfo();
-			cameras = caminfo.Load( strPath );
+			cameras = caminfo.Load( strPath ).ToList();
 
             SelectedCamera = GetCameraByNo(this.selCameraNo);
             if (SelectedCamera == null)
@@ -820,7 +822,7 @@ namespace InstantPlayer
 
         private void ResponseXml(NetCmdEventArgs cargs)
         {
-            string baseDir = Path.GetFullPath("C:\\ProgramData\\\\GaltaLix\\Remote\\");
+            string baseDir = Path.GetFullPath(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Remote", Server_IP + "_" + Server_LivePort) + Path.DirectorySeparatorChar);
             string strPath = Path.GetFullPath(Path.Combine(baseDir, requestXml));
             if (!strPath.StartsWith(baseDir, StringComparison.OrdinalIgnoreCase))
             {
@@ -1478,7 +1480,7 @@ namespace InstantPlayer
                 one.SetTitle(SelectedCamera.Name + "-" + SelectedCamera.Ip);
             }
             one.Anchor = ((((AnchorStyles.Top | AnchorStyles.Bottom) | AnchorStyles.Left) | AnchorStyles.Right));
-            one.Width = this.splitContainer1.Panel1.Width - 10;
+            one.Width = this.splitContainer1.Panel1.ClientSize.Width - 10;
             one.Height = this.panel2.Location.Y - (this.panel1.Location.Y + panel1.Height) - 10;
             one.Location = new Point(6, 36);
             this.splitContainer1.Panel1.Controls.Add(one);

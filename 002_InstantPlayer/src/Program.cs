@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Runtime.InteropServices;
 using Microsoft.Win32;
+using NVRClient;
 namespace InstantPlayer
 {
     static class Program

@@ -42,6 +42,15 @@ namespace NVRClient
         public static extern int Log_Write(string szAppName, int eType, string szStringID, string szArg);	            
 
 
+		/// <summary>
+		/// For a program without the client's log setting (InstantPlayer): old logs are left for
+		/// NVRClient to prune.
+		/// </summary>
+		public static void Init()
+		{
+			Init(0);
+		}
+
 		public static void Init(int nSavedDays)
 		{
 			System.Diagnostics.Process p = System.Diagnostics.Process.GetCurrentProcess();

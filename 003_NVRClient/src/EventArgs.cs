@@ -5,7 +5,7 @@ namespace NVRClient
 	/// <summary>
 	/// Plain field holders for network events. Nothing checks Size against the length of Buffer.
 	/// </summary>
-	internal class NetCmdEventArgs : EventArgs
+	public class NetCmdEventArgs : EventArgs
 	{
 		public int	  Cmd;		// CMD
 		public int	  Size;		// Body Size	
@@ -56,7 +56,7 @@ namespace NVRClient
 		}
 	}
 
-	internal class CameraInfoEventArgs : EventArgs
+	public class CameraInfoEventArgs : EventArgs
 	{
         public int MaxCamera;
         public int MaxSensor;

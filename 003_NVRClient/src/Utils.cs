@@ -21,6 +21,15 @@ namespace NVRClient
         {
             return (date - epoch).TotalSeconds;
         }
+
+        /// <summary>
+        /// The time on this machine's clock of a recorder's local time stamp, given the recorder's
+        /// offset from UTC in seconds (its local less its UTC time stamp).
+        /// </summary>
+        public static DateTime ConvertFromUnixTimestamp(double timestamp, double offset)
+        {
+            return DateTime.SpecifyKind(epoch.AddSeconds(timestamp - offset), DateTimeKind.Utc).ToLocalTime();
+        }
     }
 
     public static class Utils

@@ -4,6 +4,7 @@ using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using CydaVan;
 using System.Diagnostics;
+using NVRClient;
 
 namespace InstantPlayer.NetFS
 {
