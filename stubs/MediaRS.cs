@@ -1,6 +1,7 @@
 // Stand-in for MediaRS, the media (search and playback) link of the NVR network SDK. It connects
 // to the recorder's port + 2 (InstantPlayer's MainForm.cs computes that port) and mirrors NetRS:
-// InstantPlayer's NetCmd and NVRClient's NetSearchCmd call it. The recorder is in Recorder.cs.
+// InstantPlayer's NetCmd and NVRClient's NetSearchCmd call it. The recorder is in Recorder.cs, its
+// search and playback commands in Recorder.Search.cs.
 using System;
 
 public static class MediaRS
@@ -33,7 +34,8 @@ public static class MediaRS
     }
 
     /// <summary>
-    /// The callback for recorded frames: (int sock, void* data, int size, int channel).
+    /// The callback for recorded frames: (int sock, void* data, int size, int channel); data is the
+    /// frame's 52-byte header and its picture (Recorder.Search.cs), channel the camera's number.
     /// </summary>
     public static void SetCB_RelayRecordData(Delegate cb)
     {

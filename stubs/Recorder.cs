@@ -152,6 +152,33 @@ internal partial class Recorder
                         s.Reply(Concat(Encoding.ASCII.GetBytes(code), File.ReadAllBytes(path)));
                 }
                 break;
+            case "3001":
+            case "3002":
+            case "3101":
+            case "3102":
+            case "3103":
+            case "3111":
+            case "3112":
+            case "3113":
+            case "3114":
+            case "3115":
+            case "3117":
+            case "3118":
+            case "3131":
+            case "3132":
+            case "3133":
+            case "3134":
+            case "3135":
+            case "3136":
+            case "3141":
+            case "3142":
+            case "3143":
+            case "3151":
+            case "3152":
+            case "3160":
+            case "3301":
+                OnSearchCommand(s, code, arg);
+                break;
         }
     }
 
