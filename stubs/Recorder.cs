@@ -179,6 +179,14 @@ internal partial class Recorder
             case "3301":
                 OnSearchCommand(s, code, arg);
                 break;
+            case "3005":    // InstantPlayer's file-system commands (Recorder.Player.cs)
+            case "3006":
+            case "3009":
+            case "3011":
+            case "3012":
+            case "3017":
+                OnPlayerCommand(s, code, arg);
+                break;
         }
     }
 
