@@ -1,7 +1,7 @@
 // Live video and audio of the recorder stand-in (Recorder.cs). Every connection gets, five times a
 // second, a JPEG frame for each channel the client selected (SendSelectChannel masks) or started
 // with NetSDVR.LivePlay: the camera's picture drawn with its name and the running time, at the
-// resolution of its device data (device.xml <Resolution>, a name from cameraSetting.xml's
+// resolution of its device data (device.xml <CamResolution>, a name from cameraSetting.xml's
 // REF_RESOLUTIOIN_STRING), reduced to 720 or 480 lines when the client asked for that transcoding
 // type. Cameras with <Audio>1</Audio> also send 8 kHz 16-bit mono PCM (a tone). A LivePlay with a
 // window draws the picture into that window instead. All of it goes out from the library's live
@@ -78,7 +78,7 @@ internal partial class Recorder
             if (dev["ChNo"] == null || !int.TryParse(dev["ChNo"].InnerText, out no) || no < 1 || no > 64)
                 continue;
             Size size;
-            if (dev["Resolution"] == null || !sizes.TryGetValue(dev["Resolution"].InnerText, out size))
+            if (dev["CamResolution"] == null || !sizes.TryGetValue(dev["CamResolution"].InnerText, out size))
                 size = new Size(1280, 720);
             LiveCamera c = new LiveCamera();
             c.No = no;
