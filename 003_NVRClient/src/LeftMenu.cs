@@ -125,6 +125,9 @@ namespace NVRClient
         public void menuAddServer() { }
         public void SetSensorStatus(Camera c, bool bStatus) { }
         public void SetAlarmStatus(Camera c, bool bStatus) { }
+        public void SetRecvData(object sender, EventArgs e) { }
+        public void SetRecvVideoData(object sender, EventArgs e) { }
+        public void SeRecvAudioData(object sender, EventArgs e) { }
         public void SetStop() { }
         public void SetControlStop() { }
         public void Free() { }

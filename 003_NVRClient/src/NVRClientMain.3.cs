@@ -227,7 +227,6 @@ namespace NVRClient
 
             // Free liveOneForm
             if (liveOneForm != null) liveOneForm.Close();
-            if (leftMenu1.multiForm != null) leftMenu1.multiForm.Close();
 			
 			#region "Free EventForm"			
             if( eventForm != null ) {
