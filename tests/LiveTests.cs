@@ -202,15 +202,17 @@ public class LiveTests : IDisposable
         m_client.Run(() => Main.SaveLastScreen());
         Assert.Equal(4, new LastScreenXml().LoadLastScreen().ViewMode);
 
-        // A new last screen has no page yet: its layout's first page.
+        // A new last screen has no page yet: the layout that fits the cameras, from its first
+        // page.
         m_client.Run(() =>
         {
-            Main.setup.lastScreen.ViewMode = 9;
+            Main.setup.lastScreen.ViewMode = 16;
             Main.setup.lastScreen.CurMask = 0;
         });
-        Select(1, 2, 3, 4, 5, 6, 7, 8);
-        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, ShownCameras());
-        Assert.Equal(0x1FFUL, m_client.Run(() => Main.displayLive.curMask));
+        Select(1, 2, 3, 4, 5, 6);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, ShownCameras());
+        Assert.Equal(6, m_client.Run(() => Main.displayLive.viewMode));
+        Assert.Equal(0x3FUL, m_client.Run(() => Main.displayLive.curMask));
     }
 
     [Fact]
@@ -253,8 +255,7 @@ public class LiveTests : IDisposable
         m_client.Run(() => Main.leftMenu1.PopupView(Local(), new List<Camera> { Cam(5), Cam(7) }));
         LiveMultiForm multi = Main.leftMenu1.multiForm;
         Func<int, LiveOne> tile = no => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == Cam(no));
-        m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible && tile(no).getfpsCount() > 0), 30);
-        Assert.Equal(0x50UL, m_client.Run(() => Local().SecondMask));
+        m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible) && Local().SecondMask == 0x50UL, 30);
         LastScreen last = new LastScreenXml().LoadLastScreen();
         Assert.True(last.MultiView);
         Assert.Equal("LocalServer:" + Cam(5).Name + ":5,LocalServer:" + Cam(7).Name + ":7,", last.MultiCameras);

@@ -2420,12 +2420,12 @@ namespace NVRClient
 
 		public void LoadFirstLastScreen()
 		{
-			// A last screen saved without a layout or page (a new one) keeps the layout just
-			// computed, on its first page.
-			if (Program.mainWnd.setup.lastScreen.ViewMode > 0)
-				viewMode = Program.mainWnd.setup.lastScreen.ViewMode;
+			// A last screen saved without a page (a new one) keeps the layout just computed for
+			// the cameras, on its first page.
 			curMask = Program.mainWnd.setup.lastScreen.CurMask;
-			if (curMask == 0)
+			if (curMask != 0 && Program.mainWnd.setup.lastScreen.ViewMode > 0)
+				viewMode = Program.mainWnd.setup.lastScreen.ViewMode;
+			else
 				curMask = viewMode >= 64 ? ulong.MaxValue : ((ulong)1 << viewMode) - 1;
 
 			SetPosDisplayWnd(curMask, viewMode);
