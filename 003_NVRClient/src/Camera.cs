@@ -6,7 +6,7 @@ namespace NVRClient
     /// One record per camera: address, login, video and protocol details, and the view and 360°
     /// lens settings kept with it.
     /// </summary>
-    public class Camera
+    public class Camera : IComparable<Camera>
     {
         public int No { get; set; }
         public string Name { get; set; }
@@ -94,6 +94,16 @@ namespace NVRClient
         public int PtzId { get; set; }
         public int RecordType { get; set; }
         public int nVideoLossState { get; set; }
+
+        /// <summary>
+        /// The order of the cameras picked for a search (DisplaySearch sorts them): by server name,
+        /// then by number.
+        /// </summary>
+        public int CompareTo(Camera other)
+        {
+            int n = string.CompareOrdinal(server != null ? server.Name : "", other.server != null ? other.server.Name : "");
+            return (n != 0) ? n : No.CompareTo(other.No);
+        }
 
 
 

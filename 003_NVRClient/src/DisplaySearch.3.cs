@@ -733,10 +733,11 @@ namespace NVRClient
                     }
 
                     // A frame with the same second, millisecond and size as the one already shown
-                    // on that view is treated as a repeat and skipped.
+                    // on that view is treated as a repeat and passed over.
                     if (m_displayList[nIdx].m_DataRef != null && pDst.tmLocal.second == m_displayList[nIdx].m_DataRef.tmLocal.second &&
                         pDst.tmLocal.millisecond == m_displayList[nIdx].m_DataRef.tmLocal.millisecond && pDst.dwSize == m_displayList[nIdx].m_DataRef.dwSize)
                     {
+                        m_stSyncBlock[nBuffIdx].nChAccess[nIdx] += bForward ? 1 : -1;
                         continue;
                     }
 

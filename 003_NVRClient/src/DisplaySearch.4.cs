@@ -241,14 +241,16 @@ namespace NVRClient
             }
             if (m_listCameras.Count > 0)
             {
+                // The smallest grid that holds the cameras.
+                int nView = Array.Find(viewForcameras, v => v >= m_listCameras.Count);
                 for (int ch = 0; ch < MAX_SEARCH_CH; ch++)
                 {
-                    if (ch < viewForcameras[m_listCameras.Count - 1])
+                    if (ch < nView)
                     {
                         bMaxCh |= (((ulong)1) << ch);
                     }
                 }
-                SetPosDisplayWnd(bMaxCh, viewForcameras[m_listCameras.Count - 1]);
+                SetPosDisplayWnd(bMaxCh, nView);
             }
         }
         void netSearchFS_Camera_OpenClose(object sender, EventArgs e)

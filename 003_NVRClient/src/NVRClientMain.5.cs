@@ -224,6 +224,7 @@ namespace NVRClient
                 displaySearch.Set_ClientMain(this);
                 displaySearch.Event_FullScreen += new EventHandler(displaySearch_Event_FullScreen);
                 displaySearch.Event_FocusCamera += new EventHandler(displaySearch_Event_FocusCamera);
+                displaySearch.Event_StopNotified += new EventHandler(displaySearch_Event_StopNotified);
             }
             if (bShow)
             {
