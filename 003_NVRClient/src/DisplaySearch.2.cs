@@ -974,13 +974,13 @@ namespace NVRClient
                     
                     if (m_listCameras[i].server.CompanyID == 0)
                     {
+                        m_WaitFrame.Reset();
                         m_netSearchFS.REQUEST_READ_I(m_listCameras[i].server, strFileName, nYear, nMonth, nDay, currentStartTime / 60, currentStartTime % 60, 0, bIsDST);
                     }
 
                     if (m_listCameras[i].server.CompanyID == 0)
                     {
                         // Blocking until RESPONSE Arrived
-                        m_WaitFrame.Reset();
                         // For CompanyID 0, each channel is fetched one at a time. The response
                         // handler must set m_WaitFrame, and a timeout or a channel error leaves
                         // that channel out of the count.

@@ -774,10 +774,10 @@ namespace NVRClient
                     try
                     {
                         m_nRemoteRet = 0;
-                        m_netSearchFS.REQUEST_MOVE_FORWARD(SelectedServer, cameraNo, m_nYear, m_nMonth, m_nDay, m_nHour, m_nMinute, m_nSecond, bDst);
-                        // The event is reset after the request is sent, so a frame that arrives
-                        // before the reset is lost and the wait runs to its timeout.
+                        // The event is reset before the request is sent, so a frame that arrives
+                        // at once is not lost.
                         m_WaitFrame.Reset();
+                        m_netSearchFS.REQUEST_MOVE_FORWARD(SelectedServer, cameraNo, m_nYear, m_nMonth, m_nDay, m_nHour, m_nMinute, m_nSecond, bDst);
                         m_WaitFrame.WaitOne(MAX_DELAY_TIME);
                         if (m_nChError[i] != 0)
                         {
@@ -811,8 +811,8 @@ namespace NVRClient
                 try
                 {
                     m_nRemoteRet = 0;
-                    m_netSearchFS.REQUEST_MOVE_BACKWARD(SelectedServer, cameraNo, m_nYear, m_nMonth, m_nDay, m_nHour, m_nMinute, m_nSecond, bDst);
                     m_WaitFrame.Reset();
+                    m_netSearchFS.REQUEST_MOVE_BACKWARD(SelectedServer, cameraNo, m_nYear, m_nMonth, m_nDay, m_nHour, m_nMinute, m_nSecond, bDst);
                     m_WaitFrame.WaitOne(MAX_DELAY_TIME);
                     if (m_nChError[i] != 0)
                     {
