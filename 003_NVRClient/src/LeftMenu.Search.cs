@@ -167,26 +167,5 @@ namespace NVRClient
             m_bSearchTreeUpdate = false;
             SelectedCameras = new List<Camera>();
         }
-
-        /// <summary>
-        /// The playback stopped by itself (end of the recording).
-        /// </summary>
-        public void SetStop()
-        {
-            playControls.SetControlStop();
-        }
-
-        public void SetControlStop()
-        {
-            playControls.SetControlStop();
-        }
-
-        /// <summary>
-        /// Enables the play buttons the selected server's kind supports.
-        /// </summary>
-        public void DisableControl(int cid)
-        {
-            playControls.DisableControl(cid);
-        }
     }
 }

@@ -117,6 +117,7 @@ namespace NVRClient
         public void ResetDisplayIndex(int nIndex) { }
         public void TreeViewCamera_CheckAll(bool bCheck) { }
         public void SetFocusedCamera(Camera c) { }
+        public void DisableControl(int cid) { }
         public void btnEnable(bool bEnable) { }
         public string GetMultiCameraString(List<Camera> cameras, bool bMulti) { return ""; }
         public void LoadLastScreen(LastScreen last) { }
@@ -127,6 +128,8 @@ namespace NVRClient
         public void SetRecvData(object sender, EventArgs e) { }
         public void SetRecvVideoData(object sender, EventArgs e) { }
         public void SeRecvAudioData(object sender, EventArgs e) { }
+        public void SetStop() { }
+        public void SetControlStop() { }
         public void Free() { }
     }
 }
