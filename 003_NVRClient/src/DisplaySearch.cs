@@ -633,7 +633,6 @@ namespace NVRClient
             m_nDay = 0;
             m_nCalendarDay = 0;
             m_PlayStatus = PLAYCTRL.STOP;
-            m_bCloseSearchDone = true;
         }
 
         /// <summary>
@@ -643,7 +642,6 @@ namespace NVRClient
         {
             if (m_stSyncBlock == null)
                 return;
-            m_bCloseSearchDone = false;
             SyncBuffer_Reset();
             Thread_Init();
         }
