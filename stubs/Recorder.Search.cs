@@ -321,7 +321,8 @@ internal partial class Recorder
                 {
                     ICollection<int> cams = code == "3112" ? one : (st.Cameras.Count > 0 ? (ICollection<int>)st.Cameras.Keys : AllCameras());
                     DateTime first = new DateTime(t.Year, t.Month, 1);
-                    SearchReply(s, code, cam, RecordedFlags(cams, first, 31, DateTime.DaysInMonth(t.Year, t.Month), d => d.AddDays(1)));
+                    // 3118 names no camera; its reply names all of them ("99"), as 3103's does.
+                    SearchReply(s, code, code == "3118" ? "99" : cam, RecordedFlags(cams, first, 31, DateTime.DaysInMonth(t.Year, t.Month), d => d.AddDays(1)));
                 }
                 break;
             case "3113":
