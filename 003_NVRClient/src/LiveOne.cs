@@ -752,7 +752,7 @@ namespace NVRClient
 
         /// <summary>
         /// Per second: the fps count, the no-video picture after NO_VIDEO_SEC seconds without a
-        /// frame, the event countdowns, the audio mark and the title.
+        /// frame (at once without a camera), the event countdowns, the audio mark and the title.
         /// </summary>
         public void timer1sec_Tick()
         {
@@ -761,7 +761,7 @@ namespace NVRClient
             this.m_nFps = Interlocked.Exchange(ref this.m_nFrameCount, 0);
             if (this.m_nFps > 0)
                 this.m_nNoVideoSec = 0;
-            else if (++this.m_nNoVideoSec >= NO_VIDEO_SEC && this.m_bShowVideo)
+            else if ((++this.m_nNoVideoSec >= NO_VIDEO_SEC || this.m_camera == null) && this.m_bShowVideo)
                 this.ShowVideo(false);
 
             Camera c = this.m_camera;
