@@ -24,7 +24,7 @@ internal partial class Recorder
     public static readonly string DataDir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Recorder).Assembly.CodeBase).LocalPath), "recorder");
     static readonly Dictionary<string, Recorder> s_recorders = new Dictionary<string, Recorder>();
 
-    public readonly string Folder;
+    public string Folder;
 
     private Recorder(string folder)
     {
@@ -151,6 +151,27 @@ internal partial class Recorder
                     if (path != null && arg.EndsWith(".xml", StringComparison.OrdinalIgnoreCase) && File.Exists(path))
                         s.Reply(Concat(Encoding.ASCII.GetBytes(code), File.ReadAllBytes(path)));
                 }
+                break;
+            case "1213":
+            case "1216":
+            case "1221":
+            case "1222":
+            case "1223":
+            case "1225":
+            case "1226":
+            case "1227":
+            case "1228":
+            case "1229":
+            case "1231":
+            case "1232":
+            case "1233":
+            case "1236":
+            case "1237":
+            case "1238":
+            case "1239":
+            case "1242":
+            case "1243":
+                OnSetupCommand(s, code, arg);   // Recorder.Setup.cs
                 break;
         }
     }

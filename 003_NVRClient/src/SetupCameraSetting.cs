@@ -672,8 +672,11 @@ namespace NVRClient
                     ((DataGridViewComboBoxCell)FPS).Value = "";
 
                     dataGridViewCameraMain.Rows[i].Cells[5] = Codec;
+                    RemovePushedCell(dataGridViewCameraMain.Rows[i], 5);
                     dataGridViewCameraMain.Rows[i].Cells[6] = Resol;
+                    RemovePushedCell(dataGridViewCameraMain.Rows[i], 6);
                     dataGridViewCameraMain.Rows[i].Cells[7] = FPS;
+                    RemovePushedCell(dataGridViewCameraMain.Rows[i], 7);
 
                 }
                 else
@@ -755,7 +758,9 @@ namespace NVRClient
                     }
 
                     dataGridViewCameraMain.Rows[i].Cells[5] = cellCodec[i];
+                    RemovePushedCell(dataGridViewCameraMain.Rows[i], 5);
                     dataGridViewCameraMain.Rows[i].Cells[6] = cellResol[i];
+                    RemovePushedCell(dataGridViewCameraMain.Rows[i], 6);
 
                     /* TMC1010L, TMC1010L-W, MPC1070PN JUST CAN SELECT 20 FPS*/
                     string strPlatform = main.GetPlatformType(dataGridViewCameraMain.Rows[i].Cells[4].Value.ToString());
@@ -868,6 +873,7 @@ namespace NVRClient
                     }
 
                     dataGridViewCameraMain.Rows[i].Cells[7] = cellFPS[i];
+                    RemovePushedCell(dataGridViewCameraMain.Rows[i], 7);
                 }
             }
         }
@@ -1075,6 +1081,17 @@ namespace NVRClient
 
                 LoadXML2CameraSetting(path);
             }
+        }
+
+        /// <summary>
+        /// Mono's DataGridView inserts a cell assigned through the row's indexer in front of the
+        /// one at that index instead of replacing it; the cell it pushed on is taken out again.
+        /// Under .NET the row never holds more cells than the grid has columns.
+        /// </summary>
+        private static void RemovePushedCell(DataGridViewRow row, int nIndex)
+        {
+            if (row.DataGridView != null && row.Cells.Count > row.DataGridView.ColumnCount)
+                row.Cells.RemoveAt(nIndex + 1);
         }
 
         private delegate void SafeUpdateCameraSettingMsg(int cmd, string strRet);
@@ -1410,8 +1427,11 @@ namespace NVRClient
                              ((DataGridViewComboBoxCell)dataGridViewCellFPS).Value = "";
 
                              dataGridViewCameraMain.Rows[i].Cells[5] = dataGridViewCellCode;
+                             RemovePushedCell(dataGridViewCameraMain.Rows[i], 5);
                              dataGridViewCameraMain.Rows[i].Cells[6] = dataGridViewCellResol;
+                             RemovePushedCell(dataGridViewCameraMain.Rows[i], 6);
                              dataGridViewCameraMain.Rows[i].Cells[7] = dataGridViewCellFPS;
+                             RemovePushedCell(dataGridViewCameraMain.Rows[i], 7);
 
                         }
                         else{

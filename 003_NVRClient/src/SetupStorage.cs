@@ -237,7 +237,7 @@ namespace NVRClient
                 dataGridViewStorage.Rows.Clear();
                 for( int index = 0 ; index < list.Count ; index++ )
                 {
-                    dataGridViewStorage.Rows.Add( m_strArrXml[index, 0], m_strArrXml[index, 1], m_strArrXml[index, 2], m_strArrXml[index, 3], m_strArrXml[index, 4],
+                    dataGridViewStorage.Rows.Add( m_strArrXml[index, 0] == "true", m_strArrXml[index, 1], m_strArrXml[index, 2], m_strArrXml[index, 3], m_strArrXml[index, 4],
                     "", "", "" );
                 }
             }
@@ -247,7 +247,7 @@ namespace NVRClient
                 {
                     for( int index = 0 ; index < list.Count ; index++ )
                     {
-                        dataGridViewStorage.Rows.Add( m_strArrXml[index, 0], m_strArrXml[index, 1], m_strArrXml[index, 2], m_strArrXml[index, 3], m_strArrXml[index, 4],
+                        dataGridViewStorage.Rows.Add( m_strArrXml[index, 0] == "true", m_strArrXml[index, 1], m_strArrXml[index, 2], m_strArrXml[index, 3], m_strArrXml[index, 4],
                         "", "", "" );
                     }
                 }
@@ -287,12 +287,12 @@ namespace NVRClient
                         if( strExact[1] == "0" )
                         {
                             dataGridViewStorage.Rows[j].Cells[0].Value = chkCell;
-                            ( (DataGridViewCheckBoxCell)dataGridViewStorage.Rows[j].Cells[0] ).Value = "false";
+                            ( (DataGridViewCheckBoxCell)dataGridViewStorage.Rows[j].Cells[0] ).Value = false;
                         }
                         else
                         {
                             dataGridViewStorage.Rows[j].Cells[0].Value = chkCell;
-                            ( (DataGridViewCheckBoxCell)dataGridViewStorage.Rows[j].Cells[0] ).Value = "true";
+                            ( (DataGridViewCheckBoxCell)dataGridViewStorage.Rows[j].Cells[0] ).Value = true;
                         }
 
                         dataGridViewStorage.Rows[j].Cells[2].Value = strExact[2];
@@ -664,6 +664,17 @@ namespace NVRClient
             }
         }
 
+        /// <summary>
+        /// Mono's DataGridView inserts a cell assigned through the row's indexer in front of the
+        /// one at that index instead of replacing it; the cell it pushed on is taken out again.
+        /// Under .NET the row never holds more cells than the grid has columns.
+        /// </summary>
+        private static void RemovePushedCell(DataGridViewRow row, int nIndex)
+        {
+            if (row.DataGridView != null && row.Cells.Count > row.DataGridView.ColumnCount)
+                row.Cells.RemoveAt(nIndex + 1);
+        }
+
         private void dataGridViewStorage_CellContentClick( object sender, DataGridViewCellEventArgs e )
         {
             ProcessDataGridViewCheckBox( e );
@@ -690,6 +701,7 @@ namespace NVRClient
 
                     // Rejection replaces the cell with a new check box cell that holds no value.
                     dataGridViewStorage.Rows[e.RowIndex].Cells[e.ColumnIndex] = chkCell;
+                    RemovePushedCell(dataGridViewStorage.Rows[e.RowIndex], e.ColumnIndex);
                 }
             }
         }
