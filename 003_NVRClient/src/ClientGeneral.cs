@@ -310,6 +310,10 @@ namespace NVRClient
 
             //copy all file
             string strdest = textBoxBrowse.Text;
+            ProgessBar progress = new ProgessBar(Program.mainWnd.m_ResourceManager.GetString("MAIN_BACKUP"));
+            progress.Show(this);
+            progress.ProgressStart();
+            Application.DoEvents();
 
             if (!System.IO.Directory.Exists(strdest))
             {
@@ -337,6 +341,8 @@ namespace NVRClient
             {
                 Program.mainWnd.CopyFolder(System.IO.Path.Combine(strPool, "emap", "Maps"), System.IO.Path.Combine(strdest, "emap", "Maps"));
             }
+            progress.ProgressEnd();
+            progress.Close();
 
             TopMostMessageBox.Show(Program.mainWnd.m_ResourceManager.GetString("MSG_SUCCESS"));
         }
@@ -368,7 +374,13 @@ namespace NVRClient
                 Program.mainWnd.EMapExit();
                 Program.mainWnd.InstantPlayerExit();
 
+                ProgessBar progress = new ProgessBar(Program.mainWnd.m_ResourceManager.GetString("SU_BTN_RESTORE"));
+                progress.Show(this);
+                progress.ProgressStart();
+                Application.DoEvents();
                 restoreFile(textBoxBrowse.Text, strCheck);
+                progress.ProgressEnd();
+                progress.Close();
 
                 //servercheck
                 if(strCheck[2] == '1')
@@ -409,9 +421,16 @@ namespace NVRClient
             if (strCheck[1] == '1')
             {
                 string fileName2 = System.IO.Path.Combine(strPool, "Remote", "views.xml");
-                System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(fileName2);
-                fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
-                System.IO.File.SetAccessControl(fileName2, fSecurity);
+                try
+                {
+                    System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(fileName2);
+                    fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                    System.IO.File.SetAccessControl(fileName2, fSecurity);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono has no Windows file ACLs; the copy needs none there.
+                }
                 System.IO.File.Copy(System.IO.Path.Combine(strSrcPath, "Remote", "views.xml"), System.IO.Path.Combine(strPool, "Remote", "views.xml"), true);
             }
 
@@ -431,9 +450,16 @@ namespace NVRClient
 
                         if ( System.IO.File.Exists(dest) )
                         {
-                            System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(dest);
-                            fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
-                            System.IO.File.SetAccessControl(dest, fSecurity);
+                            try
+                            {
+                                System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(dest);
+                                fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                                System.IO.File.SetAccessControl(dest, fSecurity);
+                            }
+                            catch (PlatformNotSupportedException)
+                            {
+                                // Mono has no Windows file ACLs; the delete needs none there.
+                            }
                             System.IO.File.Delete(dest);
                         }
                         System.IO.File.Copy(file, dest, true);

@@ -184,6 +184,7 @@ namespace NVRClient
                 DataGridViewRow row = new DataGridViewRow();
                 row.CreateCells(dataGridViewDevice, node["ChNo"].InnerText, node["CamName"].InnerText, node["CamAddr"].InnerText,
                     node["CamPort"].InnerText, node["CamModel"].InnerText, node["CamMacAddress"].InnerText, node["UserID"].InnerText, "");
+                // The row gets its values before it joins the grid, which selects it at once.
                 row.Tag = new string[] { node["UserPW"].InnerText, node["CamProtocol"].InnerText };
                 dataGridViewDevice.Rows.Add(row);
             }
