@@ -79,9 +79,20 @@ public class SetupTests : IDisposable
     /// </summary>
     List<string> Click(Button button, params string[] answers)
     {
+        return Click(null, button, answers);
+    }
+
+    /// <summary>
+    /// As Click, with the page's values set first, in the same turn of the UI thread (no answer
+    /// of the recorder comes in between).
+    /// </summary>
+    List<string> Click(Action set, Button button, params string[] answers)
+    {
         List<string> messages = new List<string>();
         m_client.Run(() =>
         {
+            if (set != null)
+                set();
             Timer timer = new Timer();
             timer.Interval = 200;
             timer.Tick += delegate
@@ -262,9 +273,9 @@ public class SetupTests : IDisposable
         string strWeb = m_client.Run(() => web.Text);
         try
         {
-            m_client.Run(() => { web.Text = "8081"; port.Text = "7509"; });
-            Click(Ctl<Button>(page, "buttonApply"), "Yes");
-            m_client.WaitUntil(() => Local.Port == 7509, 10);
+            Click(() => { web.Text = "8081"; port.Text = "7509"; }, Ctl<Button>(page, "buttonApply"), "Yes");
+            // The client reconnects to the new port (LeftMenu.ChangeServerInfo).
+            m_client.WaitUntil(() => Local.Port == 7509 && Local.bConnected && Local.UserData != null, 30);
             Assert.Equal("8081", RecorderFile("system.xml").DocumentElement["WebServer"].InnerText);
 
             m_client.Run(() => { web.Text = ""; port.Text = ""; });
@@ -273,9 +284,8 @@ public class SetupTests : IDisposable
         }
         finally
         {
-            m_client.Run(() => { web.Text = strWeb; port.Text = "7500"; });
-            Click(Ctl<Button>(page, "buttonApply"), "Yes");
-            m_client.WaitUntil(() => Local.Port == 7500, 10);
+            Click(() => { web.Text = strWeb; port.Text = "7500"; }, Ctl<Button>(page, "buttonApply"), "Yes");
+            m_client.WaitUntil(() => Local.Port == 7500 && Local.bConnected && Local.UserData != null, 30);
         }
     }
 
