@@ -362,20 +362,21 @@ internal partial class Recorder
     }
 
     /// <summary>
-    /// The camera's codec code, resolution (WxH) and frame rate: the ones applied to it, else the
-    /// first its model offers in cameraSetting.xml.
+    /// The camera's codec code, resolution (WxH) and frame rate: the ones of its device.xml entry
+    /// (CamCodec, CamResolution as a name such as 1080P, CamFrameRate), else the first its model
+    /// offers in cameraSetting.xml.
     /// </summary>
     static string[] CameraVideo(XmlDocument setting, XmlNode dev)
     {
-        if (dev["Codec"] != null && dev["Resolution"] != null && dev["FrameRate"] != null)
-            return new string[] { dev["Codec"].InnerText, dev["Resolution"].InnerText, dev["FrameRate"].InnerText };
         XmlNode codecs = ModelCodecs(setting, dev["CamModel"].InnerText, null);
         if (codecs == null)
             return new string[] { "-1", "0x0", "0" };
-        string codec = codecs["CODEC"].InnerText;
+        string codec = setting.DocumentElement["REF_CODEC_INDEX"][codecs["CODEC"].InnerText].InnerText;
         string res = codecs["RESOLUTION"].InnerText.Split('/')[0];
         string[] rates = codecs["FRAMERATE"].InnerText.Split('/', '~');
-        return new string[] { setting.DocumentElement["REF_CODEC_INDEX"][codec].InnerText, ResolutionSize(setting, res), rates[rates.Length - 1] };
+        return new string[] { dev["CamCodec"] != null ? dev["CamCodec"].InnerText : codec,
+            ResolutionSize(setting, dev["CamResolution"] != null ? dev["CamResolution"].InnerText : res),
+            dev["CamFrameRate"] != null ? dev["CamFrameRate"].InnerText : rates[rates.Length - 1] };
     }
 
     /// <summary>
@@ -436,9 +437,9 @@ internal partial class Recorder
                 int.TryParse(f[3], out fps) && fps > 0 && CameraOnline(dev);
             if (ok)
             {
-                SetChild(dev, "Codec", f[1]);
-                SetChild(dev, "Resolution", ResolutionSize(setting, res));
-                SetChild(dev, "FrameRate", f[3]);
+                SetChild(dev, "CamCodec", f[1]);
+                SetChild(dev, "CamResolution", res);
+                SetChild(dev, "CamFrameRate", f[3]);
             }
             s.Reply(Encoding.ASCII.GetBytes("1243" + f[0] + "," + (ok ? 1 : 0)));
         }

@@ -286,6 +286,11 @@ public class SetupTests : IDisposable
         {
             Click(() => { web.Text = strWeb; port.Text = "7500"; }, Ctl<Button>(page, "buttonApply"), "Yes");
             m_client.WaitUntil(() => Local.Port == 7500 && Local.bConnected && Local.UserData != null, 30);
+            // What the client kept of the recorder at the other port.
+            string strCache = Path.Combine(ClientFixture.DataRoot, "Remote", "127.0.0.1_7509");
+            if (Directory.Exists(strCache))
+                Directory.Delete(strCache, true);
+            File.Delete(strCache + ".xml");
         }
     }
 
@@ -295,26 +300,21 @@ public class SetupTests : IDisposable
         SetupCameraSetting page = Open<SetupCameraSetting>("CameraSetting");
         DataGridView grid = Ctl<DataGridView>(page, "dataGridViewCameraMain");
         m_client.WaitUntil(() => grid.Rows.Count > 0 && (string)grid.Rows[0].Cells[6].Value == "1920x1080", 10);
+        string strDevice = Path.Combine(RecorderDir, "127.0.0.1_" + Local.Port, "device.xml");
+        string strSaved = File.ReadAllText(strDevice);
         try
         {
             m_client.Run(() => { grid.Rows[0].Cells[6].Value = "1280x720"; grid.Rows[0].Cells[8].Value = true; });
             Click(Ctl<Button>(page, "buttonApply"));
             m_client.WaitUntil(() => (string)grid.Rows[0].Cells[9].Value == Msg("MSG_SUCCESS"), 10);
-            Assert.Equal("1280x720", RecorderFile("device.xml").SelectSingleNode("//device[ChNo='1']/Resolution").InnerText);
+            Assert.Equal("720P", RecorderFile("device.xml").SelectSingleNode("//device[ChNo='1']/CamResolution").InnerText);
 
             page = Open<SetupCameraSetting>("CameraSetting");
             m_client.WaitUntil(() => grid.Rows.Count > 0 && (string)grid.Rows[0].Cells[6].Value == "1280x720", 10);
         }
         finally
         {
-            XmlDocument doc = RecorderFile("device.xml");
-            XmlNode dev = doc.SelectSingleNode("//device[ChNo='1']");
-            foreach (string strName in new[] { "Codec", "Resolution", "FrameRate" })
-            {
-                if (dev[strName] != null)
-                    dev.RemoveChild(dev[strName]);
-            }
-            doc.Save(Path.Combine(RecorderDir, "127.0.0.1_" + Local.Port, "device.xml"));
+            File.WriteAllText(strDevice, strSaved);
         }
     }
 

@@ -56,7 +56,7 @@ namespace NVRClient
             return node;
         }
 
-        private TreeNode FindServerNode(Server.Server s)
+        private TreeNode FindSetupServerNode(Server.Server s)
         {
             foreach (TreeNode node in tvSetup.Nodes)
             {
@@ -73,7 +73,7 @@ namespace NVRClient
         {
             if (s == null)
                 return;
-            TreeNode node = FindServerNode(s);
+            TreeNode node = FindSetupServerNode(s);
             if (node == null)
                 return;
             node.Expand();
@@ -110,7 +110,7 @@ namespace NVRClient
             {
                 if (!s.bConnected)
                     continue;
-                TreeNode node = FindServerNode(s);
+                TreeNode node = FindSetupServerNode(s);
                 if (node == null)
                 {
                     node = new TreeNode(s.Name);
