@@ -223,10 +223,15 @@ namespace NVRClient
             {
                 RegistryKey hkml = Registry.LocalMachine;
                 RegistryKey software = hkml.OpenSubKey("Software", true);
-                RegistryKey aimp = software.OpenSubKey("Microsoft", true);
-                RegistryKey windows = aimp.OpenSubKey("Windows", true);
-                RegistryKey curversion = windows.OpenSubKey("CurrentVersion", true);
-                RegistryKey Uninstall = curversion.OpenSubKey("Uninstall", true);
+                RegistryKey aimp = software?.OpenSubKey("Microsoft", true);
+                RegistryKey windows = aimp?.OpenSubKey("Windows", true);
+                RegistryKey curversion = windows?.OpenSubKey("CurrentVersion", true);
+                RegistryKey Uninstall = curversion?.OpenSubKey("Uninstall", true);
+                // A registry without the list of installed programs (Mono) holds none.
+                if (Uninstall == null)
+                {
+                    return 0;
+                }
                 string[] subkeyNames = Uninstall.GetSubKeyNames();
 
                 for (int i = 0; i < subkeyNames.Length; i++)
@@ -251,7 +256,15 @@ namespace NVRClient
                 ret = TopMostMessageBox.Show(resManager.GetString("MSG_PTZKEYBOARD_INSTALL"), resManager.GetString("SU_PTZKEYBOARD_INSTALL"), MessageBoxButtons.YesNo);	
                 if (ret.ToString() == "Yes")
                 {
-                    System.Diagnostics.Process.Start( System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "CDM v2.10.00 WHQL Certified.exe"));
+                    try
+                    {
+                        System.Diagnostics.Process.Start( System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "CDM v2.10.00 WHQL Certified.exe"));
+                    }
+                    catch (System.ComponentModel.Win32Exception ex)
+                    {
+                        // The driver's installer is not on this machine.
+                        DebugView.Out(ex.Message);
+                    }
                     ckPTZKeyboardEn.Checked = false;
                 }
             }

@@ -67,7 +67,8 @@ namespace NVRClient
         }
 
         /// <summary>
-        /// Expands the server's node and marks its page strPage ("Device", ...) as the selected one.
+        /// Expands the server's node; its page strPage ("Device", ...) becomes the selected node
+        /// when it is the page the main window shows.
         /// </summary>
         public void tvSetup_ExpandAll(Server.Server s, string strPage)
         {
@@ -79,7 +80,7 @@ namespace NVRClient
             node.Expand();
             foreach (TreeNode page in node.Nodes)
             {
-                if ((string)page.Tag == strPage)
+                if ((string)page.Tag == strPage && main.m_strSelectedSetup == strPage)
                     tvSetup.SelectedNode = page;
             }
         }
