@@ -27,20 +27,23 @@ internal partial class Recorder
     }
 
     /// <summary>
-    /// Answers one setup command (code, then its text arg); replies go back as code + text.
+    /// Answers one setup command (code, then its text arg); replies go back as code + text, one
+    /// for each line of the answer.
     /// </summary>
     public void OnSetupCommand(Session s, string code, string arg)
     {
         string reply;
         lock (this)
         {
-            reply = SetupReply(s, code, arg);
+            reply = SetupReply(code, arg);
         }
-        if (reply != null)
-            s.Reply(Encoding.ASCII.GetBytes(code + reply));
+        if (reply == null)
+            return;
+        foreach (string line in reply.Split('\n'))
+            s.Reply(Encoding.ASCII.GetBytes(code + line));
     }
 
-    string SetupReply(Session s, string code, string arg)
+    string SetupReply(string code, string arg)
     {
         switch (code)
         {
@@ -128,8 +131,7 @@ internal partial class Recorder
                     return sb.ToString();
                 }
             case "1243":    // 1243No,codecIdx,resIdx,fps;... → one "No,1|0" per camera
-                CameraVideoWrite(s, arg);
-                return null;
+                return CameraVideoWrite(arg);
         }
         return null;
     }
@@ -410,8 +412,9 @@ internal partial class Recorder
         return null;
     }
 
-    void CameraVideoWrite(Session s, string arg)
+    string CameraVideoWrite(string arg)
     {
+        List<string> replies = new List<string>();
         XmlDocument doc = LoadXml("device.xml");
         XmlDocument setting = LoadXml("cameraSetting.xml");
         foreach (string entry in arg.Split(';'))
@@ -441,9 +444,10 @@ internal partial class Recorder
                 SetChild(dev, "CamResolution", res);
                 SetChild(dev, "CamFrameRate", f[3]);
             }
-            s.Reply(Encoding.ASCII.GetBytes("1243" + f[0] + "," + (ok ? 1 : 0)));
+            replies.Add(f[0] + "," + (ok ? 1 : 0));
         }
         doc.Save(FilePath("device.xml"));
+        return replies.Count == 0 ? null : string.Join("\n", replies);
     }
 
     /// <summary>
