@@ -127,7 +127,25 @@ public static class NetSDVR
     {
     }
 
+    /// <summary>
+    /// Searches for the recorders of company cid; they follow through the discovery callback
+    /// (Recorder.Discover), in UTF-16.
+    /// </summary>
     public static void DeviceDiscover(int cid)
     {
+        s_link.Post(delegate
+        {
+            int count;
+            string devices = Recorder.Discover(cid, out count);
+            IntPtr p = Marshal.StringToHGlobalUni(devices);
+            try
+            {
+                s_link.Call("DeviceDiscover", typeof(CB_DeviceDiscover), cid, count, p, devices.Length);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(p);
+            }
+        });
     }
 }

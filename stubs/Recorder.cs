@@ -152,6 +152,9 @@ internal partial class Recorder
                         s.Reply(Concat(Encoding.ASCII.GetBytes(code), File.ReadAllBytes(path)));
                 }
                 break;
+            case "1204": AnswerResolutions(s); break;           // camera resolutions (Recorder.Site.cs)
+            case "1205": AnswerScheduleTypes(s); break;         // record types
+            case "1209": AnswerCameraStates(s, arg); break;     // camera states: 1209, or 1211 for "0"
         }
     }
 

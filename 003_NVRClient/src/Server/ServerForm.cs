@@ -390,7 +390,7 @@ namespace NVRClient.Server
             this.dataGridViewSearch.Columns[3].Width = 40;
             this.dataGridViewSearch.Columns[4].Width = 80;
             this.dataGridViewSearch.Columns[5].Width = 40;
-            this.dataGridViewSearch.Columns[6].Width = 0;
+            this.dataGridViewSearch.Columns[6].Width = this.dataGridViewSearch.Columns[6].MinimumWidth;
             this.dataGridViewSearch.Columns[7].Width = 65;
             for (int i = 0; i < this.dataGridViewSearch.ColumnCount; i++)
             {
