@@ -864,27 +864,15 @@ namespace NVRClient
 
         #endregion
 
-        #region Search page play controls, second live window
+        #region Search page play buttons, second live window
 
         /// <summary>
-        /// The play controls of the search page (LeftMenu.Search.cs places them).
+        /// The play buttons of the search page (LeftMenu.Search.cs) that the server of the
+        /// selected cameras supports.
         /// </summary>
-        private PlayControls FindPlayControls(Control parent)
-        {
-            foreach (Control c in parent.Controls)
-            {
-                PlayControls pc = c as PlayControls ?? FindPlayControls(c);
-                if (pc != null)
-                    return pc;
-            }
-            return null;
-        }
-
         public void DisableControl(int cid)
         {
-            PlayControls pc = FindPlayControls(panelSearch);
-            if (pc != null)
-                pc.DisableControl(cid);
+            playControls.DisableControl(cid);
         }
 
         /// <summary>
@@ -897,9 +885,7 @@ namespace NVRClient
 
         public void SetControlStop()
         {
-            PlayControls pc = FindPlayControls(panelSearch);
-            if (pc != null)
-                pc.SetControlStop();
+            playControls.SetControlStop();
         }
 
         public void SetRecvData(object sender, EventArgs e)
