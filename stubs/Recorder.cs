@@ -173,6 +173,9 @@ internal partial class Recorder
             case "1243":
                 OnSetupCommand(s, code, arg);   // Recorder.Setup.cs
                 break;
+            case "1204": AnswerResolutions(s); break;           // camera resolutions (Recorder.Site.cs)
+            case "1205": AnswerScheduleTypes(s); break;         // record types
+            case "1209": AnswerCameraStates(s, arg); break;     // camera states: 1209, or 1211 for "0"
             case "3001":
             case "3002":
             case "3101":
