@@ -55,19 +55,6 @@ internal partial class Recorder
 
     List<LiveCamera> ReadLiveCameras()
     {
-        Dictionary<string, Size> sizes = new Dictionary<string, Size>(StringComparer.OrdinalIgnoreCase);
-        XmlDocument setting = LoadXml("cameraSetting.xml");
-        if (setting != null)
-        {
-            // "720P/1280x720"
-            foreach (XmlNode n in setting.SelectNodes("/PRODUCTS/REF_RESOLUTIOIN_STRING/RESOLUTION"))
-            {
-                string[] part = n.InnerText.Split('/', 'x');
-                int w, h;
-                if (part.Length == 3 && int.TryParse(part[1], out w) && int.TryParse(part[2], out h))
-                    sizes[part[0]] = new Size(w, h);
-            }
-        }
         List<LiveCamera> list = new List<LiveCamera>();
         XmlDocument doc = LoadXml("device.xml");
         if (doc == null)
@@ -77,14 +64,14 @@ internal partial class Recorder
             int no;
             if (dev["ChNo"] == null || !int.TryParse(dev["ChNo"].InnerText, out no) || no < 1 || no > 64)
                 continue;
-            Size size;
-            if (dev["CamResolution"] == null || !sizes.TryGetValue(dev["CamResolution"].InnerText, out size))
-                size = new Size(1280, 720);
             LiveCamera c = new LiveCamera();
             c.No = no;
             c.Name = dev["CamName"] != null ? dev["CamName"].InnerText : "";
-            c.Width = size.Width;
-            c.Height = size.Height;
+            if (!GetResolution(no, out c.Width, out c.Height))
+            {
+                c.Width = 1280;
+                c.Height = 720;
+            }
             c.Audio = dev["Audio"] != null && dev["Audio"].InnerText == "1";
             list.Add(c);
         }

@@ -255,7 +255,8 @@ public class LiveTests : IDisposable
         m_client.Run(() => Main.leftMenu1.PopupView(Local(), new List<Camera> { Cam(5), Cam(7) }));
         LiveMultiForm multi = Main.leftMenu1.multiForm;
         Func<int, LiveOne> tile = no => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == Cam(no));
-        m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible) && Local().SecondMask == 0x50UL, 30);
+        m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible && tile(no).getfpsCount() > 0), 30);
+        Assert.Equal(0x50UL, m_client.Run(() => Local().SecondMask));
         LastScreen last = new LastScreenXml().LoadLastScreen();
         Assert.True(last.MultiView);
         Assert.Equal("LocalServer:" + Cam(5).Name + ":5,LocalServer:" + Cam(7).Name + ":7,", last.MultiCameras);
