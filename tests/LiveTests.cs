@@ -57,23 +57,40 @@ public class LiveTests : IDisposable
     }
 
     /// <summary>
-    /// Ticks the cameras numbered nos, placed in that order, as the tree does.
+    /// Unticks LocalServer's cameras in the Site page's tree, then ticks the cameras numbered nos
+    /// in that order (so they take the places 0, 1, ...).
     /// </summary>
     void Select(params int[] nos)
     {
         m_client.Run(() =>
         {
-            List<Camera> list = new List<Camera>();
-            foreach (Camera c in Local().cameras)
-                c.DisplayPos = -1;
-            for (int i = 0; i < nos.Length; i++)
-            {
-                Cam(nos[i]).DisplayPos = i;
-                list.Add(Cam(nos[i]));
-            }
-            Main.leftMenu1.SelectedCameras = list;
-            Call(Main, "leftMenu1_Event_CameraSelected", Main.leftMenu1, EventArgs.Empty);
+            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
+            TreeNode server = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local());
+            foreach (TreeNode node in server.Nodes)
+                node.Checked = false;
+            foreach (int no in nos)
+                server.Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(no)).Checked = true;
         });
+    }
+
+    /// <summary>
+    /// What the main window does with the last screen at the next start (its one-second tick
+    /// loads it), with last in place of LastScreen.xml.
+    /// </summary>
+    void Restart(LastScreen last)
+    {
+        Select();
+        m_client.Run(() =>
+        {
+            // A new main window and live view: no layout yet.
+            Main.ViewMode = 32;
+            Main.displayLive.SetDispCurrentViewmode(0);
+            Main.setup.lastScreen = last;
+            Main.bLoadFirstLastScreen = true;
+            typeof(LeftMenu).GetField("m_bMultiScreenPending", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Main.leftMenu1, true);
+            Main.bLoadLastScreen = true;
+        });
+        m_client.WaitUntil(() => !Main.bLoadLastScreen, 10);
     }
 
     /// <summary>
@@ -180,36 +197,31 @@ public class LiveTests : IDisposable
     }
 
     [Fact]
-    public void TheLastScreenKeepsTheLayoutAndPageForTheNextStart()
+    public void TheLastScreenBringsBackTheLayoutPageCamerasAndSecondWindow()
     {
         Select(1, 2, 3, 4, 5, 6, 7, 8);
         FirstPage(4);
         ClickLayout(4);
+        m_client.Run(() => Main.leftMenu1.PopupView(Local(), new List<Camera> { Cam(2), Cam(3) }));
         LastScreen last = new LastScreenXml().LoadLastScreen();
         Assert.Equal(4, last.ViewMode);
         Assert.Equal(0xF0UL, last.CurMask);
+        Assert.True(last.MultiView);
+        m_client.Run(() => Main.leftMenu1.multiForm.Close());
 
-        // The next start: the first ticked cameras come up in the saved layout and page.
-        ClickLayout(16);
-        m_client.Run(() =>
-        {
-            Main.setup.lastScreen = last;
-            Main.bLoadFirstLastScreen = true;
-        });
-        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        Restart(last);
         Assert.Equal(new[] { 5, 6, 7, 8 }, ShownCameras());
+        // The second window's display takes its cameras while it opens.
+        m_client.WaitUntil(() => Main.leftMenu1.multiForm.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().Where(t => t.camera != null).Select(t => t.camera.No).OrderBy(n => n).SequenceEqual(new[] { 2, 3 }), 10);
+        m_client.Run(() => Main.leftMenu1.multiForm.Close());
         // Saved again (a swap, a full screen), it keeps what is on screen.
         m_client.Run(() => Main.SaveLastScreen());
         Assert.Equal(4, new LastScreenXml().LoadLastScreen().ViewMode);
 
-        // A new last screen has no page yet: the layout that fits the cameras, from its first
+        // A new last screen has no page yet: the layout that fits its cameras, from its first
         // page.
-        m_client.Run(() =>
-        {
-            Main.setup.lastScreen.ViewMode = 16;
-            Main.setup.lastScreen.CurMask = 0;
-        });
-        Select(1, 2, 3, 4, 5, 6);
+        last = new LastScreen() { ViewIndex = -1, ViewMode = 16, Cameras = "LocalServer:1:0,LocalServer:2:1,LocalServer:3:2,LocalServer:4:3,LocalServer:5:4,LocalServer:6:5,", ShowMenu = true, AutoVideoSize = true, MultiCameras = "", MainPosition = "0,0,1024,768", MultiPosition = "0,0,1024,768" };
+        Restart(last);
         Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, ShownCameras());
         Assert.Equal(6, m_client.Run(() => Main.displayLive.viewMode));
         Assert.Equal(0x3FUL, m_client.Run(() => Main.displayLive.curMask));

@@ -798,8 +798,8 @@ namespace NVRClient
                         // saved mode, the captured layout is reapplied below.
                         int ViewMode = setup.lastScreen.ViewMode;
                         displayLive.SetAutoVideoSize(setup.lastScreen.AutoVideoSize);
-                        leftMenu1.LoadMultiScreen(setup.lastScreen);
                         leftMenu1.LoadLastScreen(setup.lastScreen);
+                        leftMenu1.LoadMultiScreen(setup.lastScreen);
                         bFullScreen = setup.lastScreen.FullScreen;
 
                         // A captured value of 0 or less is not reapplied in this branch, but
@@ -821,8 +821,8 @@ namespace NVRClient
                     {
                         int ViewMode = setup.lastScreen.ViewMode;
                         displayLive.SetAutoVideoSize(setup.lastScreen.AutoVideoSize);
-                        leftMenu1.LoadMultiScreen(setup.lastScreen);
                         leftMenu1.LoadLastScreen(setup.lastScreen);
+                        leftMenu1.LoadMultiScreen(setup.lastScreen);
 
                         // A full screen state that is already on takes precedence over the saved
                         // setting and is written back into it.
