@@ -12,7 +12,8 @@
 //                 3103 closes every camera
 //   3111 - 3115   which months of a year, days of a month, hours of a day, minutes of an hour, seconds
 //                 of a minute hold video of cam: one '1' or '0' each; 3117 the 1440 minutes of a day
-//   3118          the days of a month that hold video of an open camera (of any camera when none is)
+//   3118          the days of a month that hold video of an open camera (of any camera when none is),
+//                 answered with 99 for cam
 //   3131 / 3141   go to the first frame (3141: I-frame) at or after a time
 //   3132 / 3133   go to the next / previous frame; 3142 / 3143 the next / previous I-frame
 //   3134          the rest of the current second, up to the first frame of a later second
@@ -321,7 +322,7 @@ internal partial class Recorder
                 {
                     ICollection<int> cams = code == "3112" ? one : (st.Cameras.Count > 0 ? (ICollection<int>)st.Cameras.Keys : AllCameras());
                     DateTime first = new DateTime(t.Year, t.Month, 1);
-                    SearchReply(s, code, cam, RecordedFlags(cams, first, 31, DateTime.DaysInMonth(t.Year, t.Month), d => d.AddDays(1)));
+                    SearchReply(s, code, code == "3118" ? "99" : cam, RecordedFlags(cams, first, 31, DateTime.DaysInMonth(t.Year, t.Month), d => d.AddDays(1)));
                 }
                 break;
             case "3113":

@@ -185,6 +185,15 @@ internal partial class Recorder
             case "3011":
             case "3012":
             case "3017":
+            case "3031":
+            case "3022":
+            case "3023":
+            case "3032":
+            case "3033":
+            case "3201":
+            case "3211":
+            case "3212":
+            case "3213":
                 OnPlayerCommand(s, code, arg);
                 break;
         }

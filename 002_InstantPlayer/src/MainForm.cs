@@ -1485,6 +1485,7 @@ namespace InstantPlayer
             one.Location = new Point(6, 36);
             this.splitContainer1.Panel1.Controls.Add(one);
             one.Event_ReadDataTime += new EventHandler(one_Event_ReadDataTime);
+            one.Event_AVIBackupDone += new EventHandler(one_Event_AVIBackupDone);
             one.MouseDoubleClick += new MouseEventHandler(one_MouseDoubleClick);
             one.SetNetCmd(netCmd, netFS);
         }
@@ -1885,7 +1886,7 @@ namespace InstantPlayer
 				return;
 			}
 
-			if (!bConnected) 
+			if (bRemote && !bConnected) 
 				return;
 
 			monthCalendar1.ResetDateInfo();

@@ -24,6 +24,8 @@ namespace InstantPlayer
         public static DisconnectDvrResult disconnectDvrResult = null;
         public static RelayCommandDvr relayCommandDvr = null;
         public static DvrDeviceInfo dvrDeviceInfo = null;
+        public static RelayRecordData relayRecordData = null;
+        public static PlaybackRecordData playbackRecordData = null;
         GCHandle gc_connectResult;
         GCHandle gc_disconnectResult;
         GCHandle gc_relayCommand;
@@ -31,6 +33,8 @@ namespace InstantPlayer
         GCHandle gc_disconnectDvrResult;
         GCHandle gc_relayCommandDvr;
         GCHandle gc_dvrDeviceInfo;
+        GCHandle gc_relayRecordData;
+        GCHandle gc_playbackRecordData;
 
         #endregion
 
@@ -50,6 +54,12 @@ namespace InstantPlayer
         public event EventHandler Event_RecvCommandData;
         public event EventHandler Event_CameraInfo;
 
+        /// <summary>
+        /// One recorded frame or sound block (NetSearchDataRelayArgs: its 52-byte header and data),
+        /// from the library's thread.
+        /// </summary>
+        public event EventHandler Event_RecvRecordData;
+
         public NetCmd()
         {
             Server_IP = "127.0.0.1";
@@ -65,8 +75,8 @@ namespace InstantPlayer
         {
             DebugView.Out(string.Format("Init_RelayMedia {0}:{1} cid={2}", Server_IP, Server_MediaPort, Server_COMPANYID));
             char[] ip = Server_IP.ToCharArray();
-            byte[] id = UnicodeEncoding.UTF8.GetBytes(Server_ID);
-            char[] pw = Server_PW.ToCharArray();
+            byte[] id = UnicodeEncoding.UTF8.GetBytes(Server_ID ?? "");
+            char[] pw = (Server_PW ?? "").ToCharArray();
             try
             {
                 if (Server_COMPANYID == 0)
@@ -81,6 +91,9 @@ namespace InstantPlayer
                     relayCommand = CB_RelayCommand;
                     MediaRS.SetCB_RelayCommand(relayCommand);
                     gc_relayCommand = GCHandle.Alloc(relayCommand);
+                    relayRecordData = CB_RelayRecordData;
+                    MediaRS.SetCB_RelayRecordData(relayRecordData);
+                    gc_relayRecordData = GCHandle.Alloc(relayRecordData);
 
                     SockIdx = MediaRS.ConnectToHost(ip, id, pw, Server_MediaPort, Server_COMPANYID);
                 }
@@ -98,6 +111,9 @@ namespace InstantPlayer
                     dvrDeviceInfo = CB_DeviceInfo;
                     NetSDVR.SetCB_DeviceInfo(dvrDeviceInfo);
                     gc_dvrDeviceInfo = GCHandle.Alloc(dvrDeviceInfo);
+                    playbackRecordData = CB_PlaybackRecordData;
+                    NetSDVR.SetCB_PlaybackData(playbackRecordData);
+                    gc_playbackRecordData = GCHandle.Alloc(playbackRecordData);
                     NetSDVR.Open(Server_COMPANYID);
 
                     // The SDVR library connects to the recorder's own port, the media port less 2.
@@ -134,6 +150,8 @@ namespace InstantPlayer
             if (gc_disconnectDvrResult.IsAllocated) { gc_disconnectDvrResult.Free(); }
             if (gc_relayCommandDvr.IsAllocated) { gc_relayCommandDvr.Free(); }
             if (gc_dvrDeviceInfo.IsAllocated) { gc_dvrDeviceInfo.Free(); }
+            if (gc_relayRecordData.IsAllocated) { gc_relayRecordData.Free(); }
+            if (gc_playbackRecordData.IsAllocated) { gc_playbackRecordData.Free(); }
         }
 
         /// <summary>
@@ -223,6 +241,43 @@ namespace InstantPlayer
             if (iSockidx != SockIdx)
                 return;
             OnCommand(new IntPtr(data), size);
+        }
+
+        /// <summary>
+        /// A recorded frame of the media link: the 52-byte header, then its data; channel is the
+        /// camera's number.
+        /// </summary>
+        public unsafe void CB_RelayRecordData(int iSockidx, void* data, int size, int channel)
+        {
+            if (iSockidx != SockIdx)
+                return;
+            OnRecordData(new IntPtr(data), size, channel);
+        }
+
+        /// <summary>
+        /// A recorded frame of the SDVR library, which counts its channels from 0.
+        /// </summary>
+        public unsafe void CB_PlaybackRecordData(int cid, int iSockidx, int channel, void* data, int size)
+        {
+            if (iSockidx != SockIdx)
+                return;
+            OnRecordData(new IntPtr(data), size, channel + 1);
+        }
+
+        void OnRecordData(IntPtr pData, int size, int camera)
+        {
+            if (size < 52)
+                return;
+            NetSearchDataRelayArgs nArgs = new NetSearchDataRelayArgs();
+            nArgs.CamNo = camera;
+            nArgs.Header = new byte[52];
+            Marshal.Copy(pData, nArgs.Header, 0, 52);
+            nArgs.Size = size - 52;
+            nArgs.Buffer = new byte[nArgs.Size];
+            Marshal.Copy(new IntPtr(pData.ToInt64() + 52), nArgs.Buffer, 0, nArgs.Size);
+            nArgs.iSockIdx = SockIdx;
+            nArgs.CompanyID = Server_COMPANYID;
+            if (Event_RecvRecordData != null) Event_RecvRecordData(this, nArgs);
         }
 
         public unsafe void CB_DeviceInfo(int cid, int iSockidx, int maxCamera, int maxSensor, int maxAlarm, char* szCameraName)

@@ -98,7 +98,7 @@ namespace NVRClient
     /// <summary>
     /// One recorded frame: its header as received and its data.
     /// </summary>
-    internal class NetSearchDataRelayArgs : EventArgs
+    public class NetSearchDataRelayArgs : EventArgs
     {
         public int CamNo;       // 1-based
         public int Size;
