@@ -585,7 +585,7 @@ namespace InstantPlayer
             try {
                 if (ImageSize > 0) {
                     using (Image inputImage = Image.FromStream(new System.IO.MemoryStream(arg.Buffer, 128, ImageSize))) {
-                        imageList1.Images.Add(inputImage);
+                        imageList1.Images.Add(new Bitmap(inputImage));
                     }
                 }
                 else {

@@ -177,6 +177,11 @@ namespace InstantPlayer
             {
                 m_imvCtrlForm.setCamera(c);
             }
+            if (c != null)
+            {
+                m_strTime = "";
+                SetTitle(c.Name + "-" + c.Ip);
+            }
         }
 
         /// <summary>
