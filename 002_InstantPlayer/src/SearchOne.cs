@@ -84,6 +84,7 @@ namespace InstantPlayer
         private int m_nWidth;
         private int m_nHeight;
         private byte[] m_byVideoBuffer;
+        private volatile bool m_bHasPicture;
 
         private bool m_bSaveAvi;
         private AviWriter m_avi;
@@ -126,6 +127,7 @@ namespace InstantPlayer
             panelDisplay.MouseDoubleClick += new MouseEventHandler(panelDisplay_MouseDoubleClick);
             panelDisplay.MouseClick += new MouseEventHandler(panelDisplay_MouseClick);
             panelDisplay.HandleCreated += new EventHandler(panelDisplay_HandleCreated);
+            panelDisplay.Paint += new PaintEventHandler(panelDisplay_Paint);
 
             this.Controls.Add(panelDisplay);
             this.Controls.Add(lbName);
@@ -138,6 +140,23 @@ namespace InstantPlayer
         private void panelDisplay_HandleCreated(object sender, EventArgs e)
         {
             m_hDisplay = panelDisplay.Handle;
+        }
+
+        /// <summary>
+        /// The picture is drawn over the panel, so a repaint (a window that covered it) draws the
+        /// last one again.
+        /// </summary>
+        private void panelDisplay_Paint(object sender, PaintEventArgs e)
+        {
+            lock (m_lockVideo)
+            {
+                if (!m_bHasPicture || m_nDisplayIdx == -1)
+                    return;
+                if (imvUseIMV && imvVideo != null)
+                    DxDraw.DrawImage2(m_nDecoderIdx, (int)imvOutputBuf.width, (int)imvOutputBuf.height, imvVideo);
+                else
+                    DxDraw.DrawImage2(m_nDecoderIdx, m_nWidth, m_nHeight, m_byVideoBuffer);
+            }
         }
 
         private void panelDisplay_MouseDoubleClick(object sender, MouseEventArgs e)
@@ -248,6 +267,7 @@ namespace InstantPlayer
         /// </summary>
         public void NoVideoDraw()
         {
+            m_bHasPicture = false;
             m_strTime = "";
             SetTitle(m_strTitle);
             ClearBackGround();
@@ -427,6 +447,7 @@ namespace InstantPlayer
             byte[] block = new byte[52 + args.Size];
             Array.Copy(args.Header, block, 52);
             Array.Copy(args.Buffer, 0, block, 52, args.Size);
+            block[36] = (byte)args.CamNo;
             OnData(block, block.Length, Environment.TickCount);
         }
 
@@ -537,6 +558,7 @@ namespace InstantPlayer
                 for (int i = 0; i < ch; i++, nOffset += cw)
                     Marshal.Copy(new IntPtr((long)uPtrU + i * nPitchUV), m_byVideoBuffer, nOffset, cw);
 
+                m_bHasPicture = true;
                 if (m_nDisplayIdx == -1 && m_hDisplay != IntPtr.Zero)
                 {
                     m_nDisplayIdx = DxDraw.InitDrawEx(m_nDecoderIdx, m_hDisplay, m_nWidth, m_nHeight, 3);
