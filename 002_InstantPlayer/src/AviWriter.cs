@@ -19,11 +19,6 @@ namespace InstantPlayer
 
         public string Path { get; private set; }
 
-        public int Frames
-        {
-            get { return m_index.Count; }
-        }
-
         public AviWriter(string path, int width, int height, int frameRate)
         {
             Path = path;

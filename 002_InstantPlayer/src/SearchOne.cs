@@ -385,14 +385,17 @@ namespace InstantPlayer
             m_bRequested = true;
             if (m_netFS == null)
             {
-                int nSize = NvrFS.Read_NextData(CameraChars(), BackPlay, bOnlyIntra, m_byReadBuffer);
-                if (nSize < 0)
+                lock (m_byReadBuffer)
                 {
-                    m_bPlay = false;
-                    this.BeginInvoke((MethodInvoker)delegate { Program.mainWnd.Play(false); });
-                    return;
+                    int nSize = NvrFS.Read_NextData(CameraChars(), BackPlay, bOnlyIntra, m_byReadBuffer);
+                    if (nSize < 0)
+                    {
+                        m_bPlay = false;
+                        this.BeginInvoke((MethodInvoker)delegate { Program.mainWnd.Play(false); });
+                        return;
+                    }
+                    OnData(m_byReadBuffer, nSize, Environment.TickCount);
                 }
-                OnData(m_byReadBuffer, nSize, Environment.TickCount);
                 return;
             }
             if (!BackPlay && !bOnlyIntra)
@@ -418,13 +421,16 @@ namespace InstantPlayer
             SeekDT = dt;
             if (camera == null)
                 return;
-            int nSize = NvrFS.Read_Data(CameraChars(), dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, m_byReadBuffer);
-            if (nSize < 0)
+            lock (m_byReadBuffer)
             {
-                NoVideoDraw();
-                return;
+                int nSize = NvrFS.Read_Data(CameraChars(), dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, m_byReadBuffer);
+                if (nSize < 0)
+                {
+                    NoVideoDraw();
+                    return;
+                }
+                OnData(m_byReadBuffer, nSize, Environment.TickCount);
             }
-            OnData(m_byReadBuffer, nSize, Environment.TickCount);
         }
 
         /// <summary>
@@ -434,10 +440,13 @@ namespace InstantPlayer
         {
             if (camera == null)
                 return;
-            int nSize = NvrFS.Read_NextData(CameraChars(), false, false, m_byReadBuffer);
-            if (nSize > 0)
+            lock (m_byReadBuffer)
             {
-                OnData(m_byReadBuffer, nSize, Environment.TickCount);
+                int nSize = NvrFS.Read_NextData(CameraChars(), false, false, m_byReadBuffer);
+                if (nSize > 0)
+                {
+                    OnData(m_byReadBuffer, nSize, Environment.TickCount);
+                }
             }
         }
 
