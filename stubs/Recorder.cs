@@ -24,7 +24,7 @@ internal partial class Recorder
     public static readonly string DataDir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(Recorder).Assembly.CodeBase).LocalPath), "recorder");
     static readonly Dictionary<string, Recorder> s_recorders = new Dictionary<string, Recorder>();
 
-    public readonly string Folder;
+    public string Folder;
 
     private Recorder(string folder)
     {
@@ -152,6 +152,30 @@ internal partial class Recorder
                         s.Reply(Concat(Encoding.ASCII.GetBytes(code), File.ReadAllBytes(path)));
                 }
                 break;
+            case "1213":
+            case "1216":
+            case "1221":
+            case "1222":
+            case "1223":
+            case "1225":
+            case "1226":
+            case "1227":
+            case "1228":
+            case "1229":
+            case "1231":
+            case "1232":
+            case "1233":
+            case "1236":
+            case "1237":
+            case "1238":
+            case "1239":
+            case "1242":
+            case "1243":
+                OnSetupCommand(s, code, arg);   // Recorder.Setup.cs
+                break;
+            case "1204": AnswerResolutions(s); break;           // camera resolutions (Recorder.Site.cs)
+            case "1205": AnswerScheduleTypes(s); break;         // record types
+            case "1209": AnswerCameraStates(s, arg); break;     // camera states: 1209, or 1211 for "0"
             case "3001":
             case "3002":
             case "3101":

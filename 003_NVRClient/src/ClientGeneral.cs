@@ -223,10 +223,15 @@ namespace NVRClient
             {
                 RegistryKey hkml = Registry.LocalMachine;
                 RegistryKey software = hkml.OpenSubKey("Software", true);
-                RegistryKey aimp = software.OpenSubKey("Microsoft", true);
-                RegistryKey windows = aimp.OpenSubKey("Windows", true);
-                RegistryKey curversion = windows.OpenSubKey("CurrentVersion", true);
-                RegistryKey Uninstall = curversion.OpenSubKey("Uninstall", true);
+                RegistryKey aimp = software?.OpenSubKey("Microsoft", true);
+                RegistryKey windows = aimp?.OpenSubKey("Windows", true);
+                RegistryKey curversion = windows?.OpenSubKey("CurrentVersion", true);
+                RegistryKey Uninstall = curversion?.OpenSubKey("Uninstall", true);
+                // A registry without the list of installed programs (Mono) holds none.
+                if (Uninstall == null)
+                {
+                    return 0;
+                }
                 string[] subkeyNames = Uninstall.GetSubKeyNames();
 
                 for (int i = 0; i < subkeyNames.Length; i++)
@@ -251,7 +256,15 @@ namespace NVRClient
                 ret = TopMostMessageBox.Show(resManager.GetString("MSG_PTZKEYBOARD_INSTALL"), resManager.GetString("SU_PTZKEYBOARD_INSTALL"), MessageBoxButtons.YesNo);	
                 if (ret.ToString() == "Yes")
                 {
-                    System.Diagnostics.Process.Start( System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "CDM v2.10.00 WHQL Certified.exe"));
+                    try
+                    {
+                        System.Diagnostics.Process.Start( System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData), "GaltaLix", "Backup", "CDM v2.10.00 WHQL Certified.exe"));
+                    }
+                    catch (System.ComponentModel.Win32Exception ex)
+                    {
+                        // The driver's installer is not on this machine.
+                        DebugView.Out(ex.Message);
+                    }
                     ckPTZKeyboardEn.Checked = false;
                 }
             }
@@ -310,6 +323,10 @@ namespace NVRClient
 
             //copy all file
             string strdest = textBoxBrowse.Text;
+            ProgessBar progress = new ProgessBar(Program.mainWnd.m_ResourceManager.GetString("MAIN_BACKUP"));
+            progress.Show(this);
+            progress.ProgressStart();
+            Application.DoEvents();
 
             if (!System.IO.Directory.Exists(strdest))
             {
@@ -337,6 +354,8 @@ namespace NVRClient
             {
                 Program.mainWnd.CopyFolder(System.IO.Path.Combine(strPool, "emap", "Maps"), System.IO.Path.Combine(strdest, "emap", "Maps"));
             }
+            progress.ProgressEnd();
+            progress.Close();
 
             TopMostMessageBox.Show(Program.mainWnd.m_ResourceManager.GetString("MSG_SUCCESS"));
         }
@@ -368,7 +387,13 @@ namespace NVRClient
                 Program.mainWnd.EMapExit();
                 Program.mainWnd.InstantPlayerExit();
 
+                ProgessBar progress = new ProgessBar(Program.mainWnd.m_ResourceManager.GetString("SU_BTN_RESTORE"));
+                progress.Show(this);
+                progress.ProgressStart();
+                Application.DoEvents();
                 restoreFile(textBoxBrowse.Text, strCheck);
+                progress.ProgressEnd();
+                progress.Close();
 
                 //servercheck
                 if(strCheck[2] == '1')
@@ -409,9 +434,16 @@ namespace NVRClient
             if (strCheck[1] == '1')
             {
                 string fileName2 = System.IO.Path.Combine(strPool, "Remote", "views.xml");
-                System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(fileName2);
-                fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
-                System.IO.File.SetAccessControl(fileName2, fSecurity);
+                try
+                {
+                    System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(fileName2);
+                    fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                    System.IO.File.SetAccessControl(fileName2, fSecurity);
+                }
+                catch (PlatformNotSupportedException)
+                {
+                    // Mono has no Windows file ACLs; the copy needs none there.
+                }
                 System.IO.File.Copy(System.IO.Path.Combine(strSrcPath, "Remote", "views.xml"), System.IO.Path.Combine(strPool, "Remote", "views.xml"), true);
             }
 
@@ -431,9 +463,16 @@ namespace NVRClient
 
                         if ( System.IO.File.Exists(dest) )
                         {
-                            System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(dest);
-                            fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
-                            System.IO.File.SetAccessControl(dest, fSecurity);
+                            try
+                            {
+                                System.Security.AccessControl.FileSecurity fSecurity = System.IO.File.GetAccessControl(dest);
+                                fSecurity.AddAccessRule(new System.Security.AccessControl.FileSystemAccessRule("NETWORK SERVICE", System.Security.AccessControl.FileSystemRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
+                                System.IO.File.SetAccessControl(dest, fSecurity);
+                            }
+                            catch (PlatformNotSupportedException)
+                            {
+                                // Mono has no Windows file ACLs; the delete needs none there.
+                            }
                             System.IO.File.Delete(dest);
                         }
                         System.IO.File.Copy(file, dest, true);
