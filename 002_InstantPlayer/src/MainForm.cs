@@ -585,7 +585,7 @@ namespace InstantPlayer
             try {
                 if (ImageSize > 0) {
                     using (Image inputImage = Image.FromStream(new System.IO.MemoryStream(arg.Buffer, 128, ImageSize))) {
-                        imageList1.Images.Add(inputImage);
+                        imageList1.Images.Add(new Bitmap(inputImage));
                     }
                 }
                 else {
@@ -1485,6 +1485,7 @@ namespace InstantPlayer
             one.Location = new Point(6, 36);
             this.splitContainer1.Panel1.Controls.Add(one);
             one.Event_ReadDataTime += new EventHandler(one_Event_ReadDataTime);
+            one.Event_AVIBackupDone += new EventHandler(one_Event_AVIBackupDone);
             one.MouseDoubleClick += new MouseEventHandler(one_MouseDoubleClick);
             one.SetNetCmd(netCmd, netFS);
         }
@@ -1885,7 +1886,7 @@ namespace InstantPlayer
 				return;
 			}
 
-			if (!bConnected) 
+			if (bRemote && !bConnected) 
 				return;
 
 			monthCalendar1.ResetDateInfo();
