@@ -1,12 +1,16 @@
 // Stand-in for EventViewer, the event-list window library NVRClient calls: a small form listing the
-// events inserted (type, server, camera, time), shown by ShowEventViewer. Closing the form hides it.
+// events inserted (type, server, camera, time), newest first, with the picture of the selected one,
+// shown by ShowEventViewer. Closing the form hides it.
 using System;
+using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 public static class EventViewer
 {
     static Form s_form;
     static ListView s_list;
+    static PictureBox s_picture;
 
     /// <summary>The authority last set (1: the user may use the viewer).</summary>
     public static int Authority { get; private set; }
@@ -18,7 +22,7 @@ public static class EventViewer
         s_form = new Form();
         s_form.Text = "Event Viewer";
         s_form.ShowInTaskbar = false;
-        s_form.Size = new System.Drawing.Size(520, 320);
+        s_form.Size = new System.Drawing.Size(840, 320);
         s_form.Owner = Control.FromHandle(hWnd) as Form;
         s_list = new ListView();
         s_list.Dock = DockStyle.Fill;
@@ -28,7 +32,14 @@ public static class EventViewer
         s_list.Columns.Add("Server", 130);
         s_list.Columns.Add("Camera", 130);
         s_list.Columns.Add("Time", 150);
+        s_list.SelectedIndexChanged += delegate { ShowPicture(); };
+        s_picture = new PictureBox();
+        s_picture.Dock = DockStyle.Right;
+        s_picture.Width = 320;
+        s_picture.SizeMode = PictureBoxSizeMode.Zoom;
+        s_picture.BackColor = Color.Black;
         s_form.Controls.Add(s_list);
+        s_form.Controls.Add(s_picture);
         s_form.FormClosing += delegate(object sender, FormClosingEventArgs e)
         {
             if (e.CloseReason == CloseReason.UserClosing)
@@ -46,6 +57,7 @@ public static class EventViewer
             s_form.Dispose();
         s_form = null;
         s_list = null;
+        s_picture = null;
     }
 
     /// <summary>
@@ -80,7 +92,7 @@ public static class EventViewer
 
     /// <summary>
     /// Lists one event: type 1 motion, 2 sensor, 4 alarm, 16 disk; data holds the event's picture
-    /// (size bytes), not shown here.
+    /// (a JPEG of size bytes), shown while the event is selected.
     /// </summary>
     public static void InsertEventMsg(int type, string server, string camera, string time, byte[] data, int size)
     {
@@ -101,6 +113,43 @@ public static class EventViewer
             case 16: name = "Disk"; break;
             default: name = type.ToString(); break;
         }
-        s_list.Items.Insert(0, new ListViewItem(new string[] { name, server, camera, time }));
+        ListViewItem item = new ListViewItem(new string[] { name, server, camera, time });
+        if (data != null && size > 0 && size <= data.Length)
+        {
+            byte[] jpeg = new byte[size];
+            Buffer.BlockCopy(data, 0, jpeg, 0, size);
+            item.Tag = jpeg;
+        }
+        s_list.Items.Insert(0, item);
+        if (s_list.SelectedItems.Count == 0)
+            ShowPicture(item);
+    }
+
+    static void ShowPicture()
+    {
+        if (s_list.SelectedItems.Count > 0)
+            ShowPicture(s_list.SelectedItems[0]);
+    }
+
+    static void ShowPicture(ListViewItem item)
+    {
+        Image old = s_picture.Image;
+        s_picture.Image = null;
+        byte[] jpeg = item.Tag as byte[];
+        if (jpeg != null)
+        {
+            try
+            {
+                using (MemoryStream ms = new MemoryStream(jpeg))
+                using (Image img = Image.FromStream(ms))
+                    s_picture.Image = new Bitmap(img);
+            }
+            catch (ArgumentException)
+            {
+                // not a picture
+            }
+        }
+        if (old != null)
+            old.Dispose();
     }
 }

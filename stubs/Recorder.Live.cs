@@ -293,7 +293,7 @@ internal partial class SdkLink
             int ch = c.No - 1;
             if (Find(s.Sock) != s)
                 return;
-            if ((mask & (1UL << ch)) != 0)
+            if ((mask & (1UL << ch)) != 0 && !s.Recorder.IsVideoLost(c.No))
             {
                 int max = s.Transcoding[ch] == 1 ? 720 : (s.Transcoding[ch] == 2 ? 480 : int.MaxValue);
                 int w = c.Width, h = c.Height;

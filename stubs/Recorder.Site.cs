@@ -97,8 +97,9 @@ internal partial class Recorder
 
     /// <summary>
     /// 1209&lt;No&gt;: the state of camera No as 1209 "No,state", or of every camera as 1211
-    /// "No,state;..." for No 0. Every camera of device.xml is connected (0x1); one whose record type
-    /// has the alarm bit (8) records in emergency mode (0x08).
+    /// "No,state;..." for No 0. Every camera of device.xml is connected (0x1) unless it lost its
+    /// video; one whose record type has the alarm bit (8) or that the client switched to it records
+    /// in emergency mode (0x08); 0x04 marks its alarm output on (Recorder.Events.cs).
     /// </summary>
     void AnswerCameraStates(Session s, string arg)
     {
@@ -116,6 +117,7 @@ internal partial class Recorder
             int state = 0x1;
             if (schedules.ContainsKey(i))
                 state |= schedules[i][0] & 0x08;
+            state = EventState(i, state);
             sb.AppendFormat(no == 0 ? "{0},{1};" : "{0},{1}", i, state);
         }
         if (no == 0)

@@ -176,6 +176,8 @@ internal partial class Recorder
             case "1204": AnswerResolutions(s); break;           // camera resolutions (Recorder.Site.cs)
             case "1205": AnswerScheduleTypes(s); break;         // record types
             case "1209": AnswerCameraStates(s, arg); break;     // camera states: 1209, or 1211 for "0"
+            case "1206": SwitchAlarmOutput(s, arg); break;      // alarm output on/off (Recorder.Events.cs)
+            case "1208": SetEmergency(s, arg); break;           // emergency recording mask
             case "3001":
             case "3002":
             case "3101":
@@ -453,6 +455,8 @@ internal partial class SdkLink
             Call("ConnectResult", HasCid ? typeof(CB_DvrResult) : typeof(CB_Result), Head(s, ok ? 1 : 2));
             if (ok && onConnected != null)
                 onConnected(s);
+            if (ok && m_nPortOffset == 0)
+                Recorder.AddEventSession(s);    // the recorder's events (Recorder.Events.cs)
         });
         return s.Sock;
     }

@@ -81,6 +81,7 @@ namespace NVRClient
             InitSearchPage();
             InitPtzPage();
             InitSetupPage();
+            InitEvents();
             ShowPage("Site");
         }
 
@@ -907,9 +908,6 @@ namespace NVRClient
         }
 
         #endregion
-
-        public void SetSensorStatus(Camera c, bool bStatus) { }
-        public void SetAlarmStatus(Camera c, bool bStatus) { }
 
         /// <summary>
         /// On closing: the server dialog and the second live window close, the selection is

@@ -48,7 +48,7 @@ namespace NVRClient
 
                 tsBtnAddServer.Enabled = true;
                 tsBtnEmap.Enabled = true;
-                tsBtnEmergency.Enabled = false;
+                tsBtnEmergency.Enabled = true;
                 tsBtnMenu.Enabled = true;
 
                 splitContainer1.Panel2.Controls.Add(displayLive);

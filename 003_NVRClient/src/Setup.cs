@@ -141,9 +141,8 @@ namespace NVRClient
         }
 
         /// <summary>
-        /// The PTZ keyboard and event popup flags stay false and nEventPopupTtime stays 0. The file
-        /// therefore holds EventPopupTime 0, not the 5 that LoadSetup uses only when that element
-        /// is missing.
+        /// The PTZ keyboard and event popup flags stay false; the popup time is the 5 seconds that
+        /// LoadSetup uses when the element is missing.
         /// </summary>
         public void createSetup()
         {
@@ -153,6 +152,7 @@ namespace NVRClient
             setup.RunStatus = true;
             setup.bLastScreen = true;
             setup.bEmbeddedType = false;
+            setup.nEventPopupTtime = 5;
             SaveSetup(setup);
         }
     };
