@@ -304,8 +304,11 @@ internal partial class Recorder
         string newFolder = Path.Combine(DataDir, newKey);
         lock (s_recorders)
         {
-            if (s_recorders.ContainsKey(newKey) || Directory.Exists(newFolder))
-                return "-1";
+            // The port answers for this recorder from now on: the one that answered there (every
+            // port answers) gives way, its folder included.
+            s_recorders.Remove(newKey);
+            if (Directory.Exists(newFolder))
+                Directory.Delete(newFolder, true);
             if (Directory.Exists(Folder))
                 Directory.Move(Folder, newFolder);
             Folder = newFolder;

@@ -79,7 +79,8 @@ internal partial class Recorder
         if (path == null || !File.Exists(path))
             return null;
         XmlDocument doc = new XmlDocument();
-        doc.Load(path);
+        using (FileStream stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
+            doc.Load(stream);
         return doc;
     }
 

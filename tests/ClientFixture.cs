@@ -1,10 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using NVRClient;
 using Xunit;
+using Xunit.Abstractions;
+
+[assembly: TestCollectionOrderer("ClientFirst", "Tests")]
 
 /// <summary>
 /// Runs NVRClient once for the whole test run, the way a user starts it (Program.Main), on its own
@@ -100,12 +105,40 @@ public class ClientFixture : IDisposable
         Assert.True(false, "timed out " + strError);
     }
 
+    /// <summary>
+    /// Waits until the main window has no reload of a server's cameras or of the last screen
+    /// pending, for a second and a half in a row: a recorder's file that a test changed reloads
+    /// the cameras a tick later, which rebuilds the trees and unticks them.
+    /// </summary>
+    public void Settle()
+    {
+        DateTime since = DateTime.Now;
+        WaitUntil(() =>
+        {
+            if (Main.bReLoadInfo || Main.bLoadLastScreen)
+                since = DateTime.Now;
+            return DateTime.Now - since > TimeSpan.FromSeconds(1.5);
+        }, 30);
+    }
+
     public void Dispose()
     {
         if (m_strUsersBackup != null)
             File.WriteAllText(m_strUsersFile, m_strUsersBackup);
         else
             File.Delete(m_strUsersFile);
+    }
+}
+
+/// <summary>
+/// The client's tests run first: the players that PlayerTests runs in their own application domains
+/// leave threads and memory behind in the test process when the domains are unloaded under Mono.
+/// </summary>
+public class ClientFirst : ITestCollectionOrderer
+{
+    public IEnumerable<ITestCollection> OrderTestCollections(IEnumerable<ITestCollection> collections)
+    {
+        return collections.OrderBy(c => c.DisplayName == "Client" ? 0 : 1);
     }
 }
 

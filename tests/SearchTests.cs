@@ -34,6 +34,7 @@ public class SearchTests : IDisposable
 
         m_client.Run(() => Main.leftMenu1.SetBtnMenu("Search"));
         m_client.WaitUntil(() => m_local.bMediaConnected && m_local.bOpenFileSystem, 30);
+        m_client.Settle();
     }
 
     public void Dispose()

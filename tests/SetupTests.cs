@@ -23,6 +23,7 @@ public class SetupTests : IDisposable
     {
         m_client = client;
         m_client.WaitUntil(() => Local != null && Local.bConnected && Local.UserData != null && Local.cameras != null, 30);
+        m_client.Settle();
     }
 
     public void Dispose()
