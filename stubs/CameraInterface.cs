@@ -1,7 +1,12 @@
-// Stand-in for CydaVan.CameraInterface, the fisheye (panomorph) dewarping library SearchOne and
-// IMVCtrlForm call. It does no dewarping: Update copies the input picture (YV12) into the output
-// picture, scaled to it; the pan/tilt/zoom of each view is kept and given back; points map linearly
-// between the picture and the angles (pan -180..180 left to right, tilt 90..-90 top to bottom).
+// Stand-in for CydaVan.CameraInterface, the fisheye (panomorph) dewarping library SearchOne, LiveOne
+// and IMVCtrlForm call. It does no dewarping: points map linearly between the input picture and the
+// angles (pan -180..180 left to right, tilt 90..-90 top to bottom), and Update copies into each view
+// of the output picture (YV12), scaled to it, the part of the input its pan/tilt/zoom selects: a
+// zoom-degree wide part centred on the view's pan and tilt. The view type lays the views out: PTZ
+// one view, quad four (1 top left, 2 top right, 3 bottom left, 4 bottom right), perimeter two
+// strips of half the input's width each, views 1 and 2 half a turn apart, or one of all of it for a
+// wall camera. A ceiling camera's picture is turned over. The pan/tilt/zoom of each view is kept
+// and given back.
 // Results are the library's error codes: 0 ok, 6 no input buffer, 7 no output buffer, 8 bad view
 // index, 9 not initialised.
 using System;
@@ -64,7 +69,7 @@ namespace CydaVan
         }
 
         /// <summary>
-        /// Copies the input picture into the output picture, scaled to it.
+        /// Copies into each view of the output picture the part of the input picture it selects.
         /// </summary>
         public int Update()
         {
@@ -74,25 +79,100 @@ namespace CydaVan
             int ow = (int)m_pOutput->width, oh = (int)m_pOutput->height;
             byte* src = (byte*)m_pInput->data;
             byte* dst = (byte*)m_pOutput->data;
-            Scale(src, iw, ih, dst, ow, oh);
+            Render(src, iw, ih, dst, ow, oh);
             src += iw * ih;
             dst += ow * oh;
-            Scale(src, iw / 2, ih / 2, dst, ow / 2, oh / 2);
+            Render(src, iw / 2, ih / 2, dst, ow / 2, oh / 2);
             src += (iw / 2) * (ih / 2);
             dst += (ow / 2) * (oh / 2);
-            Scale(src, iw / 2, ih / 2, dst, ow / 2, oh / 2);
+            Render(src, iw / 2, ih / 2, dst, ow / 2, oh / 2);
             return E_ERR_OK;
         }
 
-        static void Scale(byte* src, int sw, int sh, byte* dst, int dw, int dh)
+        /// <summary>
+        /// The views of the view type, as parts of the output picture (left, top, width, height).
+        /// </summary>
+        float[][] Layout()
         {
-            if (sw <= 0 || sh <= 0)
-                return;
-            for (int y = 0; y < dh; y++)
+            if (ViewType == 1)
+                return new float[][] { new float[] { 0, 0, .5f, .5f }, new float[] { .5f, 0, .5f, .5f }, new float[] { 0, .5f, .5f, .5f }, new float[] { .5f, .5f, .5f, .5f } };
+            if (ViewType == 2 && CameraPosition != 0)
+                return new float[][] { new float[] { 0, 0, 1, .5f }, new float[] { 0, .5f, 1, .5f } };
+            return new float[][] { new float[] { 0, 0, 1, 1 } };
+        }
+
+        /// <summary>
+        /// The part of the input picture view (1..4) shows, as parts of it (left, top, width, height);
+        /// the left may be out of 0..1, as the picture goes round.
+        /// </summary>
+        float[] Region(uint view)
+        {
+            if (ViewType == 2)
             {
-                byte* s = src + (y * sh / dh) * sw;
-                for (int x = 0; x < dw; x++)
-                    *dst++ = s[x * sw / dw];
+                float w = CameraPosition != 0 ? .5f : 1f;
+                float pan = m_pan[view] + (view == 2 ? 180f : 0f);
+                return new float[] { (pan + 180f) / 360f - w / 2, 0, w, 1 };
+            }
+            float zoom = Math.Max(m_zoom[view], 1f);
+            float rw = zoom / 360f, rh = Math.Min(zoom / 180f, 1f);
+            float top = Math.Min(Math.Max((90f - m_tilt[view]) / 180f - rh / 2, 0f), 1f - rh);
+            return new float[] { (m_pan[view] + 180f) / 360f - rw / 2, top, rw, rh };
+        }
+
+        /// <summary>
+        /// The input point (as parts of the input picture, 0..1) shown at the output point (x, y as
+        /// parts of the output picture).
+        /// </summary>
+        void SourcePoint(float x, float y, out float sx, out float sy)
+        {
+            float[][] layout = Layout();
+            uint view = 1;
+            for (int i = 0; i < layout.Length; i++)
+            {
+                if (x >= layout[i][0] && x < layout[i][0] + layout[i][2] && y >= layout[i][1] && y < layout[i][1] + layout[i][3])
+                    view = (uint)i + 1;
+            }
+            float[] l = layout[view - 1], r = Region(view);
+            sx = r[0] + (x - l[0]) / l[2] * r[2];
+            sx -= (float)Math.Floor(sx);
+            sy = Math.Min(Math.Max(r[1] + (y - l[1]) / l[3] * r[3], 0f), 1f);
+            if (CameraPosition == 1)
+            {
+                sx = 1f - sx;
+                sy = 1f - sy;
+            }
+        }
+
+        /// <summary>
+        /// Fills one plane of the output (dw x dh) from the same plane of the input (sw x sh).
+        /// </summary>
+        void Render(byte* src, int sw, int sh, byte* dst, int dw, int dh)
+        {
+            if (sw <= 0 || sh <= 0 || dw <= 0 || dh <= 0)
+                return;
+            // Within a view the source column depends on the column only, the row on the row only.
+            int[] xs = new int[dw], ys = new int[dh];
+            foreach (float[] l in Layout())
+            {
+                int x0 = (int)(l[0] * dw), x1 = (int)((l[0] + l[2]) * dw), y0 = (int)(l[1] * dh), y1 = (int)((l[1] + l[3]) * dh);
+                float sx, sy;
+                for (int x = x0; x < x1; x++)
+                {
+                    SourcePoint((x + .5f) / dw, (y0 + .5f) / dh, out sx, out sy);
+                    xs[x] = Math.Min((int)(sx * sw), sw - 1);
+                }
+                for (int y = y0; y < y1; y++)
+                {
+                    SourcePoint((x0 + .5f) / dw, (y + .5f) / dh, out sx, out sy);
+                    ys[y] = Math.Min((int)(sy * sh), sh - 1);
+                }
+                for (int y = y0; y < y1; y++)
+                {
+                    byte* s = src + ys[y] * sw;
+                    byte* d = dst + y * dw;
+                    for (int x = x0; x < x1; x++)
+                        d[x] = s[xs[x]];
+                }
             }
         }
 
@@ -168,11 +248,16 @@ namespace CydaVan
             return ToAngles(x, y, m_pInput->width, m_pInput->height, pan, tilt);
         }
 
+        /// <summary>
+        /// The angles of the input point shown at output point (x, y).
+        /// </summary>
         public int GetPositionFromOutputVideoPoint(uint x, uint y, float* pan, float* tilt)
         {
-            if (m_pOutput == null)
+            if (m_pOutput == null || m_pInput == null)
                 return E_ERR_NOTINITALIZED;
-            return ToAngles(x, y, m_pOutput->width, m_pOutput->height, pan, tilt);
+            float sx, sy;
+            SourcePoint((x + .5f) / m_pOutput->width, (y + .5f) / m_pOutput->height, out sx, out sy);
+            return ToAngles(sx * m_pInput->width, sy * m_pInput->height, m_pInput->width, m_pInput->height, pan, tilt);
         }
 
         public int GetPositionFromOutputVideoPoint(int x, int y, float* pan, float* tilt)

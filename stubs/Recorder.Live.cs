@@ -90,9 +90,10 @@ internal partial class Recorder
 
     /// <summary>
     /// Draws camera no's picture at time: a background of the camera's own colour, a bar that
-    /// crosses it every four seconds, the name, the channel and size, and the time.
+    /// crosses it every four seconds, the name, the channel and size, the time, and the camera's
+    /// PTZ text when it has one (Recorder.Ptz.cs).
     /// </summary>
-    public static void DrawPicture(Graphics g, int width, int height, int no, string name, DateTime time)
+    public static void DrawPicture(Graphics g, int width, int height, int no, string name, DateTime time, string strPtz = null)
     {
         Color back = Color.FromArgb(40 + (no * 53) % 80, 50 + (no * 97) % 90, 70 + (no * 31) % 100);
         using (LinearGradientBrush brush = new LinearGradientBrush(new Rectangle(0, 0, width, height), back, Color.Black, 90f))
@@ -108,6 +109,8 @@ internal partial class Recorder
             g.DrawString(string.Format("CH{0}  {1}x{2}", no, width, height), small, Brushes.LightGray, em / 2, em * 2);
             g.DrawString(time.ToString("yyyy-MM-dd HH:mm:ss.f"), big, Brushes.White, em / 2, height - em * 2);
         }
+        if (strPtz != null)
+            DrawPtz(g, width, height, strPtz);
     }
 
     static ImageCodecInfo s_jpegCodec;
@@ -115,7 +118,7 @@ internal partial class Recorder
     /// <summary>
     /// The picture of DrawPicture as a JPEG file.
     /// </summary>
-    public static byte[] DrawJpeg(int width, int height, int no, string name, DateTime time)
+    public static byte[] DrawJpeg(int width, int height, int no, string name, DateTime time, string strPtz = null)
     {
         if (s_jpegCodec == null)
         {
@@ -129,7 +132,7 @@ internal partial class Recorder
         using (MemoryStream ms = new MemoryStream())
         {
             using (Graphics g = Graphics.FromImage(bmp))
-                DrawPicture(g, width, height, no, name, time);
+                DrawPicture(g, width, height, no, name, time, strPtz);
             EncoderParameters ep = new EncoderParameters(1);
             ep.Param[0] = new EncoderParameter(System.Drawing.Imaging.Encoder.Quality, 70L);
             bmp.Save(ms, s_jpegCodec, ep);
@@ -302,7 +305,7 @@ internal partial class SdkLink
                     w = (w * max / h) & ~1;
                     h = max;
                 }
-                byte[] jpg = Recorder.DrawJpeg(w, h, c.No, c.Name, now);
+                byte[] jpg = Recorder.DrawJpeg(w, h, c.No, c.Name, now, s.Recorder.PtzText(c.No, now));
                 int time = (int)((now.ToUniversalTime() - new DateTime(1970, 1, 1)).TotalSeconds);
                 CallWithData("RelayVideoData", HasCid ? typeof(CB_DvrVideo) : typeof(CB_Video), jpg,
                     p => Head(s, ch, p, jpg.Length, CodecMjpeg, 1, w, h, time));

@@ -42,7 +42,8 @@ internal partial class Recorder
     }
 
     /// <summary>
-    /// 1204: "No,width,height;" for each camera whose resolution is known.
+    /// 1204: "No,width,height;" for each camera whose resolution is known, "No,width,height,1;" for
+    /// a fisheye camera.
     /// </summary>
     void AnswerResolutions(Session s)
     {
@@ -53,7 +54,7 @@ internal partial class Recorder
         {
             int w, h;
             if (names[no - 1] != "" && GetResolution(no, out w, out h))
-                sb.AppendFormat("{0},{1},{2};", no, w, h);
+                sb.AppendFormat(IsFisheye(no) ? "{0},{1},{2},1;" : "{0},{1},{2};", no, w, h);
         }
         s.Reply(Encoding.ASCII.GetBytes("1204" + sb));
     }

@@ -176,6 +176,8 @@ internal partial class Recorder
             case "1204": AnswerResolutions(s); break;           // camera resolutions (Recorder.Site.cs)
             case "1205": AnswerScheduleTypes(s); break;         // record types
             case "1209": AnswerCameraStates(s, arg); break;     // camera states: 1209, or 1211 for "0"
+            case "1203":    // a PTZ command, and the PTZ id of a camera (Recorder.Ptz.cs)
+            case "1251": OnPtzCommand(s, code, arg); break;
             case "3001":
             case "3002":
             case "3101":

@@ -137,8 +137,10 @@ namespace NVRClient
                     return;
             }
             ShowPage(strMenu);
+            // The PTZ page steers the cameras of the live view, which stays (the main window's
+            // live view works under "Site" only).
             if (Event_btnMenuClick != null)
-                Event_btnMenuClick(strMenu, EventArgs.Empty);
+                Event_btnMenuClick(strMenu == "Ptz" ? "Site" : strMenu, EventArgs.Empty);
         }
 
         public void btnEnable(bool bEnable)
@@ -634,11 +636,12 @@ namespace NVRClient
 
         /// <summary>
         /// The focused camera of the live view, selected in the tree without raising
-        /// Event_CameraFocused again.
+        /// Event_CameraFocused again; the PTZ page controls it.
         /// </summary>
         public void SetFocusedCamera(Camera c)
         {
             FocusedCamera = c;
+            SetPtzCamera(c);
             m_bNoTreeEvent = true;
             tvSite.SelectedNode = FindCameraNode(c);
             m_bNoTreeEvent = false;

@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.IO;
 using System.Resources;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using CydaVan;
@@ -132,8 +133,24 @@ namespace NVRClient
         private int m_nZoomStep;
         private int m_nTick;
         private int m_nViewMode;
-        private uint imvViewIndex;
+        private uint imvViewIndex = 1;
         private eErrorCode imvErrorCode = eErrorCode.E_ERR_OK;
+        private IMV_Buffer imvInputBuf;
+        private IntPtr imvInPtr;
+        private IntPtr imvOutPtr;
+        private GCHandle imvInHandle;
+        private GCHandle imvOutHandle;
+        private byte[] imvInput;
+        private byte[] imvVideo;
+        private byte[] imvRgbBuff;
+        private bool imvChangeMode;
+        private bool imvChangePosition;
+        private bool imvUpdatePtz;
+        private bool imvLDown;
+        private int imvMoveX;
+        private int imvMoveY;
+        private float imvZoom;
+        private uint imvNumView = 1;
 
         public LiveOne()
         {
@@ -464,7 +481,13 @@ namespace NVRClient
                 DxDraw.SetRatio(this.m_nDecoderIdx, this.m_bRatio ? 1 : 0);
                 DxDraw.SetDZoomInfo(this.m_nDecoderIdx, this.m_nZoomStep, this.m_nZoomStep, this.m_nZoomStep);
             }
-            if (DxDraw.DrawImage3(this.m_nDecoderIdx, this.m_nWidth, this.m_nHeight, (byte*)uPtrY, (byte*)uPtrU, (byte*)uPtrV, nPitchY) == 0)
+            if (this.m_camera != null && this.m_camera.bUseIMV)
+            {
+                this.DisplayIMV((byte*)uPtrY, (byte*)uPtrU, (byte*)uPtrV, nPitchY, nPitchUV);
+                if (!this.m_bShowVideo)
+                    this.ShowVideo(true);
+            }
+            else if (DxDraw.DrawImage3(this.m_nDecoderIdx, this.m_nWidth, this.m_nHeight, (byte*)uPtrY, (byte*)uPtrU, (byte*)uPtrV, nPitchY) == 0)
             {
                 DebugView.Out(string.Format("Live DrawImage3 error......{0}", this.m_nDecoderIdx));
                 this.FreeDrawSurface();
@@ -958,6 +981,9 @@ namespace NVRClient
             return this.imvErrorCode;
         }
 
+        /// <summary>
+        /// The view (1-4) the PTZ page steers, picked by the PTZ keyboard.
+        /// </summary>
         public uint getImvViewIndex()
         {
             return this.imvViewIndex;
@@ -968,13 +994,278 @@ namespace NVRClient
             this.imvViewIndex = (uint)nIndex;
         }
 
-        public void setIMVChangeMode() { }
-        public void setIMVChangePosition() { }
-        public void setMosuseDown(bool down) { }
-        public void setMouseMoveIMV(int moveX, int moveY, uint viewIdx) { }
-        public void setMouseMoveIMV(Point p, int dpWidth, int dpHeight, uint viewIdx) { }
-        public void setMouseWheel(int Delta, uint viewIndex) { }
-        public void setMouseWheel(int Delta, Point screenP) { }
+        /// <summary>
+        /// A fisheye camera's decoded frame (its planes) is the fisheye library's input; its output,
+        /// as big, is drawn instead, and the frame goes to the view control as RGB while the control
+        /// shows this focused tile. Runs on the decoding thread.
+        /// </summary>
+        private unsafe void DisplayIMV(byte* pY, byte* pU, byte* pV, int nPitchY, int nPitchUV)
+        {
+            int w = this.m_nWidth, h = this.m_nHeight, cw = w / 2, ch = h / 2;
+            if (this.cameraInterface == null)
+            {
+                this.cameraInterface = new CameraInterface();
+                this.cameraInterface.SetLens(1);
+            }
+            if (this.imvInput == null || this.imvInputBuf.width != w || this.imvInputBuf.height != h)
+            {
+                this.imvInput = new byte[w * h + 2 * cw * ch];
+                this.SetInputBuffer(w, h, this.imvInput);
+                this.SetOutputBuffer();
+                this.imvErrorCode = eErrorCode.E_ERR_NOTINITALIZED;
+            }
+            // One YV12 buffer: Y, then V, then U.
+            for (int y = 0; y < h; y++)
+                Marshal.Copy(new IntPtr(pY + y * nPitchY), this.imvInput, y * w, w);
+            for (int y = 0; y < ch; y++)
+            {
+                Marshal.Copy(new IntPtr(pV + y * nPitchUV), this.imvInput, w * h + y * cw, cw);
+                Marshal.Copy(new IntPtr(pU + y * nPitchUV), this.imvInput, w * h + cw * ch + y * cw, cw);
+            }
+
+            Camera camera = this.m_camera;
+            if (this.imvChangeMode && this.imvErrorCode == eErrorCode.E_ERR_OK)
+            {
+                this.imvChangeMode = false;
+                this.imvErrorCode = (eErrorCode)this.cameraInterface.SetViewType((uint)camera.ViewType);
+            }
+            else if (this.imvChangePosition && this.imvErrorCode == eErrorCode.E_ERR_OK)
+            {
+                this.imvChangePosition = false;
+                this.imvErrorCode = (eErrorCode)this.cameraInterface.SetCameraPosition((uint)camera.CameraPosition);
+                this.initImvQuadPos(true);
+            }
+            else if (this.imvErrorCode != eErrorCode.E_ERR_OK)
+            {
+                this.imvErrorCode = (eErrorCode)this.cameraInterface.SetVideoParams(this.imvInPtr.ToPointer(), this.imvOutPtr.ToPointer(), 9, (uint)camera.ViewType, (uint)camera.CameraPosition);
+                DebugView.Out(string.Format("Live cameraInterface.SetVideoParams......{0}", this.imvErrorCode));
+                if (this.imvErrorCode == eErrorCode.E_ERR_OK)
+                {
+                    this.cameraInterface.SetZoomLimits(20f, 180f);
+                    this.cameraInterface.SetViewType((uint)camera.ViewType);
+                    float pan = 0f, tilt = 0f, zoom = 40f;
+                    this.initImvQuadPos(false);
+                    if (camera.ViewType != eViewType.E_VTYPE_QUAD)
+                        this.cameraInterface.SetPosition(&pan, &tilt, &zoom, 1, 1);
+                }
+            }
+            // A held PTZ page button turns its view a step with every frame.
+            if (this.imvLDown && (this.imvMoveX != 0 || this.imvMoveY != 0))
+            {
+                float pan = -this.imvMoveX / 16f, tilt = this.imvMoveY / 16f, zoom = 0f;
+                this.cameraInterface.SetPosition(&pan, &tilt, &zoom, 1, this.imvNumView);
+            }
+            this.imvDrawImage();
+
+            IMVCtrlForm form = Program.mainWnd != null ? Program.mainWnd.m_imvCtrlForm : null;
+            if (form != null && form.Visible && this.m_bFocused)
+            {
+                if (form.getLiveOne() != this)
+                    form.setLiveOne(this);
+                if (this.imvRgbBuff == null || this.imvRgbBuff.Length != w * h * 3)
+                    this.imvRgbBuff = new byte[w * h * 3];
+                DxDraw.YV12ToRGBEx(this.imvInput, this.imvRgbBuff, w, h);
+                form.setBitmapBuff(this.imvRgbBuff, w, h);
+            }
+        }
+
+        private unsafe void SetInputBuffer(int nWidth, int nHeight, byte[] byBuffer)
+        {
+            if (this.imvInHandle.IsAllocated)
+                this.imvInHandle.Free();
+            this.imvInHandle = GCHandle.Alloc(byBuffer, GCHandleType.Pinned);
+            this.imvInputBuf.width = this.imvInputBuf.frameWidth = (uint)nWidth;
+            this.imvInputBuf.height = this.imvInputBuf.frameHeight = (uint)nHeight;
+            this.imvInputBuf.frameX = this.imvInputBuf.frameY = 0;
+            this.imvInputBuf.data = this.imvInHandle.AddrOfPinnedObject().ToPointer();
+            if (this.imvInPtr == IntPtr.Zero)
+                this.imvInPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IMV_Buffer)));
+            Marshal.StructureToPtr(this.imvInputBuf, this.imvInPtr, false);
+        }
+
+        /// <summary>
+        /// The dewarped picture (imvVideo, YV12) has the size of the input picture.
+        /// </summary>
+        private unsafe void SetOutputBuffer()
+        {
+            if (this.imvOutHandle.IsAllocated)
+                this.imvOutHandle.Free();
+            this.imvVideo = new byte[this.imvInput.Length];
+            this.imvOutHandle = GCHandle.Alloc(this.imvVideo, GCHandleType.Pinned);
+            this.imvOutputBuf.width = this.imvOutputBuf.frameWidth = this.imvInputBuf.width;
+            this.imvOutputBuf.height = this.imvOutputBuf.frameHeight = this.imvInputBuf.height;
+            this.imvOutputBuf.frameX = this.imvOutputBuf.frameY = 0;
+            this.imvOutputBuf.data = this.imvOutHandle.AddrOfPinnedObject().ToPointer();
+            if (this.imvOutPtr == IntPtr.Zero)
+                this.imvOutPtr = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(IMV_Buffer)));
+            Marshal.StructureToPtr(this.imvOutputBuf, this.imvOutPtr, false);
+        }
+
+        /// <summary>
+        /// The four views of the quad view, kept with the camera: 60 degrees from the lens axis (a
+        /// wall camera: up, right, down, left); bForce sets them again.
+        /// </summary>
+        private unsafe void initImvQuadPos(bool bForce)
+        {
+            Camera c = this.m_camera;
+            float[] pans, tilts;
+            if (c.CameraPosition == eCameraPosition.E_CPOS_WALL)
+            {
+                pans = new float[] { 0f, 45f, 0f, -45f };
+                tilts = new float[] { 60f, 0f, -60f, 0f };
+            }
+            else
+            {
+                int nSign = (c.CameraPosition == eCameraPosition.E_CPOS_CEILING) ? -1 : 1;
+                pans = new float[] { 45 * nSign, -45 * nSign, 135 * nSign, -135 * nSign };
+                tilts = new float[] { -60 * nSign, -60 * nSign, -60 * nSign, -60 * nSign };
+            }
+            if (c.imvZoom1 == 0f || bForce) { c.imvPan1 = pans[0]; c.imvTilt1 = tilts[0]; c.imvZoom1 = 90f; }
+            if (c.imvZoom2 == 0f || bForce) { c.imvPan2 = pans[1]; c.imvTilt2 = tilts[1]; c.imvZoom2 = 90f; }
+            if (c.imvZoom3 == 0f || bForce) { c.imvPan3 = pans[2]; c.imvTilt3 = tilts[2]; c.imvZoom3 = 90f; }
+            if (c.imvZoom4 == 0f || bForce) { c.imvPan4 = pans[3]; c.imvTilt4 = tilts[3]; c.imvZoom4 = 90f; }
+            if (c.ViewType != eViewType.E_VTYPE_QUAD)
+                return;
+            float[] p = { c.imvPan1, c.imvPan2, c.imvPan3, c.imvPan4 };
+            float[] t = { c.imvTilt1, c.imvTilt2, c.imvTilt3, c.imvTilt4 };
+            float[] z = { c.imvZoom1, c.imvZoom2, c.imvZoom3, c.imvZoom4 };
+            for (uint i = 0; i < 4; i++)
+            {
+                fixed (float* pan = &p[i], tilt = &t[i], zoom = &z[i])
+                    this.cameraInterface.SetPosition(pan, tilt, zoom, 0, i + 1);
+            }
+        }
+
+        /// <summary>
+        /// Dewarps the last frame into the output picture and draws it.
+        /// </summary>
+        private unsafe void imvDrawImage()
+        {
+            if (this.cameraInterface == null || this.imvErrorCode != eErrorCode.E_ERR_OK)
+                return;
+            if (this.imvUpdatePtz)
+            {
+                this.imvUpdatePtz = false;
+                float pan = 0f, tilt = 0f, zoom = this.imvZoom;
+                this.cameraInterface.SetPosition(&pan, &tilt, &zoom, 1, this.imvNumView);
+            }
+            this.imvErrorCode = (eErrorCode)this.cameraInterface.Update();
+            if (this.imvErrorCode == eErrorCode.E_ERR_OK && this.m_nDisplayIdx != -1)
+                DxDraw.DrawImage2(this.m_nDecoderIdx, (int)this.imvOutputBuf.width, (int)this.imvOutputBuf.height, this.imvVideo);
+        }
+
+        /// <summary>
+        /// The view control's view buttons (PTZ, quad, perimeter): the camera's new view type.
+        /// </summary>
+        public void setIMVChangeMode()
+        {
+            lock (this.m_decodeLock)
+            {
+                this.imvChangeMode = true;
+                if (this.cameraInterface != null && this.imvErrorCode == eErrorCode.E_ERR_OK)
+                {
+                    this.initImvQuadPos(false);
+                    this.imvChangeMode = false;
+                    this.imvErrorCode = (eErrorCode)this.cameraInterface.SetViewType((uint)this.m_camera.ViewType);
+                    this.imvDrawImage();
+                }
+            }
+        }
+
+        /// <summary>
+        /// The view control's position buttons (wall, ceiling, ground), which set the quad views
+        /// again.
+        /// </summary>
+        public void setIMVChangePosition()
+        {
+            lock (this.m_decodeLock)
+            {
+                this.imvChangePosition = true;
+                if (this.cameraInterface != null && this.imvErrorCode == eErrorCode.E_ERR_OK)
+                {
+                    this.imvChangePosition = false;
+                    this.imvErrorCode = (eErrorCode)this.cameraInterface.SetCameraPosition((uint)this.m_camera.CameraPosition);
+                    this.initImvQuadPos(true);
+                    this.imvDrawImage();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A PTZ page button or the view control's mouse button held down (true) until its release.
+        /// </summary>
+        public void setMosuseDown(bool down)
+        {
+            this.imvLDown = down;
+            this.imvMoveX = this.imvMoveY = 0;
+        }
+
+        /// <summary>
+        /// A PTZ page direction button: view viewIdx turns by moveX (left) and moveY (up) sixteenths
+        /// of a degree with every frame while the button is held.
+        /// </summary>
+        public void setMouseMoveIMV(int moveX, int moveY, uint viewIdx)
+        {
+            DebugView.Out(string.Format("setMouseMoveIMV {0} {1} {2} imvLDown=>{3}", moveX, moveY, viewIdx, this.imvLDown));
+            this.imvNumView = viewIdx;
+            this.imvMoveX = moveX;
+            this.imvMoveY = moveY;
+        }
+
+        /// <summary>
+        /// A drag on the view control's picture (p on a dpWidth x dpHeight panel) points view
+        /// viewIdx at the place dragged to.
+        /// </summary>
+        public unsafe void setMouseMoveIMV(Point p, int dpWidth, int dpHeight, uint viewIdx)
+        {
+            lock (this.m_decodeLock)
+            {
+                if (this.cameraInterface == null || dpWidth <= 0 || dpHeight <= 0)
+                    return;
+                int nInputX = (int)(p.X * this.imvInputBuf.width / dpWidth);
+                int nInputY = (int)(p.Y * this.imvInputBuf.height / dpHeight);
+                this.imvNumView = viewIdx;
+                float pan, tilt, curPan, curTilt, curZoom;
+                this.cameraInterface.GetPositionFromInputVideoPoint(nInputX, nInputY, &pan, &tilt);
+                this.cameraInterface.GetPosition(&curPan, &curTilt, &curZoom, this.imvNumView);
+                this.cameraInterface.SetPosition(&pan, &tilt, &curZoom, 0, this.imvNumView);
+                this.imvDrawImage();
+            }
+        }
+
+        /// <summary>
+        /// The wheel zooms view viewIndex: a notch (120) up narrows it by 6 degrees.
+        /// </summary>
+        public void setMouseWheel(int Delta, uint viewIndex)
+        {
+            lock (this.m_decodeLock)
+            {
+                this.imvUpdatePtz = true;
+                this.imvNumView = viewIndex;
+                this.imvZoom = -0.05f * Delta;
+                this.imvDrawImage();
+            }
+        }
+
+        /// <summary>
+        /// The wheel at screenP (a screen point) zooms the view under it when it is over this
+        /// tile's picture: in the quad view the quarter it is in.
+        /// </summary>
+        public void setMouseWheel(int Delta, Point screenP)
+        {
+            Point point = this.panelDisplay.PointToClient(screenP);
+            if (this.m_camera == null || !this.panelDisplay.ClientRectangle.Contains(point))
+                return;
+            uint nView = 1;
+            if (this.m_camera.ViewType == eViewType.E_VTYPE_QUAD)
+            {
+                if (point.Y >= this.panelDisplay.Height / 2)
+                    nView += 2;
+                if (point.X >= this.panelDisplay.Width / 2)
+                    nView++;
+            }
+            this.setMouseWheel(Delta, nView);
+        }
 
         #endregion
 

@@ -15,11 +15,13 @@ namespace NVRClient
     {
         /// <summary>
         /// Codes of the relay commands and their replies (the first four characters of a packet).
+        /// A reply has the code of its request: CurrentPreset answers PtzControl's "1251No" with
+        /// the camera's PTZ id, "No,PtzId".
         /// </summary>
         public enum CmdType1200
         {
             RequestXml = 1000, NotifyChanged = 1001, RequestOneFile = 1002,
-            IFRAME = 1200, CurrentPreset = 1203, Resolution = 1204, SCHEDULE_TYPE = 1205, MANUAL_TRANSFER = 1207,
+            IFRAME = 1200, CurrentPreset = 1251, Resolution = 1204, SCHEDULE_TYPE = 1205, MANUAL_TRANSFER = 1207,
             CameraStatus = 1209, CameraStatusAll = 1211, ResponseImportXml = 1212, DeviceRoutineStatus = 1213,
             DeviceAdd = 1221, DeviceDelete = 1222, DeviceUpdate = 1223, DeviceEmergency = 1224,
             StorageInit = 1225, StorageRead = 1226, StorageWrite = 1227, ScheduleRead = 1228, ScheduleWrite = 1229,
