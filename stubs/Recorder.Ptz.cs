@@ -6,7 +6,8 @@
 // it back. The last two commands and the head's position are drawn into the camera's live frames
 // (Recorder.Live.cs). "1251No" asks for the camera's PTZ id, answered "1251No,PtzId": the channel
 // number, the camera's address on the recorder's PTZ line. A camera of the fisheye model is marked
-// as such in the 1204 answer (Recorder.Site.cs).
+// as such in the 1204 answer (Recorder.Site.cs) and recorded at its whole picture, 2592x1944
+// (Recorder.Search.cs).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -198,6 +199,15 @@ internal partial class Recorder
             g.FillRectangle(back, 0, height / 2 - em, width, em * 2);
             g.DrawString(strPtz, font, Brushes.Yellow, em / 2, height / 2 - em / 2);
         }
+    }
+
+    /// <summary>
+    /// The size the recorder records camera no at: a fisheye camera's whole picture, 2592x1944,
+    /// the others at FrameWidth x FrameHeight.
+    /// </summary>
+    public Size RecordedSize(int no)
+    {
+        return IsFisheye(no) ? new Size(2592, 1944) : new Size(FrameWidth, FrameHeight);
     }
 
     /// <summary>

@@ -200,19 +200,21 @@ internal partial class Recorder
 
     /// <summary>
     /// The picture of a camera at time t, as JPEG: its name, the date and time, and a mark that
-    /// crosses the picture each second.
+    /// crosses the picture each second; at the size the camera is recorded at (RecordedSize).
     /// </summary>
     public byte[] DrawFrame(int camera, DateTime t)
     {
         int maxSensor, maxAlarm;
         List<string> names = GetCameras(out maxSensor, out maxAlarm);
         string name = camera >= 1 && camera <= names.Count ? names[camera - 1] : "CH " + camera;
-        using (Bitmap bmp = new Bitmap(FrameWidth, FrameHeight, PixelFormat.Format24bppRgb))
+        Size size = RecordedSize(camera);
+        using (Bitmap bmp = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb))
         {
             using (Graphics g = Graphics.FromImage(bmp))
             using (Font big = new Font(FontFamily.GenericSansSerif, 22f, FontStyle.Bold, GraphicsUnit.Pixel))
             using (Font small = new Font(FontFamily.GenericSansSerif, 18f, GraphicsUnit.Pixel))
             {
+                g.ScaleTransform(size.Width / (float)FrameWidth, size.Height / (float)FrameHeight);
                 g.Clear(Color.FromArgb(30 + camera * 23 % 60, 40 + camera * 37 % 70, 70 + camera * 53 % 80));
                 g.DrawString(camera + ". " + name, big, Brushes.White, 10, 20);
                 g.DrawString(t.ToString("yyyy-MM-dd"), small, Brushes.White, 10, 90);
@@ -242,8 +244,9 @@ internal partial class Recorder
         block[37] = 3;
         block[38] = (byte)(IsIFrame(t) ? 1 : 0);
         BitConverter.GetBytes((ushort)1).CopyTo(block, 40);
-        BitConverter.GetBytes((ushort)FrameWidth).CopyTo(block, 42);
-        BitConverter.GetBytes((ushort)FrameHeight).CopyTo(block, 44);
+        Size picture = RecordedSize(camera);
+        BitConverter.GetBytes((ushort)picture.Width).CopyTo(block, 42);
+        BitConverter.GetBytes((ushort)picture.Height).CopyTo(block, 44);
         jpeg.CopyTo(block, HeaderSize);
         if (tail)
             BitConverter.GetBytes(jpeg.Length).CopyTo(block, HeaderSize + jpeg.Length);
