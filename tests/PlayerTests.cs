@@ -352,11 +352,12 @@ public class PlayerTests : IDisposable
         Assert.Equal("E_VTYPE_PERI", m_player.ViewType());
         Assert.Equal(new float[] { 0, 0, 40 }, m_player.FisheyePosition(1));
 
-        // Dragging to a quarter of the picture's width and height points view 1 there.
+        // Dragging to a quarter of the picture's width and height points view 1 there (to the
+        // degree: the point falls on the recorded picture's pixels, 2592x1944 for a fisheye).
         m_player.DragFisheye(133, 106);
-        Assert.Equal(new float[] { -90, 45, 40 }, m_player.FisheyePosition(1));
+        Assert.Equal(new float[] { -90, 45, 40 }, m_player.FisheyePosition(1).Select(v => (float)Math.Round(v)));
         m_player.WheelFisheye(120);
-        Assert.Equal(new float[] { -90, 45, 34 }, m_player.FisheyePosition(1));
+        Assert.Equal(new float[] { -90, 45, 34 }, m_player.FisheyePosition(1).Select(v => (float)Math.Round(v)));
 
         WaitUntil(() => { m_player.FisheyeButton("btnQuad"); return m_player.ViewType() == "E_VTYPE_QUAD"; }, 10);
         Assert.Equal(new float[] { 45, 60, 90 }, m_player.FisheyePosition(2));
