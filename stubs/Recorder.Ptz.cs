@@ -192,7 +192,7 @@ internal partial class Recorder
     /// </summary>
     public static void DrawPtz(Graphics g, int width, int height, string strPtz)
     {
-        float em = Math.Max(8f, height / 16f);
+        float em = Math.Max(8f, height / 20f);
         using (Font font = new Font(FontFamily.GenericSansSerif, em, FontStyle.Bold, GraphicsUnit.Pixel))
         using (SolidBrush back = new SolidBrush(Color.FromArgb(180, 0, 0, 0)))
         {
