@@ -81,6 +81,7 @@ namespace NVRClient
             InitSearchPage();
             InitPtzPage();
             InitSetupPage();
+            InitAppsMenu();
             ShowPage("Site");
         }
 

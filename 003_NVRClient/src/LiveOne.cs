@@ -94,6 +94,7 @@ namespace NVRClient
         private ToolStripMenuItem tsmiFullScreen;
         private ToolStripMenuItem tsmiNoDecoding;
         private ToolStripMenuItem tsmiNoDrawing;
+        private ToolStripMenuItem tsmiTwoway;
         private Image m_imgNoVideo;
 
         private class LiveFrame
@@ -180,6 +181,7 @@ namespace NVRClient
             this.tsmiFullScreen = new ToolStripMenuItem();
             this.tsmiNoDecoding = new ToolStripMenuItem();
             this.tsmiNoDrawing = new ToolStripMenuItem();
+            this.tsmiTwoway = new ToolStripMenuItem();
             this.LiveCamMenu.SuspendLayout();
             base.SuspendLayout();
             this.lbTitle.BackColor = Color.Silver;
@@ -204,7 +206,7 @@ namespace NVRClient
             this.panelDisplay.Dock = DockStyle.Fill;
             this.panelDisplay.Margin = new Padding(0);
             this.panelDisplay.Name = "panelDisplay";
-            this.LiveCamMenu.Items.AddRange(new ToolStripItem[] { this.tsmiDisplayRatio, this.tsmiDisplayRatioAll, this.tsmiAutoVideoSize, this.tsmiTranscoding, this.toolStripSeparator1, this.tsmiFullScreen, this.tsmiNoDecoding, this.tsmiNoDrawing });
+            this.LiveCamMenu.Items.AddRange(new ToolStripItem[] { this.tsmiDisplayRatio, this.tsmiDisplayRatioAll, this.tsmiAutoVideoSize, this.tsmiTranscoding, this.toolStripSeparator1, this.tsmiFullScreen, this.tsmiTwoway, this.tsmiNoDecoding, this.tsmiNoDrawing });
             this.LiveCamMenu.Name = "LiveCamMenu";
             this.LiveCamMenu.Opening += new CancelEventHandler(this.LiveCamMenu_Opening);
             this.tsmiDisplayRatio.Checked = true;
@@ -243,6 +245,9 @@ namespace NVRClient
             this.tsmiNoDrawing.Name = "tsmiNoDrawing";
             this.tsmiNoDrawing.Text = "No Drawing";
             this.tsmiNoDrawing.Click += new EventHandler(this.tsmiNoDrawing_Click);
+            this.tsmiTwoway.Name = "tsmiTwoway";
+            this.tsmiTwoway.Text = "Two-way Audio";
+            this.tsmiTwoway.Click += new EventHandler(this.tsmiTwoway_Click);
             base.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = Color.Black;
             base.Controls.Add(this.panelDisplay);
@@ -291,6 +296,7 @@ namespace NVRClient
                 this.tsmiDisplayRatioAll.Text = rm.GetString("LM_MI_DIPLAY_RATIO_ALL");
                 this.tsmiAutoVideoSize.Text = rm.GetString("LM_MI_AUTOVIDEOSIZE");
                 this.tsmiFullScreen.Text = rm.GetString("MAIN_FULLSCREEN");
+                this.tsmiTwoway.Text = rm.GetString("TW_TITLE");
             }
             catch (Exception exception)
             {
@@ -877,7 +883,10 @@ namespace NVRClient
             bool bDebug = Program.mainWnd != null && Program.mainWnd.debugEnable != null && Program.mainWnd.debugEnable.Menu;
             this.tsmiNoDecoding.Visible = bDebug;
             this.tsmiNoDrawing.Visible = bDebug;
-            if (!this.tsmiDisplayRatio.Visible && !this.tsmiAutoVideoSize.Visible && !this.tsmiTranscoding.Visible && !this.tsmiFullScreen.Visible && !bDebug)
+            // The microphone of the tile's camera, for the views that open the two-way form.
+            this.tsmiTwoway.Visible = this.Event_MicEnable != null && this.m_camera != null;
+            // Available: Visible reads false while the menu is not shown yet.
+            if (!this.tsmiDisplayRatio.Available && !this.tsmiAutoVideoSize.Available && !this.tsmiTranscoding.Available && !this.tsmiFullScreen.Available && !this.tsmiTwoway.Available && !bDebug)
                 e.Cancel = true;
         }
 
@@ -947,6 +956,12 @@ namespace NVRClient
         {
             if (this.Event_NoDrawing != null)
                 this.Event_NoDrawing(!this.tsmiNoDrawing.Checked, e);
+        }
+
+        private void tsmiTwoway_Click(object sender, EventArgs e)
+        {
+            if (this.Event_MicEnable != null && this.m_camera != null)
+                this.Event_MicEnable(this, e);
         }
 
         #endregion

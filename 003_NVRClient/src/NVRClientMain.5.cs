@@ -438,7 +438,7 @@ namespace NVRClient
                 string strLog = strArg + string.Format(" {0} {1}", cam.server.CompanyID, cam.server.ServerID);
                 strArg += string.Format(" {0} {1} {2}", cam.server.CompanyID, cam.server.ServerID, cam.server.ServerPW);
 
-                System.Diagnostics.Process.Start(NVR_PROGRAM_PATH + "InstantPlayer.exe", strArg);
+                m_listInstantPlayer.Add(System.Diagnostics.Process.Start(NVR_PROGRAM_PATH + "InstantPlayer.exe", strArg));
                 DebugView.Out(strLog);
             }
             catch (Exception ex)

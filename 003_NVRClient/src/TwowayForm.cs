@@ -104,6 +104,8 @@ namespace NVRClient
             }
             catch (Exception error)
             {
+                // Without the device list (no Core Audio, as under Mono) no microphone can be opened.
+                tbStatus.Text = string.Format(Program.mainWnd.m_ResourceManager.GetString("TW_MSG7"));
                 DebugView.Out(error.Message + Environment.NewLine + error.StackTrace);
             }
         }

@@ -1,0 +1,292 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using NAudio.Wave;
+using NVRClient;
+using NVRClient.Server;
+using Xunit;
+
+/// <summary>
+/// Two-way audio from a live tile, the e-map (its button and the window messages the map sends the
+/// main window), InstantPlayer started from the camera menu and from the map, and the other menu
+/// items, against the recorder stand-in.
+/// </summary>
+[Collection("Client")]
+public class AppsTests : IDisposable
+{
+    readonly ClientFixture m_client;
+
+    public AppsTests(ClientFixture client)
+    {
+        m_client = client;
+        m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8, 30);
+    }
+
+    public void Dispose()
+    {
+        m_client.Run(() =>
+        {
+            if (Main.twForm != null)
+                Main.twForm.Close();
+            if (Main.liveOneForm != null)
+                Main.liveOneForm.Close();
+            Main.InstantPlayerExit();
+            Main.emapCtrl.bReady = false;
+        });
+        Select();
+    }
+
+    NVRClientMain Main
+    {
+        get { return m_client.Main; }
+    }
+
+    Server Local()
+    {
+        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
+    }
+
+    Camera Cam(int no)
+    {
+        return Local().cameras.First(c => c.No == no);
+    }
+
+    static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+    }
+
+    static object Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
+    }
+
+    string Res(string key)
+    {
+        return Main.m_ResourceManager.GetString(key);
+    }
+
+    /// <summary>
+    /// Ticks LocalServer's cameras numbered nos in the Site page's tree, the others unticked.
+    /// </summary>
+    void Select(params int[] nos)
+    {
+        m_client.Run(() =>
+        {
+            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
+            TreeNode server = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local());
+            foreach (TreeNode node in server.Nodes)
+                node.Checked = nos.Contains(((Camera)node.Tag).No);
+        });
+    }
+
+    /// <summary>
+    /// Opens the menu of control c at a point, as a right click there does, and clicks its item.
+    /// </summary>
+    static void MenuClick(Control c, System.Drawing.Point p, string item)
+    {
+        Cursor.Position = c.PointToScreen(p);
+        ContextMenuStrip menu = c.ContextMenuStrip;
+        menu.Show(c, p);
+        ToolStripItem mi = menu.Items[item];
+        bool bAvailable = mi.Available && mi.Enabled;
+        menu.Close();
+        Assert.True(bAvailable, item + " not offered");
+        mi.PerformClick();
+    }
+
+    /// <summary>
+    /// Sends the main window a message as the map does: wParam a string, lParam a number.
+    /// </summary>
+    void Send(int msg, string wParam, int lParam)
+    {
+        IntPtr w = wParam != null ? Marshal.StringToHGlobalAuto(wParam) : IntPtr.Zero;
+        try
+        {
+            m_client.Run(() =>
+            {
+                Message m = Message.Create(Main.Handle, msg, w, new IntPtr(lParam));
+                typeof(NVRClientMain).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Main, new object[] { m });
+            });
+        }
+        finally
+        {
+            Marshal.FreeHGlobal(w);
+        }
+    }
+
+    /// <summary>The bytes of sound the recorder stand-in's camera no played.</summary>
+    long TalkBytes(int no)
+    {
+        Type recorder = typeof(NetRS).Assembly.GetType("Recorder");
+        object r = recorder.GetMethod("Find").Invoke(null, new object[] { Local().IP, Local().Port });
+        return ((long[])Field(r, "TalkBytes"))[no - 1];
+    }
+
+    string TwowayStatus()
+    {
+        return m_client.Run(() => Main.twForm.Controls["tbStatus"].Text);
+    }
+
+    [Fact]
+    public void TwowayAudioFromATileOpensTheLinkSendsSoundAndClosesIt()
+    {
+        Select(1);
+        m_client.WaitUntil(() => Main.displayLive.Controls.OfType<LiveOne>().Any(t => t.camera == Cam(1)), 30);
+        m_client.Run(() => MenuClick(Main.displayLive.Controls.OfType<LiveOne>().Single(t => t.camera == Cam(1)), new System.Drawing.Point(20, 40), "tsmiTwoway"));
+        TwowayForm form = m_client.Run(() => Main.twForm);
+        Assert.True(m_client.Run(() => form.Visible));
+        // No microphone here (Mono has no Core Audio device list): the form says so.
+        Assert.Equal(Res("TW_MSG7"), TwowayStatus());
+
+        long played = TalkBytes(1);
+        m_client.Run(() => Call(form, "btnConnect_Click", null, EventArgs.Empty));
+        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG1"), Cam(1).Name)), 10);
+        m_client.Run(() => Call(form, "waveIn_DataAvailable", null, new WaveInEventArgs(new byte[1600], 1600)));
+        m_client.WaitUntil(() => TalkBytes(1) == played + 1600, 10);
+        m_client.Run(() => Call(form, "btnDisconnect_Click", null, EventArgs.Empty));
+        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG4"), Cam(1).Name)), 10);
+        // Closed, the link takes no more sound.
+        m_client.Run(() => Call(form, "waveIn_DataAvailable", null, new WaveInEventArgs(new byte[1600], 1600)));
+        System.Threading.Thread.Sleep(300);
+        Assert.Equal(played + 1600, TalkBytes(1));
+
+        // A camera without sound refuses the link.
+        m_client.Run(() => { form.SetCamera(Cam(3)); Call(form, "btnConnect_Click", null, EventArgs.Empty); });
+        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG2"), Cam(3).Name)), 10);
+        Assert.True(m_client.Run(() => ((Button)form.Controls["btnConnect"]).Enabled));
+        m_client.Run(() => form.Close());
+        Assert.Null(Main.twForm);
+    }
+
+    [Fact]
+    public void MapButtonShowsAndHidesTheMapAndExitEndsIt()
+    {
+        ToolStripButton button = (ToolStripButton)Field(Main, "tsBtnEmap");
+        ToolStripMenuItem item = (ToolStripMenuItem)Field(Main, "eMapToolStripMenuItem");
+        m_client.Run(() => button.PerformClick());
+        Assert.True(button.Checked && item.Checked && Main.emapCtrl.bShow);
+        // The map read the server list from the file it was given, which is not left behind.
+        Assert.False(File.Exists(Path.Combine(Main.NVR_REMOTEPATH, "ServerList_root.xml")));
+        m_client.Run(() => item.PerformClick());
+        Assert.False(button.Checked || item.Checked);
+
+        m_client.Run(() => button.PerformClick());
+        Send(4025, null, 0);
+        Assert.True(Main.emapCtrl.bReady);
+        m_client.Run(() => Main.EMapExit());
+        Assert.False(button.Checked || Main.emapCtrl.bShow || Main.emapCtrl.bReady);
+    }
+
+    [Fact]
+    public void MapMessagesSelectACameraWhoseFramesGoToTheMapAndUnselectIt()
+    {
+        Select();
+        Send(3030, null, 1);
+        Assert.True(Main.emapCtrl.bFix);
+        Send(3030, null, 0);
+        Assert.False(Main.emapCtrl.bFix);
+
+        Send(3031, "LocalServer", 6);
+        Assert.Equal("LocalServer", Main.emapCtrl.serverName);
+        Assert.Equal(6, Main.emapCtrl.cameraNo);
+        Assert.Equal(1UL << 5, m_client.Run(() => Local().ThirdMask));
+        // The recorder sends the camera's video; from its first I-frame on it goes to the map.
+        m_client.WaitUntil(() => !Main.emapCtrl.bChangedCamera, 10);
+
+        Send(3032, "LocalServer", 6);
+        Assert.Null(Main.emapCtrl.serverName);
+        Assert.Equal(0UL, m_client.Run(() => Local().ThirdMask));
+    }
+
+    [Fact]
+    public void MapMessagesOpenTheCameraWindowAndCloseIt()
+    {
+        Send(3033, "LocalServer;" + Cam(7).Name + ";50;60", 0);
+        m_client.WaitUntil(() => Main.liveOneForm != null && Main.liveOneForm.GetCamera() == Cam(7), 30);
+        Assert.Equal(new System.Drawing.Point(50, 60), m_client.Run(() => Main.liveOneForm.Location));
+        Assert.Equal(1UL << 6, m_client.Run(() => Local().ThirdMask));
+
+        ToolStripButton button = (ToolStripButton)Field(Main, "tsBtnEmap");
+        m_client.Run(() => button.Checked = true);
+        Send(4029, null, 0);
+        Assert.Null(Main.liveOneForm);
+        Assert.Equal(0UL, m_client.Run(() => Local().ThirdMask));
+        Assert.False(button.Checked);
+    }
+
+    /// <summary>
+    /// The InstantPlayer programs the client started and has not ended.
+    /// </summary>
+    List<Process> Players()
+    {
+        return m_client.Run(() => Main.m_listInstantPlayer.Where(p => !p.HasExited).ToList());
+    }
+
+    [Fact]
+    public void InstantPlayerPlaysTheCameraOfTheMenuAndOfTheMapAndEndsWithTheClient()
+    {
+        // The program's folder, as NVRClient.exe has it (the test host runs elsewhere).
+        string folder = Path.GetDirectoryName(new Uri(typeof(NVRClientMain).Assembly.CodeBase).LocalPath) + Path.DirectorySeparatorChar;
+        string saved = Main.NVR_PROGRAM_PATH;
+        Main.NVR_PROGRAM_PATH = folder;
+        try
+        {
+            PlayTheCameraOfTheMenuAndOfTheMap(folder);
+        }
+        finally
+        {
+            Main.NVR_PROGRAM_PATH = saved;
+        }
+    }
+
+    void PlayTheCameraOfTheMenuAndOfTheMap(string folder)
+    {
+        m_client.Run(() =>
+        {
+            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
+            TreeNode node = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local()).Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(2));
+            MenuClick(tree, new System.Drawing.Point(node.Bounds.X + 5, node.Bounds.Y + node.Bounds.Height / 2), "LM_MI_INSTANTPLAYER");
+        });
+        Process player = Players().Single();
+        Assert.Equal(folder + "InstantPlayer.exe", player.StartInfo.FileName);
+        string[] args = player.StartInfo.Arguments.Split(' ');
+        Assert.Equal(new[] { "Remote", "2", "127.0.0.1", Local().Port.ToString() }, args.Take(4));
+        Assert.Equal(new[] { "0", "root", "admin" }, args.Skip(6));
+        // It runs (and plays, PlayerTests) until the client ends it.
+        System.Threading.Thread.Sleep(2000);
+        Assert.False(player.HasExited);
+        m_client.Run(() => Main.InstantPlayerExit());
+        Assert.True(player.HasExited);
+
+        Send(4024, "LocalServer;" + Cam(3).Name + ";10;20", 0);
+        Assert.Equal("Remote 3 127.0.0.1 " + Local().Port + " 10 20 0 root admin", Players().Single().StartInfo.Arguments);
+        m_client.Run(() => Main.InstantPlayerExit());
+        Assert.Empty(Players());
+        // No camera of that name: nothing starts.
+        Send(4024, "LocalServer;nobody;10;20", 0);
+        Assert.Empty(Players());
+    }
+
+    [Fact]
+    public void MenuItemsOpenTheirPagesAndMissingProgramsAreReportedNotThrown()
+    {
+        m_client.Run(() => Call(Main, "backupToolStripMenuItem_Click", null, EventArgs.Empty));
+        Assert.Equal("Setup", Main.curMenu);
+        Assert.Equal("ClientGeneral", Field(Main, "m_strSelectedSetup"));
+        m_client.Run(() => Main.leftMenu1.SetBtnMenu("Site"));
+
+        m_client.Run(() => Call(Main, "eventViewerToolStripMenuItem_Click", null, EventArgs.Empty));
+        Assert.Equal(1, EventViewer.IsShowEventViewer());
+        m_client.Run(() => EventViewer.ShowEventViewer(0));
+
+        // The event viewer program, SystemInfo and the browser are not here.
+        foreach (string handler in new[] { "tsmiEventViewer_Click", "systemInfoToolStripMenuItem_Click", "tsBtnDALTALINLogo_Click" })
+            m_client.Run(() => Call(Main, handler, null, EventArgs.Empty));
+    }
+}
