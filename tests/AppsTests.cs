@@ -20,10 +20,13 @@ using Xunit;
 public class AppsTests : IDisposable
 {
     readonly ClientFixture m_client;
+    readonly string m_strLastScreen = Path.Combine(ClientFixture.DataRoot, "NVRClient", "LastScreen.xml");
+    readonly string m_strLastScreenSaved;
 
     public AppsTests(ClientFixture client)
     {
         m_client = client;
+        m_strLastScreenSaved = File.Exists(m_strLastScreen) ? File.ReadAllText(m_strLastScreen) : null;
         m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8, 30);
     }
 
@@ -39,6 +42,9 @@ public class AppsTests : IDisposable
             Main.emapCtrl.bReady = false;
         });
         Select();
+        if (m_strLastScreenSaved != null)
+            File.WriteAllText(m_strLastScreen, m_strLastScreenSaved);
+        m_client.Run(() => { Main.setup.lastScreen = new LastScreenXml().LoadLastScreen(); });
     }
 
     NVRClientMain Main
