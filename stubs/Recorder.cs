@@ -152,6 +152,9 @@ internal partial class Recorder
                         s.Reply(Concat(Encoding.ASCII.GetBytes(code), File.ReadAllBytes(path)));
                 }
                 break;
+            case "1217": OnTwowayCommand(s, code, cmd); break;  // two-way audio: open (Recorder.Twoway.cs)
+            case "1218": OnTwowayCommand(s, code, cmd); break;  // sound
+            case "1219": OnTwowayCommand(s, code, cmd); break;  // close
             case "1213":
             case "1216":
             case "1221":
@@ -176,9 +179,6 @@ internal partial class Recorder
             case "1204": AnswerResolutions(s); break;           // camera resolutions (Recorder.Site.cs)
             case "1205": AnswerScheduleTypes(s); break;         // record types
             case "1209": AnswerCameraStates(s, arg); break;     // camera states: 1209, or 1211 for "0"
-            case "1217": OnTwowayCommand(s, code, cmd); break;  // two-way audio: open (Recorder.Twoway.cs)
-            case "1218": OnTwowayCommand(s, code, cmd); break;  // sound
-            case "1219": OnTwowayCommand(s, code, cmd); break;  // close
             case "3001":
             case "3002":
             case "3101":

@@ -78,10 +78,10 @@ namespace NVRClient
             this.Controls.Add(panelButtons);
 
             InitSitePage();
+            InitAppsMenu();
             InitSearchPage();
             InitPtzPage();
             InitSetupPage();
-            InitAppsMenu();
             ShowPage("Site");
         }
 
