@@ -23,7 +23,7 @@ internal partial class Recorder
         lock (this)
         {
             Session talker = m_talkers[no - 1];
-            if (talker != null && !talker.Link.Holds(talker))
+            if (talker != null && !talker.Link.IsOpen(talker))
                 talker = m_talkers[no - 1] = null;
             if (code == "1217")
             {
@@ -48,16 +48,5 @@ internal partial class Recorder
                 s.Reply(Encoding.ASCII.GetBytes(string.Format("1219{0:00},0", no)));
             }
         }
-    }
-}
-
-internal partial class SdkLink
-{
-    /// <summary>
-    /// True while the connection s is open.
-    /// </summary>
-    public bool Holds(Session s)
-    {
-        return Find(s.Sock) == s;
     }
 }

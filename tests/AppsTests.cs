@@ -226,6 +226,23 @@ public class AppsTests : IDisposable
         Assert.False(button.Checked);
     }
 
+    /// <summary>The recorder stand-in's alarm outputs (bit No-1).</summary>
+    ulong AlarmOutputs()
+    {
+        Type recorder = typeof(NetRS).Assembly.GetType("Recorder");
+        object r = recorder.GetMethod("Find").Invoke(null, new object[] { Local().IP, Local().Port });
+        return (ulong)Field(r, "m_alarmOutputs");
+    }
+
+    [Fact]
+    public void MapAlarmMessagesSwitchTheCamerasAlarmOutput()
+    {
+        Send(4027, "LocalServer;" + Cam(4).Name, 0);
+        m_client.WaitUntil(() => (AlarmOutputs() & 0x8) != 0, 10);
+        Send(4028, "LocalServer;" + Cam(4).Name, 0);
+        m_client.WaitUntil(() => (AlarmOutputs() & 0x8) == 0, 10);
+    }
+
     /// <summary>
     /// The InstantPlayer programs the client started and has not ended.
     /// </summary>
