@@ -152,6 +152,9 @@ internal partial class Recorder
                         s.Reply(Concat(Encoding.ASCII.GetBytes(code), File.ReadAllBytes(path)));
                 }
                 break;
+            case "1217": OnTwowayCommand(s, code, cmd); break;  // two-way audio: open (Recorder.Twoway.cs)
+            case "1218": OnTwowayCommand(s, code, cmd); break;  // sound
+            case "1219": OnTwowayCommand(s, code, cmd); break;  // close
             case "1213":
             case "1216":
             case "1221":

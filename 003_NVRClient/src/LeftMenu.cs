@@ -78,6 +78,7 @@ namespace NVRClient
             this.Controls.Add(panelButtons);
 
             InitSitePage();
+            InitAppsMenu();
             InitSearchPage();
             InitPtzPage();
             InitSetupPage();
