@@ -21,7 +21,10 @@ public class ClientFixture : IDisposable
     public static readonly string DataRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix");
     static readonly string OutDir = Path.GetDirectoryName(new Uri(typeof(ClientFixture).Assembly.CodeBase).LocalPath);
     readonly string m_strUsersFile = Path.Combine(DataRoot, "NVRClient", "Users.xml");
+    // The client's own backup of Users.xml, which it restores at a start without one.
+    readonly string m_strUsersCopy = Path.Combine(DataRoot, "Backup", "Client", "Users.xml");
     readonly string m_strUsersBackup;
+    readonly string m_strUsersCopyBackup;
     readonly Thread m_uiThread;
 
     public NVRClientMain Main { get { return Program.mainWnd; } }
@@ -30,6 +33,7 @@ public class ClientFixture : IDisposable
     {
         InstallData(Path.Combine(OutDir, "data"), DataRoot);
         m_strUsersBackup = File.Exists(m_strUsersFile) ? File.ReadAllText(m_strUsersFile) : null;
+        m_strUsersCopyBackup = File.Exists(m_strUsersCopy) ? File.ReadAllText(m_strUsersCopy) : null;
         File.WriteAllText(m_strUsersFile,
             "<Users><User><ID>root</ID><PW>admin</PW><AutoLogin>True</AutoLogin>" +
             "<ServerAccount><Name>LocalServer</Name><ID>root</ID><PW>admin</PW></ServerAccount></User></Users>");
@@ -123,10 +127,16 @@ public class ClientFixture : IDisposable
 
     public void Dispose()
     {
-        if (m_strUsersBackup != null)
-            File.WriteAllText(m_strUsersFile, m_strUsersBackup);
+        Restore(m_strUsersFile, m_strUsersBackup);
+        Restore(m_strUsersCopy, m_strUsersCopyBackup);
+    }
+
+    static void Restore(string strFile, string strText)
+    {
+        if (strText != null)
+            File.WriteAllText(strFile, strText);
         else
-            File.Delete(m_strUsersFile);
+            File.Delete(strFile);
     }
 }
 
