@@ -27,7 +27,7 @@ public class AppsTests : IDisposable
     {
         m_client = client;
         m_strLastScreenSaved = File.Exists(m_strLastScreen) ? File.ReadAllText(m_strLastScreen) : null;
-        m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8, 30);
+        m_client.WaitUntil(() => m_client.Local() != null && m_client.Local().bConnected && m_client.Local().cameras != null && m_client.Local().cameras.Count >= 8, 30);
     }
 
     public void Dispose()
@@ -41,7 +41,7 @@ public class AppsTests : IDisposable
             Main.InstantPlayerExit();
             Main.emapCtrl.bReady = false;
         });
-        Select();
+        m_client.Select();
         if (m_strLastScreenSaved != null)
             File.WriteAllText(m_strLastScreen, m_strLastScreenSaved);
         m_client.Run(() => { Main.setup.lastScreen = new LastScreenXml().LoadLastScreen(); });
@@ -52,43 +52,9 @@ public class AppsTests : IDisposable
         get { return m_client.Main; }
     }
 
-    Server Local()
-    {
-        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
-    }
-
-    Camera Cam(int no)
-    {
-        return Local().cameras.First(c => c.No == no);
-    }
-
-    static object Call(object target, string method, params object[] args)
-    {
-        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
-    }
-
-    static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
-    }
-
     string Res(string key)
     {
         return Main.m_ResourceManager.GetString(key);
-    }
-
-    /// <summary>
-    /// Ticks LocalServer's cameras numbered nos in the Site page's tree, the others unticked.
-    /// </summary>
-    void Select(params int[] nos)
-    {
-        m_client.Run(() =>
-        {
-            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
-            TreeNode server = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local());
-            foreach (TreeNode node in server.Nodes)
-                node.Checked = nos.Contains(((Camera)node.Tag).No);
-        });
     }
 
     /// <summary>
@@ -130,8 +96,8 @@ public class AppsTests : IDisposable
     long TalkBytes(int no)
     {
         Type recorder = typeof(NetRS).Assembly.GetType("Recorder");
-        object r = recorder.GetMethod("Find").Invoke(null, new object[] { Local().IP, Local().Port });
-        return ((long[])Field(r, "TalkBytes"))[no - 1];
+        object r = recorder.GetMethod("Find").Invoke(null, new object[] { m_client.Local().IP, m_client.Local().Port });
+        return ((long[])ClientFixture.Field(r, "TalkBytes"))[no - 1];
     }
 
     string TwowayStatus()
@@ -142,29 +108,29 @@ public class AppsTests : IDisposable
     [Fact]
     public void TwowayAudioFromATileOpensTheLinkSendsSoundAndClosesIt()
     {
-        Select(1);
-        m_client.WaitUntil(() => Main.displayLive.Controls.OfType<LiveOne>().Any(t => t.camera == Cam(1)), 30);
-        m_client.Run(() => MenuClick(Main.displayLive.Controls.OfType<LiveOne>().Single(t => t.camera == Cam(1)), new System.Drawing.Point(20, 40), "tsmiTwoway"));
+        m_client.Select(1);
+        m_client.WaitUntil(() => Main.displayLive.Controls.OfType<LiveOne>().Any(t => t.camera == m_client.Cam(1)), 30);
+        m_client.Run(() => MenuClick(Main.displayLive.Controls.OfType<LiveOne>().Single(t => t.camera == m_client.Cam(1)), new System.Drawing.Point(20, 40), "tsmiTwoway"));
         TwowayForm form = m_client.Run(() => Main.twForm);
         Assert.True(m_client.Run(() => form.Visible));
         // No microphone here (Mono has no Core Audio device list): the form says so.
         Assert.Equal(Res("TW_MSG7"), TwowayStatus());
 
         long played = TalkBytes(1);
-        m_client.Run(() => Call(form, "btnConnect_Click", null, EventArgs.Empty));
-        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG1"), Cam(1).Name)), 10);
-        m_client.Run(() => Call(form, "waveIn_DataAvailable", null, new WaveInEventArgs(new byte[1600], 1600)));
+        m_client.Run(() => ClientFixture.Call(form, "btnConnect_Click", null, EventArgs.Empty));
+        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG1"), m_client.Cam(1).Name)), 10);
+        m_client.Run(() => ClientFixture.Call(form, "waveIn_DataAvailable", null, new WaveInEventArgs(new byte[1600], 1600)));
         m_client.WaitUntil(() => TalkBytes(1) == played + 1600, 10);
-        m_client.Run(() => Call(form, "btnDisconnect_Click", null, EventArgs.Empty));
-        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG4"), Cam(1).Name)), 10);
+        m_client.Run(() => ClientFixture.Call(form, "btnDisconnect_Click", null, EventArgs.Empty));
+        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG4"), m_client.Cam(1).Name)), 10);
         // Closed, the link takes no more sound.
-        m_client.Run(() => Call(form, "waveIn_DataAvailable", null, new WaveInEventArgs(new byte[1600], 1600)));
+        m_client.Run(() => ClientFixture.Call(form, "waveIn_DataAvailable", null, new WaveInEventArgs(new byte[1600], 1600)));
         System.Threading.Thread.Sleep(300);
         Assert.Equal(played + 1600, TalkBytes(1));
 
         // A camera without sound refuses the link.
-        m_client.Run(() => { form.SetCamera(Cam(3)); Call(form, "btnConnect_Click", null, EventArgs.Empty); });
-        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG2"), Cam(3).Name)), 10);
+        m_client.Run(() => { form.SetCamera(m_client.Cam(3)); ClientFixture.Call(form, "btnConnect_Click", null, EventArgs.Empty); });
+        m_client.WaitUntil(() => TwowayStatus().StartsWith(string.Format(Res("TW_MSG2"), m_client.Cam(3).Name)), 10);
         Assert.True(m_client.Run(() => ((Button)form.Controls["btnConnect"]).Enabled));
         m_client.Run(() => form.Close());
         Assert.Null(Main.twForm);
@@ -173,8 +139,8 @@ public class AppsTests : IDisposable
     [Fact]
     public void MapButtonShowsAndHidesTheMapAndExitEndsIt()
     {
-        ToolStripButton button = (ToolStripButton)Field(Main, "tsBtnEmap");
-        ToolStripMenuItem item = (ToolStripMenuItem)Field(Main, "eMapToolStripMenuItem");
+        ToolStripButton button = (ToolStripButton)ClientFixture.Field(Main, "tsBtnEmap");
+        ToolStripMenuItem item = (ToolStripMenuItem)ClientFixture.Field(Main, "eMapToolStripMenuItem");
         m_client.Run(() => button.PerformClick());
         Assert.True(button.Checked && item.Checked && Main.emapCtrl.bShow);
         // The map read the server list from the file it was given, which is not left behind.
@@ -192,7 +158,7 @@ public class AppsTests : IDisposable
     [Fact]
     public void MapMessagesSelectACameraWhoseFramesGoToTheMapAndUnselectIt()
     {
-        Select();
+        m_client.Select();
         Send(3030, null, 1);
         Assert.True(Main.emapCtrl.bFix);
         Send(3030, null, 0);
@@ -201,28 +167,28 @@ public class AppsTests : IDisposable
         Send(3031, "LocalServer", 6);
         Assert.Equal("LocalServer", Main.emapCtrl.serverName);
         Assert.Equal(6, Main.emapCtrl.cameraNo);
-        Assert.Equal(1UL << 5, m_client.Run(() => Local().ThirdMask));
+        Assert.Equal(1UL << 5, m_client.Run(() => m_client.Local().ThirdMask));
         // The recorder sends the camera's video; from its first I-frame on it goes to the map.
         m_client.WaitUntil(() => !Main.emapCtrl.bChangedCamera, 10);
 
         Send(3032, "LocalServer", 6);
         Assert.Null(Main.emapCtrl.serverName);
-        Assert.Equal(0UL, m_client.Run(() => Local().ThirdMask));
+        Assert.Equal(0UL, m_client.Run(() => m_client.Local().ThirdMask));
     }
 
     [Fact]
     public void MapMessagesOpenTheCameraWindowAndCloseIt()
     {
-        Send(3033, "LocalServer;" + Cam(7).Name + ";50;60", 0);
-        m_client.WaitUntil(() => Main.liveOneForm != null && Main.liveOneForm.GetCamera() == Cam(7), 30);
+        Send(3033, "LocalServer;" + m_client.Cam(7).Name + ";50;60", 0);
+        m_client.WaitUntil(() => Main.liveOneForm != null && Main.liveOneForm.GetCamera() == m_client.Cam(7), 30);
         Assert.Equal(new System.Drawing.Point(50, 60), m_client.Run(() => Main.liveOneForm.Location));
-        Assert.Equal(1UL << 6, m_client.Run(() => Local().ThirdMask));
+        Assert.Equal(1UL << 6, m_client.Run(() => m_client.Local().ThirdMask));
 
-        ToolStripButton button = (ToolStripButton)Field(Main, "tsBtnEmap");
+        ToolStripButton button = (ToolStripButton)ClientFixture.Field(Main, "tsBtnEmap");
         m_client.Run(() => button.Checked = true);
         Send(4029, null, 0);
         Assert.Null(Main.liveOneForm);
-        Assert.Equal(0UL, m_client.Run(() => Local().ThirdMask));
+        Assert.Equal(0UL, m_client.Run(() => m_client.Local().ThirdMask));
         Assert.False(button.Checked);
     }
 
@@ -230,16 +196,16 @@ public class AppsTests : IDisposable
     ulong AlarmOutputs()
     {
         Type recorder = typeof(NetRS).Assembly.GetType("Recorder");
-        object r = recorder.GetMethod("Find").Invoke(null, new object[] { Local().IP, Local().Port });
-        return (ulong)Field(r, "m_alarmOutputs");
+        object r = recorder.GetMethod("Find").Invoke(null, new object[] { m_client.Local().IP, m_client.Local().Port });
+        return (ulong)ClientFixture.Field(r, "m_alarmOutputs");
     }
 
     [Fact]
     public void MapAlarmMessagesSwitchTheCamerasAlarmOutput()
     {
-        Send(4027, "LocalServer;" + Cam(4).Name, 0);
+        Send(4027, "LocalServer;" + m_client.Cam(4).Name, 0);
         m_client.WaitUntil(() => (AlarmOutputs() & 0x8) != 0, 10);
-        Send(4028, "LocalServer;" + Cam(4).Name, 0);
+        Send(4028, "LocalServer;" + m_client.Cam(4).Name, 0);
         m_client.WaitUntil(() => (AlarmOutputs() & 0x8) == 0, 10);
     }
 
@@ -273,13 +239,13 @@ public class AppsTests : IDisposable
         m_client.Run(() =>
         {
             TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
-            TreeNode node = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local()).Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(2));
+            TreeNode node = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == m_client.Local()).Nodes.Cast<TreeNode>().Single(n => n.Tag == m_client.Cam(2));
             MenuClick(tree, new System.Drawing.Point(node.Bounds.X + 5, node.Bounds.Y + node.Bounds.Height / 2), "LM_MI_INSTANTPLAYER");
         });
         Process player = Players().Single();
         Assert.Equal(folder + "InstantPlayer.exe", player.StartInfo.FileName);
         string[] args = player.StartInfo.Arguments.Split(' ');
-        Assert.Equal(new[] { "Remote", "2", "127.0.0.1", Local().Port.ToString() }, args.Take(4));
+        Assert.Equal(new[] { "Remote", "2", "127.0.0.1", m_client.Local().Port.ToString() }, args.Take(4));
         Assert.Equal(new[] { "0", "root", "admin" }, args.Skip(6));
         // It runs (and plays, PlayerTests) until the client ends it.
         System.Threading.Thread.Sleep(2000);
@@ -287,8 +253,8 @@ public class AppsTests : IDisposable
         m_client.Run(() => Main.InstantPlayerExit());
         Assert.True(player.HasExited);
 
-        Send(4024, "LocalServer;" + Cam(3).Name + ";10;20", 0);
-        Assert.Equal("Remote 3 127.0.0.1 " + Local().Port + " 10 20 0 root admin", Players().Single().StartInfo.Arguments);
+        Send(4024, "LocalServer;" + m_client.Cam(3).Name + ";10;20", 0);
+        Assert.Equal("Remote 3 127.0.0.1 " + m_client.Local().Port + " 10 20 0 root admin", Players().Single().StartInfo.Arguments);
         m_client.Run(() => Main.InstantPlayerExit());
         Assert.Empty(Players());
         // No camera of that name: nothing starts.
@@ -299,17 +265,17 @@ public class AppsTests : IDisposable
     [Fact]
     public void MenuItemsOpenTheirPagesAndMissingProgramsAreReportedNotThrown()
     {
-        m_client.Run(() => Call(Main, "backupToolStripMenuItem_Click", null, EventArgs.Empty));
+        m_client.Run(() => ClientFixture.Call(Main, "backupToolStripMenuItem_Click", null, EventArgs.Empty));
         Assert.Equal("Setup", Main.curMenu);
-        Assert.Equal("ClientGeneral", Field(Main, "m_strSelectedSetup"));
+        Assert.Equal("ClientGeneral", ClientFixture.Field(Main, "m_strSelectedSetup"));
         m_client.Run(() => Main.leftMenu1.SetBtnMenu("Site"));
 
-        m_client.Run(() => Call(Main, "eventViewerToolStripMenuItem_Click", null, EventArgs.Empty));
+        m_client.Run(() => ClientFixture.Call(Main, "eventViewerToolStripMenuItem_Click", null, EventArgs.Empty));
         Assert.Equal(1, EventViewer.IsShowEventViewer());
         m_client.Run(() => EventViewer.ShowEventViewer(0));
 
         // The event viewer program, SystemInfo and the browser are not here.
         foreach (string handler in new[] { "tsmiEventViewer_Click", "systemInfoToolStripMenuItem_Click", "tsBtnDALTALINLogo_Click" })
-            m_client.Run(() => Call(Main, handler, null, EventArgs.Empty));
+            m_client.Run(() => ClientFixture.Call(Main, handler, null, EventArgs.Empty));
     }
 }

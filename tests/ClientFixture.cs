@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using NVRClient;
+using NVRClient.Server;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -107,6 +108,44 @@ public class ClientFixture : IDisposable
             Thread.Sleep(100);
         }
         Assert.True(false, "timed out " + strError);
+    }
+
+    /// <summary>The recorder stand-in on 127.0.0.1:7500 in the server list.</summary>
+    public Server Local()
+    {
+        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
+    }
+
+    public Camera Cam(int no)
+    {
+        return Local().cameras.First(c => c.No == no);
+    }
+
+    /// <summary>
+    /// Unticks LocalServer's cameras in the Site page's tree, then ticks the cameras numbered nos
+    /// in that order (so they take the places 0, 1, ...).
+    /// </summary>
+    public void Select(params int[] nos)
+    {
+        Run(() =>
+        {
+            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
+            TreeNode server = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local());
+            foreach (TreeNode node in server.Nodes)
+                node.Checked = false;
+            foreach (int no in nos)
+                server.Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(no)).Checked = true;
+        });
+    }
+
+    public static object Call(object target, string method, params object[] args)
+    {
+        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+    }
+
+    public static object Field(object target, string name)
+    {
+        return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(target);
     }
 
     /// <summary>

@@ -23,9 +23,9 @@ public class EventsTests : IDisposable
     public EventsTests(ClientFixture client)
     {
         m_client = client;
-        m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8, 30);
+        m_client.WaitUntil(() => m_client.Local() != null && m_client.Local().bConnected && m_client.Local().cameras != null && m_client.Local().cameras.Count >= 8, 30);
         string dir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(EventsTests).Assembly.CodeBase).LocalPath), "recorder");
-        m_strPlan = Path.Combine(dir, "127.0.0.1_" + Local().Port, "liveevents.txt");
+        m_strPlan = Path.Combine(dir, "127.0.0.1_" + m_client.Local().Port, "liveevents.txt");
         m_strPlanSaved = File.ReadAllText(Path.Combine(dir, "liveevents.txt"));
         Plan("");
     }
@@ -39,7 +39,7 @@ public class EventsTests : IDisposable
             Main.SetEventPopupClosed(false);
             Main.eventForm.Hide();
             EventViewer.ShowEventViewer(0);
-            foreach (TreeNode node in Tree().Nodes.Cast<TreeNode>().Single(n => n.Tag == Local()).Nodes)
+            foreach (TreeNode node in Tree().Nodes.Cast<TreeNode>().Single(n => n.Tag == m_client.Local()).Nodes)
                 node.Checked = false;
         });
     }
@@ -49,16 +49,6 @@ public class EventsTests : IDisposable
         get { return m_client.Main; }
     }
 
-    Server Local()
-    {
-        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
-    }
-
-    Camera Cam(int no)
-    {
-        return Local().cameras.First(c => c.No == no);
-    }
-
     TreeView Tree()
     {
         return (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
@@ -66,12 +56,7 @@ public class EventsTests : IDisposable
 
     TreeNode Node(int no)
     {
-        return Tree().Nodes.Cast<TreeNode>().Single(n => n.Tag == Local()).Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(no));
-    }
-
-    static object Field(object target, string name)
-    {
-        return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+        return Tree().Nodes.Cast<TreeNode>().Single(n => n.Tag == m_client.Local()).Nodes.Cast<TreeNode>().Single(n => n.Tag == m_client.Cam(no));
     }
 
     /// <summary>
@@ -104,7 +89,7 @@ public class EventsTests : IDisposable
 
     LiveOne Tile(int no)
     {
-        return Main.displayLive.Controls.OfType<LiveOne>().FirstOrDefault(t => t.Visible && t.camera == Cam(no));
+        return Main.displayLive.Controls.OfType<LiveOne>().FirstOrDefault(t => t.Visible && t.camera == m_client.Cam(no));
     }
 
     string[][] ViewerRows()
@@ -125,7 +110,7 @@ public class EventsTests : IDisposable
         {
             TreeNode node = Node(no);
             Cursor.Position = Tree().PointToScreen(new System.Drawing.Point(node.Bounds.X + 4, node.Bounds.Y + node.Bounds.Height / 2));
-            ContextMenuStrip menu = (ContextMenuStrip)Field(Main.leftMenu1, "cmsServer");
+            ContextMenuStrip menu = (ContextMenuStrip)ClientFixture.Field(Main.leftMenu1, "cmsServer");
             menu.Show(Tree(), Tree().PointToClient(Cursor.Position));
             ToolStripMenuItem item = (ToolStripMenuItem)menu.Items["LM_MI_ALARM"];
             Assert.True(item.Visible && item.Enabled);
@@ -149,7 +134,7 @@ public class EventsTests : IDisposable
         Main.netCmd.Event_ReceivedData += handler;
         try
         {
-            m_client.Run(() => Main.netCmd.Send_RelayCommand(Local(), "12090"));
+            m_client.Run(() => Main.netCmd.Send_RelayCommand(m_client.Local(), "12090"));
             m_client.WaitUntil(() => packet != null, 10);
         }
         finally
@@ -168,7 +153,7 @@ public class EventsTests : IDisposable
         ShowFirstFour();
         m_client.Run(() =>
         {
-            ToolStripMenuItem eventList = (ToolStripMenuItem)Field(Main, "eventListToolStripMenuItem");
+            ToolStripMenuItem eventList = (ToolStripMenuItem)ClientFixture.Field(Main, "eventListToolStripMenuItem");
             eventList.PerformClick();
         });
         Assert.Equal(1, m_client.Run(() => EventViewer.IsShowEventViewer()));
@@ -176,29 +161,29 @@ public class EventsTests : IDisposable
         // The sensor input of camera 2 every 4 seconds, on for 2.
         Plan("2 S 4 0 2");
         m_client.WaitUntil(() => Node(2).ImageIndex == 1 && Tile(2).nEvent > 0 && Tile(2).Controls["lbTitle"].Text.Contains("[Sensor]"), 10);
-        m_client.WaitUntil(() => ViewerRows().Any(r => r[0] == "Sensor" && r[1] == "LocalServer" && r[2] == Cam(2).Name), 10);
+        m_client.WaitUntil(() => ViewerRows().Any(r => r[0] == "Sensor" && r[1] == "LocalServer" && r[2] == m_client.Cam(2).Name), 10);
         // The event's end clears the tree's icon.
         m_client.WaitUntil(() => Node(2).ImageIndex == 0, 10);
-        Assert.DoesNotContain(ViewerRows(), r => r[2] != Cam(2).Name);
+        Assert.DoesNotContain(ViewerRows(), r => r[2] != m_client.Cam(2).Name);
     }
 
     [Fact]
     public void TheEmergencyButtonSwitchesTheRecordersEmergencyRecordingAndShowsItsState()
     {
-        ToolStripButton button = m_client.Run(() => (ToolStripButton)Field(Main, "tsBtnEmergency"));
-        ToolStripLabel notice = m_client.Run(() => (ToolStripLabel)Field(Main, "toolStripAlertLabel"));
+        ToolStripButton button = m_client.Run(() => (ToolStripButton)ClientFixture.Field(Main, "tsBtnEmergency"));
+        ToolStripLabel notice = m_client.Run(() => (ToolStripLabel)ClientFixture.Field(Main, "toolStripAlertLabel"));
         m_client.Run(() =>
         {
             button.PerformClick();
             // What the cameras record from now on comes from the recorder's camera states.
-            foreach (Camera c in Local().cameras)
+            foreach (Camera c in m_client.Local().cameras)
                 c.Emergency = false;
         });
-        m_client.WaitUntil(() => button.Checked && Local().cameras.All(c => c.Emergency) && notice.Text == "Emergency recording on", 10);
+        m_client.WaitUntil(() => button.Checked && m_client.Local().cameras.All(c => c.Emergency) && notice.Text == "Emergency recording on", 10);
         Assert.All(CameraStates().Skip(1).Take(8), state => Assert.Equal(0x08, state & 0x08));
 
         m_client.Run(() => button.PerformClick());
-        m_client.WaitUntil(() => !button.Checked && Local().cameras.All(c => !c.Emergency) && notice.Text == "Emergency recording off", 10);
+        m_client.WaitUntil(() => !button.Checked && m_client.Local().cameras.All(c => !c.Emergency) && notice.Text == "Emergency recording off", 10);
         Assert.All(CameraStates().Skip(1).Take(8), state => Assert.Equal(0, state & 0x08));
         // The one-second tick keeps the button as the cameras' states are.
         System.Threading.Thread.Sleep(1500);
@@ -235,7 +220,7 @@ public class EventsTests : IDisposable
         Assert.False(m_client.Run(() => Main.eventForm.Visible));
 
         m_client.Run(() => Main.setup.bEventPopupEn = true);
-        m_client.WaitUntil(() => Main.eventForm.Visible && Main.eventForm.IsCamera(Cam(1)), 10);
+        m_client.WaitUntil(() => Main.eventForm.Visible && Main.eventForm.IsCamera(m_client.Cam(1)), 10);
 
         // Closed by the user, it stays away.
         m_client.Run(() => Main.eventForm.Close());
@@ -252,21 +237,21 @@ public class EventsTests : IDisposable
             Main.setup.bEventPopupEn = true;
             Main.SetEventPopupClosed(false);
             Main.setup.nEventPopupTtime = 5;
-            Cam(4).nVideoLossState = 0;
+            m_client.Cam(4).nVideoLossState = 0;
         });
         // Camera 4 without video for 3 seconds of every 6.
         Plan("4 L 6 0 3");
-        m_client.WaitUntil(() => Cam(4).bVideoLoss && !Cam(4).Connected, 10);
+        m_client.WaitUntil(() => m_client.Cam(4).bVideoLoss && !m_client.Cam(4).Connected, 10);
         // The first loss since the client connected does not pop up.
-        Assert.Equal(-1, m_client.Run(() => Cam(4).nVideoLossState));
-        Assert.False(m_client.Run(() => Main.eventForm.IsCamera(Cam(4))));
+        Assert.Equal(-1, m_client.Run(() => m_client.Cam(4).nVideoLossState));
+        Assert.False(m_client.Run(() => Main.eventForm.IsCamera(m_client.Cam(4))));
 
-        m_client.WaitUntil(() => !Cam(4).bVideoLoss && Cam(4).Connected, 10);
-        Assert.Equal(1, m_client.Run(() => Cam(4).nVideoLossState));
+        m_client.WaitUntil(() => !m_client.Cam(4).bVideoLoss && m_client.Cam(4).Connected, 10);
+        Assert.Equal(1, m_client.Run(() => m_client.Cam(4).nVideoLossState));
         // The recorder sends frames again.
         m_client.WaitUntil(() => Tile(4).getfpsCount() > 0, 10);
 
-        m_client.WaitUntil(() => Cam(4).bVideoLoss && Main.eventForm.Visible && Main.eventForm.IsCamera(Cam(4)), 10);
+        m_client.WaitUntil(() => m_client.Cam(4).bVideoLoss && Main.eventForm.Visible && Main.eventForm.IsCamera(m_client.Cam(4)), 10);
         m_client.WaitUntil(() => Tile(4).getfpsCount() == 0, 5);
     }
 }

@@ -25,12 +25,12 @@ public class LiveTests : IDisposable
     {
         m_client = client;
         m_strLastScreenSaved = File.Exists(m_strLastScreen) ? File.ReadAllText(m_strLastScreen) : null;
-        m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8, 30);
+        m_client.WaitUntil(() => m_client.Local() != null && m_client.Local().bConnected && m_client.Local().cameras != null && m_client.Local().cameras.Count >= 8, 30);
     }
 
     public void Dispose()
     {
-        Select();
+        m_client.Select();
         if (m_strLastScreenSaved != null)
             File.WriteAllText(m_strLastScreen, m_strLastScreenSaved);
         m_client.Run(() => { Main.setup.lastScreen = new LastScreenXml().LoadLastScreen(); });
@@ -41,45 +41,13 @@ public class LiveTests : IDisposable
         get { return m_client.Main; }
     }
 
-    Server Local()
-    {
-        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
-    }
-
-    Camera Cam(int no)
-    {
-        return Local().cameras.First(c => c.No == no);
-    }
-
-    static object Call(object target, string method, params object[] args)
-    {
-        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
-    }
-
-    /// <summary>
-    /// Unticks LocalServer's cameras in the Site page's tree, then ticks the cameras numbered nos
-    /// in that order (so they take the places 0, 1, ...).
-    /// </summary>
-    void Select(params int[] nos)
-    {
-        m_client.Run(() =>
-        {
-            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
-            TreeNode server = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local());
-            foreach (TreeNode node in server.Nodes)
-                node.Checked = false;
-            foreach (int no in nos)
-                server.Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(no)).Checked = true;
-        });
-    }
-
     /// <summary>
     /// What the main window does with the last screen at the next start (its one-second tick
     /// loads it), with last in place of LastScreen.xml.
     /// </summary>
     void Restart(LastScreen last)
     {
-        Select();
+        m_client.Select();
         m_client.Run(() =>
         {
             // A new main window and live view: no layout yet.
@@ -101,7 +69,7 @@ public class LiveTests : IDisposable
         m_client.Run(() =>
         {
             object button = typeof(NVRClientMain).GetField("tsb" + nTiles + "View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main);
-            Call(Main, "tsbViewMode_Click", button, EventArgs.Empty);
+            ClientFixture.Call(Main, "tsbViewMode_Click", button, EventArgs.Empty);
         });
     }
 
@@ -126,36 +94,36 @@ public class LiveTests : IDisposable
 
     bool ShowsVideo(params int[] nos)
     {
-        return nos.All(no => Tile(Cam(no)) != null && Tile(Cam(no)).Visible && Tile(Cam(no)).getfpsCount() > 0 && Tile(Cam(no)).GetshowNoVideo() == 1);
+        return nos.All(no => Tile(m_client.Cam(no)) != null && Tile(m_client.Cam(no)).Visible && Tile(m_client.Cam(no)).getfpsCount() > 0 && Tile(m_client.Cam(no)).GetshowNoVideo() == 1);
     }
 
     [Fact]
     public void TickedCamerasShowTheirLiveVideoWithTheirNames()
     {
-        Select(1, 2, 3, 4);
+        m_client.Select(1, 2, 3, 4);
         FirstPage(4);
         m_client.WaitUntil(() => ShowsVideo(1, 2, 3, 4), 30);
-        Assert.Equal(0xFUL, m_client.Run(() => Local().FirstMask));
+        Assert.Equal(0xFUL, m_client.Run(() => m_client.Local().FirstMask));
         foreach (int no in new[] { 1, 2, 3, 4 })
-            Assert.Contains(Cam(no).Name, m_client.Run(() => Tile(Cam(no)).Controls["lbTitle"].Text));
+            Assert.Contains(m_client.Cam(no).Name, m_client.Run(() => Tile(m_client.Cam(no)).Controls["lbTitle"].Text));
 
         // Unticked, a camera's tile is empty and the recorder stops sending it.
-        Select(1, 2);
-        m_client.WaitUntil(() => Tile(Cam(3)) == null && Local().FirstMask == 0x3UL && ShowsVideo(1, 2), 30);
+        m_client.Select(1, 2);
+        m_client.WaitUntil(() => Tile(m_client.Cam(3)) == null && m_client.Local().FirstMask == 0x3UL && ShowsVideo(1, 2), 30);
     }
 
     [Fact]
     public void LayoutsPageThroughTheCamerasAndSelectTheirChannels()
     {
-        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        m_client.Select(1, 2, 3, 4, 5, 6, 7, 8);
         FirstPage(4);
         Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
-        Assert.Equal(0x0FUL, m_client.Run(() => Local().FirstMask));
+        Assert.Equal(0x0FUL, m_client.Run(() => m_client.Local().FirstMask));
 
         // The current layout again: the next page, then (no camera further on) the first again.
         ClickLayout(4);
         Assert.Equal(new[] { 5, 6, 7, 8 }, ShownCameras());
-        Assert.Equal(0xF0UL, m_client.Run(() => Local().FirstMask));
+        Assert.Equal(0xF0UL, m_client.Run(() => m_client.Local().FirstMask));
         ClickLayout(4);
         Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
         m_client.WaitUntil(() => ShowsVideo(1, 2, 3, 4), 30);
@@ -163,46 +131,46 @@ public class LiveTests : IDisposable
         // Tiles a quarter of the source's height or less ask for the 480-line stream.
         ClickLayout(64);
         Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7, 8 }, ShownCameras());
-        Assert.Equal(0xFFUL, m_client.Run(() => Local().FirstMask));
-        Assert.Equal(2, m_client.Run(() => Tile(Cam(1)).nTranscodingType));
+        Assert.Equal(0xFFUL, m_client.Run(() => m_client.Local().FirstMask));
+        Assert.Equal(2, m_client.Run(() => Tile(m_client.Cam(1)).nTranscodingType));
         m_client.WaitUntil(() => ShowsVideo(1, 2, 3, 4, 5, 6, 7, 8), 30);
     }
 
     [Fact]
     public void DraggingATileOntoAnotherSwapsThemAndDoubleClickShowsOneAndBack()
     {
-        Select(1, 2, 3, 4);
+        m_client.Select(1, 2, 3, 4);
         FirstPage(4);
         m_client.WaitUntil(() => ShowsVideo(1, 4), 30);
         m_client.Run(() =>
         {
-            LiveOne first = Tile(Cam(1)), last = Tile(Cam(4));
+            LiveOne first = Tile(m_client.Cam(1)), last = Tile(m_client.Cam(4));
             System.Drawing.Point place = last.Location;
-            Cam(1).Connected = true;    // as the recorder's camera states report it
-            Call(first, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
-            Call(first, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, place.X - first.Left + 10, place.Y - first.Top + 10, 0));
+            m_client.Cam(1).Connected = true;    // as the recorder's camera states report it
+            ClientFixture.Call(first, "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+            ClientFixture.Call(first, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, place.X - first.Left + 10, place.Y - first.Top + 10, 0));
             Assert.Equal(place, first.Location);
         });
-        Assert.Equal(3, Cam(1).DisplayPos);
-        Assert.Equal(0, Cam(4).DisplayPos);
+        Assert.Equal(3, m_client.Cam(1).DisplayPos);
+        Assert.Equal(0, m_client.Cam(4).DisplayPos);
         Assert.Equal(4, new LastScreenXml().LoadLastScreen().ViewMode);
         m_client.WaitUntil(() => ShowsVideo(1, 4), 30);
 
-        m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
+        m_client.Run(() => ClientFixture.Call(Tile(m_client.Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
         Assert.Equal(new[] { 2 }, ShownCameras());
         // The window system confirms the new size a moment later.
-        m_client.WaitUntil(() => Tile(Cam(2)).Height == Main.displayLive.Height - 1, 10);
-        m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
+        m_client.WaitUntil(() => Tile(m_client.Cam(2)).Height == Main.displayLive.Height - 1, 10);
+        m_client.Run(() => ClientFixture.Call(Tile(m_client.Cam(2)), "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, 10, 10, 0)));
         Assert.Equal(new[] { 1, 2, 3, 4 }, ShownCameras());
     }
 
     [Fact]
     public void TheLastScreenBringsBackTheLayoutPageCamerasAndSecondWindow()
     {
-        Select(1, 2, 3, 4, 5, 6, 7, 8);
+        m_client.Select(1, 2, 3, 4, 5, 6, 7, 8);
         FirstPage(4);
         ClickLayout(4);
-        m_client.Run(() => Main.leftMenu1.PopupView(Local(), new List<Camera> { Cam(2), Cam(3) }));
+        m_client.Run(() => Main.leftMenu1.PopupView(m_client.Local(), new List<Camera> { m_client.Cam(2), m_client.Cam(3) }));
         LastScreen last = new LastScreenXml().LoadLastScreen();
         Assert.Equal(4, last.ViewMode);
         Assert.Equal(0xF0UL, last.CurMask);
@@ -230,21 +198,21 @@ public class LiveTests : IDisposable
     [Fact]
     public void OnlyTheFocusedTileWithItsAudioOnIsHeard()
     {
-        Select(1, 2);
+        m_client.Select(1, 2);
         FirstPage(4);
-        m_client.WaitUntil(() => ShowsVideo(1, 2) && Tile(Cam(1)).Controls["lbAudio"].Visible, 30);
+        m_client.WaitUntil(() => ShowsVideo(1, 2) && Tile(m_client.Cam(1)).Controls["lbAudio"].Visible, 30);
         m_client.Run(() =>
         {
-            Call(Tile(Cam(1)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
-            Call(Tile(Cam(1)), "lbAudio_Click", Tile(Cam(1)), EventArgs.Empty);
+            ClientFixture.Call(Tile(m_client.Cam(1)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+            ClientFixture.Call(Tile(m_client.Cam(1)), "lbAudio_Click", Tile(m_client.Cam(1)), EventArgs.Empty);
         });
-        Assert.True(Tile(Cam(1)).PlayAudio);
+        Assert.True(Tile(m_client.Cam(1)).PlayAudio);
         long played = AUDIO.BytesPlayed;
         m_client.WaitUntil(() => AUDIO.BytesPlayed > played, 30);
 
         // Focus on another tile silences it.
-        m_client.Run(() => Call(Tile(Cam(2)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0)));
-        Assert.False(Tile(Cam(1)).PlayAudio);
+        m_client.Run(() => ClientFixture.Call(Tile(m_client.Cam(2)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0)));
+        Assert.False(Tile(m_client.Cam(1)).PlayAudio);
         System.Threading.Thread.Sleep(1500);
         played = AUDIO.BytesPlayed;
         System.Threading.Thread.Sleep(1500);
@@ -254,28 +222,28 @@ public class LiveTests : IDisposable
     [Fact]
     public void PopupCameraAndPopupViewShowLiveVideoInTheirOwnWindows()
     {
-        Select(1);
-        m_client.Run(() => Main.leftMenu1.PopupCamera(Cam(6)));
-        m_client.WaitUntil(() => Main.liveOneForm != null && Main.liveOneForm.GetCamera() == Cam(6), 30);
-        Assert.Equal(1UL << 5, m_client.Run(() => Local().ThirdMask));
+        m_client.Select(1);
+        m_client.Run(() => Main.leftMenu1.PopupCamera(m_client.Cam(6)));
+        m_client.WaitUntil(() => Main.liveOneForm != null && Main.liveOneForm.GetCamera() == m_client.Cam(6), 30);
+        Assert.Equal(1UL << 5, m_client.Run(() => m_client.Local().ThirdMask));
         LiveOne popup = m_client.Run(() => Main.liveOneForm.Controls.OfType<LiveOne>().Single());
         m_client.WaitUntil(() => popup.getfpsCount() > 0 && popup.GetshowNoVideo() == 1, 30);
         m_client.Run(() => Main.liveOneForm.Close());
         Assert.Null(Main.liveOneForm);
-        Assert.Equal(0UL, Local().ThirdMask);
+        Assert.Equal(0UL, m_client.Local().ThirdMask);
 
-        m_client.Run(() => Main.leftMenu1.PopupView(Local(), new List<Camera> { Cam(5), Cam(7) }));
+        m_client.Run(() => Main.leftMenu1.PopupView(m_client.Local(), new List<Camera> { m_client.Cam(5), m_client.Cam(7) }));
         LiveMultiForm multi = Main.leftMenu1.multiForm;
-        Func<int, LiveOne> tile = no => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == Cam(no));
+        Func<int, LiveOne> tile = no => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == m_client.Cam(no));
         m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible && tile(no).getfpsCount() > 0), 30);
-        Assert.Equal(0x50UL, m_client.Run(() => Local().SecondMask));
+        Assert.Equal(0x50UL, m_client.Run(() => m_client.Local().SecondMask));
         LastScreen last = new LastScreenXml().LoadLastScreen();
         Assert.True(last.MultiView);
-        Assert.Equal("LocalServer:" + Cam(5).Name + ":5,LocalServer:" + Cam(7).Name + ":7,", last.MultiCameras);
+        Assert.Equal("LocalServer:" + m_client.Cam(5).Name + ":5,LocalServer:" + m_client.Cam(7).Name + ":7,", last.MultiCameras);
 
         m_client.Run(() => multi.Close());
         Assert.Null(Main.leftMenu1.multiForm);
-        Assert.Equal(0UL, Local().SecondMask);
+        Assert.Equal(0UL, m_client.Local().SecondMask);
         Assert.False(new LastScreenXml().LoadLastScreen().MultiView);
     }
 }

@@ -29,8 +29,8 @@ public class PtzTests : IDisposable
     {
         m_client = client;
         m_strLastScreenSaved = File.Exists(m_strLastScreen) ? File.ReadAllText(m_strLastScreen) : null;
-        m_client.WaitUntil(() => Local() != null && Local().bConnected && Local().cameras != null && Local().cameras.Count >= 8 && Local().UserData != null, 30);
-        m_userData = m_client.Run(() => Local().UserData);
+        m_client.WaitUntil(() => m_client.Local() != null && m_client.Local().bConnected && m_client.Local().cameras != null && m_client.Local().cameras.Count >= 8 && m_client.Local().UserData != null, 30);
+        m_userData = m_client.Run(() => m_client.Local().UserData);
         m_client.Run(() => Main.leftMenu1.Event_SendPtzCommand += LeftMenu_Event_SendPtzCommand);
     }
 
@@ -39,13 +39,13 @@ public class PtzTests : IDisposable
         m_client.Run(() =>
         {
             Main.leftMenu1.Event_SendPtzCommand -= LeftMenu_Event_SendPtzCommand;
-            Local().UserData = m_userData;
+            m_client.Local().UserData = m_userData;
             ((ComboBox)PtzButton("cbPanSpeed")).SelectedIndex = 3;
             ((ComboBox)PtzButton("cbTiltSpeed")).SelectedIndex = 3;
             Main.ShowPanomorphCtrl(false);
             Main.leftMenu1.SetBtnMenu("Site");
         });
-        Select();
+        m_client.Select();
         if (m_strLastScreenSaved != null)
             File.WriteAllText(m_strLastScreen, m_strLastScreenSaved);
         m_client.Run(() => { Main.setup.lastScreen = new LastScreenXml().LoadLastScreen(); });
@@ -68,40 +68,9 @@ public class PtzTests : IDisposable
         get { return m_client.Main; }
     }
 
-    Server Local()
-    {
-        return Main.serverList.FirstOrDefault(s => s.Name == "LocalServer");
-    }
-
-    Camera Cam(int no)
-    {
-        return Local().cameras.First(c => c.No == no);
-    }
-
     LiveOne Tile(Camera c)
     {
         return Main.displayLive.Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == c);
-    }
-
-    static object Call(object target, string method, params object[] args)
-    {
-        return target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
-    }
-
-    /// <summary>
-    /// Ticks exactly the cameras numbered nos in the Site page's tree.
-    /// </summary>
-    void Select(params int[] nos)
-    {
-        m_client.Run(() =>
-        {
-            TreeView tree = (TreeView)Main.leftMenu1.Controls.Find("tvSite", true).Single();
-            TreeNode server = tree.Nodes.Cast<TreeNode>().Single(n => n.Tag == Local());
-            foreach (TreeNode node in server.Nodes)
-                node.Checked = false;
-            foreach (int no in nos)
-                server.Nodes.Cast<TreeNode>().Single(n => n.Tag == Cam(no)).Checked = true;
-        });
     }
 
     /// <summary>
@@ -110,20 +79,20 @@ public class PtzTests : IDisposable
     /// </summary>
     LiveOne ShowAndFocus(int no)
     {
-        Select(no);
+        m_client.Select(no);
         m_client.Run(() =>
         {
-            Call(Main, "tsbViewMode_Click", typeof(NVRClientMain).GetField("tsb16View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main), EventArgs.Empty);
-            Call(Main, "tsbViewMode_Click", typeof(NVRClientMain).GetField("tsb4View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main), EventArgs.Empty);
+            ClientFixture.Call(Main, "tsbViewMode_Click", typeof(NVRClientMain).GetField("tsb16View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main), EventArgs.Empty);
+            ClientFixture.Call(Main, "tsbViewMode_Click", typeof(NVRClientMain).GetField("tsb4View", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main), EventArgs.Empty);
         });
-        m_client.WaitUntil(() => Tile(Cam(no)) != null && Tile(Cam(no)).getfpsCount() > 0 && Tile(Cam(no)).GetshowNoVideo() == 1, 30);
+        m_client.WaitUntil(() => Tile(m_client.Cam(no)) != null && Tile(m_client.Cam(no)).getfpsCount() > 0 && Tile(m_client.Cam(no)).GetshowNoVideo() == 1, 30);
         m_client.Run(() =>
         {
-            Cam(no).Connected = true;   // as the recorder's camera states report it
-            Call(Tile(Cam(no)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
+            m_client.Cam(no).Connected = true;   // as the recorder's camera states report it
+            ClientFixture.Call(Tile(m_client.Cam(no)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
             Main.leftMenu1.SetBtnMenu("Ptz");
         });
-        return m_client.Run(() => Tile(Cam(no)));
+        return m_client.Run(() => Tile(m_client.Cam(no)));
     }
 
     Control PtzButton(string name)
@@ -138,9 +107,9 @@ public class PtzTests : IDisposable
     void Press(string name, int nHoldMs)
     {
         Thread.Sleep(250);
-        m_client.Run(() => Call(PtzButton(name), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
+        m_client.Run(() => ClientFixture.Call(PtzButton(name), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
         Thread.Sleep(nHoldMs);
-        m_client.Run(() => Call(PtzButton(name), "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
+        m_client.Run(() => ClientFixture.Call(PtzButton(name), "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0)));
     }
 
     /// <summary>
@@ -149,7 +118,7 @@ public class PtzTests : IDisposable
     string RecorderPtz(int no)
     {
         Type recorder = Type.GetType("Recorder, Stubs");
-        object r = recorder.GetMethod("Find").Invoke(null, new object[] { Local().IP, (uint)Local().Port });
+        object r = recorder.GetMethod("Find").Invoke(null, new object[] { m_client.Local().IP, (uint)m_client.Local().Port });
         return (string)recorder.GetMethod("PtzText").Invoke(r, new object[] { no, DateTime.Now });
     }
 
@@ -180,7 +149,7 @@ public class PtzTests : IDisposable
     {
         ShowAndFocus(2);
         // The recorder answers the control's 1251 with the camera's PTZ id.
-        m_client.WaitUntil(() => Cam(2).PtzId == 2, 10);
+        m_client.WaitUntil(() => m_client.Cam(2).PtzId == 2, 10);
         float pan = RecorderPtz(2) != null ? RecorderPan(2) : 0f;
 
         Press("btnLeft", 500);
@@ -196,7 +165,7 @@ public class PtzTests : IDisposable
     public void TheQueryCarriesTheSpeedsAndThePresetsTheRecorderKeeps()
     {
         ShowAndFocus(2);
-        m_client.WaitUntil(() => Cam(2).PtzId == 2, 10);
+        m_client.WaitUntil(() => m_client.Cam(2).PtzId == 2, 10);
 
         // Speed 8 of 8 pans at 64, speed 1 tilts at 8.
         m_client.Run(() =>
@@ -227,9 +196,9 @@ public class PtzTests : IDisposable
     public void WithoutTheRecorderUsersPtzRightThePageSendsNothing()
     {
         ShowAndFocus(4);
-        m_client.WaitUntil(() => Cam(4).PtzId == 4, 10);
+        m_client.WaitUntil(() => m_client.Cam(4).PtzId == 4, 10);
         // The recorder's user guard has no PTZ right (LeftTabCheck 1100).
-        m_client.Run(() => Local().UserData = Local().userData.Single(u => u.m_strUserID == "guard"));
+        m_client.Run(() => m_client.Local().UserData = m_client.Local().userData.Single(u => u.m_strUserID == "guard"));
         string before = RecorderPtz(4);
         Press("btnUp", 300);
         Press("btnTele", 300);
@@ -241,15 +210,15 @@ public class PtzTests : IDisposable
     [Fact]
     public void AFisheyeCamerasViewFollowsTheViewControlAndThePtzPage()
     {
-        m_client.WaitUntil(() => Cam(3).bUseIMV, 10);    // the 4th field of the recorder's 1204
+        m_client.WaitUntil(() => m_client.Cam(3).bUseIMV, 10);    // the 4th field of the recorder's 1204
         LiveOne tile = ShowAndFocus(3);
         IMVCtrlForm form = m_client.Run(() => Main.m_imvCtrlForm);
         m_client.WaitUntil(() => form.Visible && tile.cameraInterface != null && tile.GetImvErrorCode() == eErrorCode.E_ERR_OK, 10);
 
         // The view buttons act once the frames of the last change have arrived.
-        Click(form, "btnWall", () => Cam(3).CameraPosition == eCameraPosition.E_CPOS_WALL);
-        Click(form, "btnCeiling", () => Cam(3).CameraPosition == eCameraPosition.E_CPOS_CEILING);
-        Click(form, "btnQuad", () => Cam(3).ViewType == eViewType.E_VTYPE_QUAD);
+        Click(form, "btnWall", () => m_client.Cam(3).CameraPosition == eCameraPosition.E_CPOS_WALL);
+        Click(form, "btnCeiling", () => m_client.Cam(3).CameraPosition == eCameraPosition.E_CPOS_CEILING);
+        Click(form, "btnQuad", () => m_client.Cam(3).ViewType == eViewType.E_VTYPE_QUAD);
         m_client.WaitUntil(() => tile.cameraInterface.ViewType == (uint)eViewType.E_VTYPE_QUAD && form.getLiveOne() == tile, 10);
         // The quad view of a ceiling camera looks down at four sides.
         Assert.Equal(new float[] { 45, 60, 90 }, m_client.Run(() => ViewPosition(tile, 2)));

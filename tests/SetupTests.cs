@@ -35,14 +35,9 @@ public class SetupTests : IDisposable
 
     Server Local { get { return Main.serverList == null ? null : Main.serverList.FirstOrDefault(s => s.Name == "LocalServer"); } }
 
-    static object Field(object o, string strName)
-    {
-        return o.GetType().GetField(strName, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).GetValue(o);
-    }
-
     static T Ctl<T>(object page, string strName) where T : Control
     {
-        return (T)Field(page, strName);
+        return (T)ClientFixture.Field(page, strName);
     }
 
     /// <summary>One of the recorder stand-in's files, as it keeps it.</summary>
@@ -63,13 +58,13 @@ public class SetupTests : IDisposable
         {
             if (Main.curMenu != "Setup")
                 Main.leftMenu1.SetBtnMenu("Setup");
-            TreeView tv = (TreeView)Field(Main.leftMenu1, "tvSetup");
+            TreeView tv = (TreeView)ClientFixture.Field(Main.leftMenu1, "tvSetup");
             IEnumerable<TreeNode> nodes = tv.Nodes.Cast<TreeNode>().SelectMany(n => n.Nodes.Cast<TreeNode>());
             TreeNode node = strCamera == null ? nodes.First(n => (string)n.Tag == strPage)
                 : nodes.SelectMany(n => n.Nodes.Cast<TreeNode>()).First(n => n.Text == strCamera);
             typeof(LeftMenu).GetMethod("tvSetup_NodeMouseClick", BindingFlags.NonPublic | BindingFlags.Instance)
                 .Invoke(Main.leftMenu1, new object[] { tv, new TreeNodeMouseClickEventArgs(node, MouseButtons.Left, 1, 0, 0) });
-            SplitContainer split = (SplitContainer)Field(Main, "splitContainer1");
+            SplitContainer split = (SplitContainer)ClientFixture.Field(Main, "splitContainer1");
             return split.Panel2.Controls.OfType<T>().FirstOrDefault();
         });
     }
