@@ -24,6 +24,7 @@ public class EventsTests : IDisposable
     {
         m_client = client;
         m_client.WaitUntil(() => m_client.Local() != null && m_client.Local().bConnected && m_client.Local().cameras != null && m_client.Local().cameras.Count >= 8, 30);
+        m_client.Settle();
         string dir = Path.Combine(Path.GetDirectoryName(new Uri(typeof(EventsTests).Assembly.CodeBase).LocalPath), "recorder");
         m_strPlan = Path.Combine(dir, "127.0.0.1_" + m_client.Local().Port, "liveevents.txt");
         m_strPlanSaved = File.ReadAllText(Path.Combine(dir, "liveevents.txt"));
