@@ -136,7 +136,10 @@ public class SearchTests : IDisposable
         DateTime today = DateTime.Today;
         PickDay(Pick(1), today);
         Seek(10, 20);
-        m_client.WaitUntil(() => Search.m_bPlayNow && Shown(0) >= today.AddHours(10).AddMinutes(20).AddSeconds(1), 30);
+        // Played, not only received: after a seek the tile holds the channel's receive buffer,
+        // which the buffer thread fills ahead.
+        m_client.WaitUntil(() => Search.m_bPlayNow && Shown(0) >= today.AddHours(10).AddMinutes(20).AddSeconds(1) &&
+            Search.m_displayList[0].m_DataRef != Search.m_ChDataRef[0], 30);
         Press(PLAYCTRL.STOP);
         m_client.WaitUntil(() => !Search.m_bPlayNow, 5);
         System.Threading.Thread.Sleep(500);

@@ -397,10 +397,10 @@ namespace NVRClient
         /// </summary>
         private volatile bool m_bDisplayNow;
         /// <summary>
-        /// Steps the play thread shows while stopped (one a click of the step buttons); m_bStepIFrame
-        /// makes the step a whole second.
+        /// Steps the play thread shows while stopped (one a click of the step buttons, also of one
+        /// made while the step before is shown); m_bStepIFrame makes the step a whole second.
         /// </summary>
-        private volatile int m_nStepCount;
+        private int m_nStepCount;
         private volatile bool m_bStepIFrame;
         /// <summary>
         /// Set when the direction changed: the buffer thread moves every camera to the time shown
@@ -565,7 +565,7 @@ namespace NVRClient
             {
                 m_bPlayNow = false;
                 m_bStepIFrame = ctrl == PLAYCTRL.NEXT_I;
-                m_nStepCount = 1;
+                Interlocked.Increment(ref m_nStepCount);
             }
             else
             {
@@ -805,7 +805,7 @@ namespace NVRClient
                         {
                             if (shown[i] != m_displayList[i].m_DataRef)
                             {
-                                m_nStepCount--;
+                                Interlocked.Decrement(ref m_nStepCount);
                                 break;
                             }
                         }
