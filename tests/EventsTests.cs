@@ -71,7 +71,8 @@ public class EventsTests : IDisposable
     }
 
     /// <summary>
-    /// Ticks cameras 1 to 4 in the Site page's tree and shows them in the four-tile layout.
+    /// Ticks cameras 1 to 4 in the Site page's tree and shows them in the four-tile layout, then
+    /// waits until the motion and sensor events they had from the plan before have run out.
     /// </summary>
     void ShowFirstFour()
     {
@@ -86,6 +87,7 @@ public class EventsTests : IDisposable
             }
         });
         m_client.WaitUntil(() => Tile(2) != null && Tile(2).getfpsCount() > 0, 30);
+        m_client.WaitUntil(() => new[] { 1, 2, 3, 4 }.All(no => (m_client.Cam(no).EventType & 3) == 0), 15);
     }
 
     LiveOne Tile(int no)
