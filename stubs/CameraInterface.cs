@@ -269,13 +269,27 @@ namespace CydaVan
         {
             if (m_pInput == null)
                 return E_ERR_NOTINITALIZED;
-            *x = (int)((pan + 180f) / 360f * m_pInput->width);
-            *y = (int)((90f - tilt) / 180f * m_pInput->height);
+            float sx = (pan + 180f) / 360f, sy = (90f - tilt) / 180f;
+            if (CameraPosition == 1)
+            {
+                sx = 1f - sx;
+                sy = 1f - sy;
+            }
+            *x = (int)(sx * m_pInput->width);
+            *y = (int)(sy * m_pInput->height);
             return E_ERR_OK;
         }
 
-        static int ToAngles(float x, float y, uint width, uint height, float* pan, float* tilt)
+        /// <summary>
+        /// The angles that show input point (x, y); a ceiling picture is turned over (SourcePoint).
+        /// </summary>
+        int ToAngles(float x, float y, uint width, uint height, float* pan, float* tilt)
         {
+            if (CameraPosition == 1)
+            {
+                x = width - x;
+                y = height - y;
+            }
             *pan = x / width * 360f - 180f;
             *tilt = 90f - y / height * 180f;
             return E_ERR_OK;

@@ -102,15 +102,42 @@ internal partial class Recorder
         using (SolidBrush bar = new SolidBrush(Color.FromArgb(160, 255, 220, 0)))
             g.FillRectangle(bar, x, height / 3, Math.Max(4, width / 40), height / 3);
         float em = Math.Max(6f, height / 12f);
-        using (Font big = new Font(FontFamily.GenericSansSerif, em, GraphicsUnit.Pixel))
-        using (Font small = new Font(FontFamily.GenericSansSerif, Math.Max(6f, em / 2), GraphicsUnit.Pixel))
-        {
-            g.DrawString(name, big, Brushes.White, em / 2, em / 2);
-            g.DrawString(string.Format("CH{0}  {1}x{2}", no, width, height), small, Brushes.LightGray, em / 2, em * 2);
-            g.DrawString(time.ToString("yyyy-MM-dd HH:mm:ss.f"), big, Brushes.White, em / 2, height - em * 2);
-        }
+        DrawText(g, name, Brushes.White, em / 2, em / 2, em);
+        DrawText(g, string.Format("CH{0}  {1}x{2}", no, width, height), Brushes.LightGray, em / 2, em * 2, Math.Max(6f, em / 2));
+        DrawText(g, time.ToString("yyyy-MM-dd HH:mm:ss.f"), Brushes.White, em / 2, height - em * 2, em);
         if (strPtz != null)
             DrawPtz(g, width, height, strPtz);
+    }
+
+    /// <summary>The dots of the characters ' ' to '~', 5 wide and 7 high: seven rows a character,
+    /// top first, each the character '0' plus a number whose bits 4 to 0 are its dots from left to right.</summary>
+    const string DotFont = "00000004444404:::0000::O:O::4?D>5N4HI248C3<BD8EB=44400002488842842224804E>E40044O4400000<48000O00000000<<01248@0>ACEIA>4<4444>>A1248OO2421A>26:BO22O@N11A>68@NAA>O124888>AA>AA>>AA?12<0<<0<<00<<0<48248@84200O0O008421248>A12404>A1=EE>>AAOAAANAANAAN>A@@@A>LBAAABLO@@N@@OO@@N@@@>A@GAA?AAAOAAA>44444>72222B<ABDHDBA@@@@@@OAKEEAAAAAIECAA>AAAAA>NAAN@@@>AAAEB=NAANDBA?@@>11NO444444AAAAAA>AAAAA:4AAAEEE:AA:4:AAAAA:444O1248@O>88888>0@84210>22222>4:A0000000000O842000000>1?A?@@FIAAN00>@@A>11=CAA?00>AO@>698L8880?AA?1>@@FIAAA40<444>20622B<@@BDHDB<44444>00JEEAA00FIAAA00>AAA>00NAN@@00=C?1100FI@@@00>@>1N88L889600AAAC=00AAA:400AAEE:00A:4:A00AA?1>00O248O244844244444448442448008E200";
+
+    /// <summary>
+    /// Draws text at (x, y) in dots of em / 8, a character 6 dots apart; other characters as '?'.
+    /// The frames' text is drawn from these dots, not from the system's fonts: the SDK's threads
+    /// draw frames while the program's UI thread draws its text, and libgdiplus's text layout is
+    /// not safe across threads.
+    /// </summary>
+    public static void DrawText(Graphics g, string text, Brush brush, float x, float y, float em)
+    {
+        float dot = em / 8;
+        List<RectangleF> dots = new List<RectangleF>();
+        for (int i = 0; i < text.Length; i++)
+        {
+            int c = text[i] >= ' ' && text[i] <= '~' ? text[i] - ' ' : '?' - ' ';
+            for (int row = 0; row < 7; row++)
+            {
+                int bits = DotFont[c * 7 + row] - '0';
+                for (int col = 0; col < 5; col++)
+                {
+                    if ((bits & (16 >> col)) != 0)
+                        dots.Add(new RectangleF(x + (i * 6 + col) * dot, y + row * dot, dot, dot));
+                }
+            }
+        }
+        if (dots.Count > 0)
+            g.FillRectangles(brush, dots.ToArray());
     }
 
     static ImageCodecInfo s_jpegCodec;

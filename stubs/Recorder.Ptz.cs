@@ -193,11 +193,10 @@ internal partial class Recorder
     public static void DrawPtz(Graphics g, int width, int height, string strPtz)
     {
         float em = Math.Max(8f, height / 20f);
-        using (Font font = new Font(FontFamily.GenericSansSerif, em, FontStyle.Bold, GraphicsUnit.Pixel))
         using (SolidBrush back = new SolidBrush(Color.FromArgb(180, 0, 0, 0)))
         {
             g.FillRectangle(back, 0, height / 2 - em, width, em * 2);
-            g.DrawString(strPtz, font, Brushes.Yellow, em / 2, height / 2 - em / 2);
+            DrawText(g, strPtz, Brushes.Yellow, em / 2, height / 2 - em / 2, em);
         }
     }
 

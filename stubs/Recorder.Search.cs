@@ -211,14 +211,12 @@ internal partial class Recorder
         using (Bitmap bmp = new Bitmap(size.Width, size.Height, PixelFormat.Format24bppRgb))
         {
             using (Graphics g = Graphics.FromImage(bmp))
-            using (Font big = new Font(FontFamily.GenericSansSerif, 22f, FontStyle.Bold, GraphicsUnit.Pixel))
-            using (Font small = new Font(FontFamily.GenericSansSerif, 18f, GraphicsUnit.Pixel))
             {
                 g.ScaleTransform(size.Width / (float)FrameWidth, size.Height / (float)FrameHeight);
                 g.Clear(Color.FromArgb(30 + camera * 23 % 60, 40 + camera * 37 % 70, 70 + camera * 53 % 80));
-                g.DrawString(camera + ". " + name, big, Brushes.White, 10, 20);
-                g.DrawString(t.ToString("yyyy-MM-dd"), small, Brushes.White, 10, 90);
-                g.DrawString(t.ToString("HH:mm:ss.fff"), big, Brushes.Yellow, 10, 120);
+                DrawText(g, camera + ". " + name, Brushes.White, 10, 20, 22f);
+                DrawText(g, t.ToString("yyyy-MM-dd"), Brushes.White, 10, 90, 18f);
+                DrawText(g, t.ToString("HH:mm:ss.fff"), Brushes.Yellow, 10, 120, 22f);
                 g.FillRectangle(Brushes.Orange, (FrameWidth - 20) * t.Millisecond / 1000, FrameHeight - 30, 20, 20);
             }
             using (MemoryStream ms = new MemoryStream())

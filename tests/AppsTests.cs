@@ -274,8 +274,21 @@ public class AppsTests : IDisposable
         Assert.Equal(1, EventViewer.IsShowEventViewer());
         m_client.Run(() => EventViewer.ShowEventViewer(0));
 
-        // The event viewer program, SystemInfo and the browser are not here.
-        foreach (string handler in new[] { "tsmiEventViewer_Click", "systemInfoToolStripMenuItem_Click", "tsBtnDALTALINLogo_Click" })
-            m_client.Run(() => ClientFixture.Call(Main, handler, null, EventArgs.Empty));
+        // The event viewer program, SystemInfo and the browser are not here: each handler logs it.
+        StringWriter trace = new StringWriter();
+        TextWriterTraceListener listener = new TextWriterTraceListener(trace);
+        Trace.Listeners.Add(listener);
+        string[] handlers = { "tsmiEventViewer_Click", "systemInfoToolStripMenuItem_Click", "tsBtnDALTALINLogo_Click" };
+        try
+        {
+            foreach (string handler in handlers)
+                m_client.Run(() => ClientFixture.Call(Main, handler, null, EventArgs.Empty));
+        }
+        finally
+        {
+            Trace.Listeners.Remove(listener);
+        }
+        foreach (string handler in handlers)
+            Assert.Contains(" " + handler + ": ", trace.ToString());
     }
 }

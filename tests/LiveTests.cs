@@ -200,7 +200,8 @@ public class LiveTests : IDisposable
     {
         m_client.Select(1, 2);
         FirstPage(4);
-        m_client.WaitUntil(() => ShowsVideo(1, 2) && Tile(m_client.Cam(1)).Controls["lbAudio"].Visible, 30);
+        LiveOne first = null;
+        m_client.WaitUntil(() => ShowsVideo(1, 2) && (first = Tile(m_client.Cam(1))).Controls.Find("lbAudio", true)[0].Visible, 30);
         m_client.Run(() =>
         {
             ClientFixture.Call(Tile(m_client.Cam(1)), "OnMouseDown", new MouseEventArgs(MouseButtons.Left, 1, 10, 10, 0));
@@ -217,6 +218,11 @@ public class LiveTests : IDisposable
         played = AUDIO.BytesPlayed;
         System.Threading.Thread.Sleep(1500);
         Assert.Equal(played, AUDIO.BytesPlayed);
+
+        // The sound mark goes when the camera's sound stops coming.
+        m_client.Select();
+        System.Threading.Thread.Sleep(2500);
+        Assert.True(m_client.Run(() => first.Controls["lbTitle"].Visible && !first.Controls["lbTitle"].Controls["lbAudio"].Visible));
     }
 
     [Fact]

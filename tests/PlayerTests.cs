@@ -319,7 +319,7 @@ public class PlayerTests : IDisposable
     }
 
     [Fact]
-    public void CaptureSavesTheShownPictureAndPrintRunsWithOrWithoutAPrinter()
+    public void CaptureSavesTheShownPictureAndPrintWithoutAPrinterSaysSo()
     {
         StartPlaying(2);
         m_player.Click("btnPlay");
@@ -339,8 +339,9 @@ public class PlayerTests : IDisposable
         }
 
         // This machine has no printer: the player says so.
+        Assert.Equal(0, System.Drawing.Printing.PrinterSettings.InstalledPrinters.Count);
         m_player.Click("btnPrint");
-        WaitUntil(() => m_player.MessageBox(true) || System.Drawing.Printing.PrinterSettings.InstalledPrinters.Count > 0, 30);
+        WaitUntil(() => m_player.MessageBox(true), 30);
     }
 
     [Fact]
@@ -353,11 +354,12 @@ public class PlayerTests : IDisposable
         Assert.Equal(new float[] { 0, 0, 40 }, m_player.FisheyePosition(1));
 
         // Dragging to a quarter of the picture's width and height points view 1 there (to the
-        // degree: the point falls on the recorded picture's pixels, 2592x1944 for a fisheye).
+        // degree: the point falls on the recorded picture's pixels, 2592x1944 for a fisheye); the
+        // ceiling camera's picture is turned over, so there is at the opposite angles.
         m_player.DragFisheye(133, 106);
-        Assert.Equal(new float[] { -90, 45, 40 }, m_player.FisheyePosition(1).Select(v => (float)Math.Round(v)));
+        Assert.Equal(new float[] { 90, -45, 40 }, m_player.FisheyePosition(1).Select(v => (float)Math.Round(v)));
         m_player.WheelFisheye(120);
-        Assert.Equal(new float[] { -90, 45, 34 }, m_player.FisheyePosition(1).Select(v => (float)Math.Round(v)));
+        Assert.Equal(new float[] { 90, -45, 34 }, m_player.FisheyePosition(1).Select(v => (float)Math.Round(v)));
 
         WaitUntil(() => { m_player.FisheyeButton("btnQuad"); return m_player.ViewType() == "E_VTYPE_QUAD"; }, 10);
         Assert.Equal(new float[] { 45, 60, 90 }, m_player.FisheyePosition(2));

@@ -144,6 +144,21 @@ public class PtzTests : IDisposable
         return new float[] { pan, tilt, zoom };
     }
 
+    /// <summary>
+    /// The input point shown at the centre of view 1 (the quad's top left) after a drag on the
+    /// input picture to (x, y).
+    /// </summary>
+    static unsafe int[] DragAndShow(LiveOne tile, int x, int y)
+    {
+        IMV_Buffer input = (IMV_Buffer)typeof(LiveOne).GetField("imvInputBuf", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(tile);
+        tile.setMouseMoveIMV(new System.Drawing.Point(x, y), (int)input.width, (int)input.height, 1);
+        float pan, tilt;
+        int sx, sy;
+        tile.cameraInterface.GetPositionFromOutputVideoPoint(tile.imvOutputBuf.width / 4, tile.imvOutputBuf.height / 4, &pan, &tilt);
+        tile.cameraInterface.GetInputVideoPointFromPosition(pan, tilt, &sx, &sy);
+        return new int[] { sx, sy };
+    }
+
     [Fact]
     public void APtzButtonOfTheFocusedCameraReachesItsHeadAsA1203Command()
     {
@@ -222,6 +237,10 @@ public class PtzTests : IDisposable
         m_client.WaitUntil(() => tile.cameraInterface.ViewType == (uint)eViewType.E_VTYPE_QUAD && form.getLiveOne() == tile, 10);
         // The quad view of a ceiling camera looks down at four sides.
         Assert.Equal(new float[] { 45, 60, 90 }, m_client.Run(() => ViewPosition(tile, 2)));
+        // A drag on the view control's picture points view 1 where it ends, though a ceiling
+        // camera's picture is turned over: that place shows at the view's centre.
+        int[] shown = m_client.Run(() => DragAndShow(tile, 800, 600));
+        Assert.True(Math.Abs(shown[0] - 800) < 8 && Math.Abs(shown[1] - 600) < 8, shown[0] + "," + shown[1]);
 
         // The PTZ page's arrows turn the focused view there (view 1), the recorder gets nothing.
         float pan = m_client.Run(() => ViewPosition(tile, 1))[0];

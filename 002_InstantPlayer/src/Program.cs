@@ -36,7 +36,10 @@ namespace InstantPlayer
 
             foreach (System.Diagnostics.Process p in procs)
             {
-                if (p.ProcessName.ToString().Equals(assemblyName))
+                string processName;
+                try { processName = p.ProcessName; }
+                catch (InvalidOperationException) { continue; } // it ended since GetProcesses
+                if (processName.Equals(assemblyName))
                 {
                     // Looks the window up by title, which only matches while the main window's
                     // caption equals the assembly name.

@@ -208,10 +208,9 @@ namespace NVRClient
             this.lbTitle.Name = "lbTitle";
             this.lbTitle.Size = new Size(0x17a, 0x12);
             this.lbTitle.TextAlign = ContentAlignment.MiddleLeft;
-            this.lbAudio.Anchor = AnchorStyles.Top | AnchorStyles.Right;
+            this.lbAudio.Dock = DockStyle.Right;
             this.lbAudio.BackColor = Color.Silver;
             this.lbAudio.Font = new Font("Microsoft Sans Serif", 8.75f, FontStyle.Bold, GraphicsUnit.Point, 0);
-            this.lbAudio.Location = new Point(0x17a - 0x14, 0);
             this.lbAudio.Name = "lbAudio";
             this.lbAudio.Size = new Size(0x14, 0x12);
             this.lbAudio.Text = "\u266a";
@@ -268,9 +267,8 @@ namespace NVRClient
             base.AutoScaleMode = AutoScaleMode.None;
             this.BackColor = Color.Black;
             base.Controls.Add(this.panelDisplay);
-            base.Controls.Add(this.lbAudio);
+            this.lbTitle.Controls.Add(this.lbAudio);
             base.Controls.Add(this.lbTitle);
-            this.lbAudio.BringToFront();
             base.Name = "LiveOne";
             base.Size = new Size(0x17a, 0x13f);
             base.Load += new EventHandler(this.LiveOne_Load);
@@ -739,7 +737,6 @@ namespace NVRClient
             if (this.lbTitle.Font.Size != size)
                 this.lbTitle.Font = new Font(this.lbTitle.Font.FontFamily, size, FontStyle.Regular, GraphicsUnit.Point, 0);
             this.lbTitle.Height = nViewMode >= 25 ? 14 : 0x12;
-            this.lbAudio.Height = this.lbTitle.Height;
         }
 
         public void RefreshBackColor()
@@ -817,7 +814,7 @@ namespace NVRClient
             {
                 this.lbAudio.Visible = this.lbTitle.Visible;
                 this.RefreshAudio();
-                this.AudioCount = 1;
+                this.AudioCount = 0;
             }
             this.UpdateTitle();
         }
