@@ -221,8 +221,7 @@ public class LiveTests : IDisposable
 
         // The sound mark goes when the camera's sound stops coming.
         m_client.Select();
-        System.Threading.Thread.Sleep(2500);
-        Assert.True(m_client.Run(() => first.Controls["lbTitle"].Visible && !first.Controls["lbTitle"].Controls["lbAudio"].Visible));
+        m_client.WaitUntil(() => first.Controls["lbTitle"].Visible && !first.Controls["lbTitle"].Controls["lbAudio"].Visible, 5);
     }
 
     [Fact]
