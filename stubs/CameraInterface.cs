@@ -136,6 +136,15 @@ namespace CydaVan
             sx = r[0] + (x - l[0]) / l[2] * r[2];
             sx -= (float)Math.Floor(sx);
             sy = Math.Min(Math.Max(r[1] + (y - l[1]) / l[3] * r[3], 0f), 1f);
+            TurnOver(ref sx, ref sy);
+        }
+
+        /// <summary>
+        /// A ceiling camera's picture is turned over: a point of the input (as parts of it) and the
+        /// point the angles select swap.
+        /// </summary>
+        void TurnOver(ref float sx, ref float sy)
+        {
             if (CameraPosition == 1)
             {
                 sx = 1f - sx;
@@ -245,7 +254,7 @@ namespace CydaVan
         {
             if (m_pInput == null)
                 return E_ERR_NOTINITALIZED;
-            return ToAngles(x, y, m_pInput->width, m_pInput->height, pan, tilt);
+            return ToAngles((float)x / m_pInput->width, (float)y / m_pInput->height, pan, tilt);
         }
 
         /// <summary>
@@ -257,7 +266,7 @@ namespace CydaVan
                 return E_ERR_NOTINITALIZED;
             float sx, sy;
             SourcePoint((x + .5f) / m_pOutput->width, (y + .5f) / m_pOutput->height, out sx, out sy);
-            return ToAngles(sx * m_pInput->width, sy * m_pInput->height, m_pInput->width, m_pInput->height, pan, tilt);
+            return ToAngles(sx, sy, pan, tilt);
         }
 
         public int GetPositionFromOutputVideoPoint(int x, int y, float* pan, float* tilt)
@@ -270,28 +279,20 @@ namespace CydaVan
             if (m_pInput == null)
                 return E_ERR_NOTINITALIZED;
             float sx = (pan + 180f) / 360f, sy = (90f - tilt) / 180f;
-            if (CameraPosition == 1)
-            {
-                sx = 1f - sx;
-                sy = 1f - sy;
-            }
+            TurnOver(ref sx, ref sy);
             *x = (int)(sx * m_pInput->width);
             *y = (int)(sy * m_pInput->height);
             return E_ERR_OK;
         }
 
         /// <summary>
-        /// The angles that show input point (x, y); a ceiling picture is turned over (SourcePoint).
+        /// The angles that show input point (sx, sy), as parts of the input picture.
         /// </summary>
-        int ToAngles(float x, float y, uint width, uint height, float* pan, float* tilt)
+        int ToAngles(float sx, float sy, float* pan, float* tilt)
         {
-            if (CameraPosition == 1)
-            {
-                x = width - x;
-                y = height - y;
-            }
-            *pan = x / width * 360f - 180f;
-            *tilt = 90f - y / height * 180f;
+            TurnOver(ref sx, ref sy);
+            *pan = sx * 360f - 180f;
+            *tilt = 90f - sy * 180f;
             return E_ERR_OK;
         }
     }

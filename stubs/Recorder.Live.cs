@@ -110,7 +110,8 @@ internal partial class Recorder
     }
 
     /// <summary>The dots of the characters ' ' to '~', 5 wide and 7 high: seven rows a character,
-    /// top first, each the character '0' plus a number whose bits 4 to 0 are its dots from left to right.</summary>
+    /// top first, each the character '0' plus a number whose bits 4 to 0 are its dots from left
+    /// to right.</summary>
     const string DotFont = "00000004444404:::0000::O:O::4?D>5N4HI248C3<BD8EB=44400002488842842224804E>E40044O4400000<48000O00000000<<01248@0>ACEIA>4<4444>>A1248OO2421A>26:BO22O@N11A>68@NAA>O124888>AA>AA>>AA?12<0<<0<<00<<0<48248@84200O0O008421248>A12404>A1=EE>>AAOAAANAANAAN>A@@@A>LBAAABLO@@N@@OO@@N@@@>A@GAA?AAAOAAA>44444>72222B<ABDHDBA@@@@@@OAKEEAAAAAIECAA>AAAAA>NAAN@@@>AAAEB=NAANDBA?@@>11NO444444AAAAAA>AAAAA:4AAAEEE:AA:4:AAAAA:444O1248@O>88888>0@84210>22222>4:A0000000000O842000000>1?A?@@FIAAN00>@@A>11=CAA?00>AO@>698L8880?AA?1>@@FIAAA40<444>20622B<@@BDHDB<44444>00JEEAA00FIAAA00>AAA>00NAN@@00=C?1100FI@@@00>@>1N88L889600AAAC=00AAA:400AAEE:00A:4:A00AA?1>00O248O244844244444448442448008E200";
 
     /// <summary>
