@@ -725,6 +725,8 @@ namespace NVRSearch
             // The finished back buffer is copied onto the panel in one step.
             Graphics Sx = Graphics.FromHwnd(panelVideo.Handle);
             Sx.DrawImage(backbuffer, 0, 0);
+            Sx.Dispose();
+            stream.Dispose();
             nowDrawing = false;
         }
 
@@ -876,6 +878,10 @@ namespace NVRSearch
                 {
                     searchOne.setMouseMoveIMV(e.Location, panelVideo.Width, panelVideo.Height, m_ViewIndex);
                 }
+            }
+            else
+            {
+                m_MousePoint = e.Location;
             }
         }
 
