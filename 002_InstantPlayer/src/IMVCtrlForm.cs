@@ -456,8 +456,7 @@ namespace InstantPlayer
                 gr.DrawRectangle(yellowPen, 10, 10, 19, 14);
 
                 // A press inside an outline picks the view to drag (m_ViewIndex), while hovering
-                // picks the view for the wheel. m_MousePoint is updated only on mouse down, so
-                // hovering uses the last point where the mouse was pressed.
+                // picks the view for the wheel.
                 if (m_MouseLDown && graphPath.IsVisible(m_MousePoint))
                 {
                     m_ViewIndex = 1;
@@ -581,6 +580,8 @@ namespace InstantPlayer
             // OnPaintBackground is left empty for the same reason.
             Graphics grpVideo = Graphics.FromHwnd(this.panelVideo.Handle);
             grpVideo.DrawImage(backbuffer, 0, 0);
+            grpVideo.Dispose();
+            gr.Dispose();
         }
 
         private int changingMode = 0;
@@ -733,6 +734,10 @@ namespace InstantPlayer
                 {
                     searchOne.setMouseMoveIMV(e.Location, this.panelVideo.Width, this.panelVideo.Height, m_ViewIndex);
                 }
+            }
+            else
+            {
+                m_MousePoint = e.Location;
             }
         }
 
