@@ -611,7 +611,7 @@ namespace InstantPlayer.NetFS
             if (netCmd.SockIdx == -1)
                 return;
             int timemode = (OverlapTime) ? 1 : 0;
-            netCmd.Send_RelayCommand(string.Format("3012<{0}|{1}-{2}-{3} {4}:00:00 {5}>",
+            netCmd.Send_RelayCommand(string.Format("3012<{0}|{1}-{2}-{3} {4}:{5}:00 {6}>",
                 cam.ToString("00"), years.ToString("0000"), month.ToString("00"), day.ToString("00"), hour.ToString("00"), minute.ToString("00"), timemode));
         }
 
