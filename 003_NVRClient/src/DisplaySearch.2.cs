@@ -618,7 +618,7 @@ namespace NVRClient
         {
             // Clicks on the axis are dropped only for CompanyID 1000 while a request is pending,
             // whereas cursor clicks are dropped for every server type.
-            if (this.m_listCameras[0].server.CompanyID == 1000 && this.Cursor == Cursors.WaitCursor)
+            if (this.m_listCameras.Count > 0 && this.m_listCameras[0].server.CompanyID == 1000 && this.Cursor == Cursors.WaitCursor)
                 return;
 
             int seekTime, nHour, nMinute;
