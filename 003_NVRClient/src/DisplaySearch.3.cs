@@ -105,8 +105,11 @@ namespace NVRClient
                 nHandleIdx = GetIndexHandleByCameraNo(m_listCameras[nIdx].No, m_listCameras[nIdx].server.SockIdxMedia);
                 if (nHandleIdx == -1)
                 {
-                    // If a camera has no handle, this returns while m_bUseQueue is still true and
-                    // m_WaitFill is still reset.
+                    // If a camera has no handle, the block is marked empty and waiters are
+                    // released before returning.
+                    m_bUseQueue = false;
+                    m_stSyncBlock[nBuffIdx].nBufferStatus = BUFFER_STATUS.EMPTY;
+                    m_WaitFill.Set();
                     return false;
                 }
                 if (m_nChError[nIdx] != 0)
