@@ -165,7 +165,7 @@ namespace NVRClient
                 // current fill.
                 audioOffset = handleIdx * MAX_CH_AUDIO_BUFFER;
                 audioOffset += m_stSyncBlock[writePos].nChAudioSize[handleIdx];
-                if (MAX_AUDIO_BUFFER < audioOffset + dataRef.dwSize - tailSize)
+                if (MAX_AUDIO_BUFFER < audioOffset + dataRef.dwSize - tailSize || MAX_CH_AUDIO_BUFFER < m_stSyncBlock[writePos].nChAudioSize[handleIdx] + dataRef.dwSize - tailSize)
                 {
                     Console.WriteLine("MAX_AUDIO_BUFFER..........{0} greater than MAX_AUDIO_BUFFER", MAX_AUDIO_BUFFER);
                     return false;
@@ -361,7 +361,7 @@ namespace NVRClient
                 return;
             }
 
-            if (lstCameras.Count < m_listCameras.Count)
+            if (m_listCameras.Count > 0)
             {
                 foreach (Camera oldCamera in m_listCameras)
                 {
@@ -643,7 +643,7 @@ namespace NVRClient
 
             string cameraNo = cam.No.ToString("00");
             Array.Clear(m_byRemoteRet, 0, 1440);
-            m_netSearchFS.REQUEST_1DAY_MINUTE(SelectedServer, cameraNo, m_nYear, m_nMonth, m_nDay);
+            m_netSearchFS.REQUEST_1DAY_MINUTE(cam.server, cameraNo, m_nYear, m_nMonth, m_nDay);
         }
 
         public bool IsVideoLoading()
