@@ -205,12 +205,12 @@ namespace NVRClient
 
             Point p = new Point(e.X + this.Location.X, e.Y + this.Location.Y);
 
-            // This branch does not check liveOne or searchOne for null, unlike the fallback below.
+            // Like the fallback below, this branch skips a session that is not set.
             if (panelVideo.Bounds.Contains(e.Location))
             {
-                if (m_bLiveMode)
+                if (m_bLiveMode && liveOne != null)
                     liveOne.setMouseWheel(e.Delta, m_ViewIdexForWheel);
-                else
+                else if (!m_bLiveMode && searchOne != null)
                     searchOne.setMouseWheel(e.Delta, m_ViewIdexForWheel);
                 
                 return;
@@ -312,9 +312,13 @@ namespace NVRClient
                 i = (uint)camera.CameraPosition;
                 if (++i > 2) i = 0;
                 camera.CameraPosition = (eCameraPosition)i;
-                if (liveOne != null)
+                if (m_bLiveMode && liveOne != null)
                 {
                     liveOne.setIMVChangePosition();
+                }
+                else if (!m_bLiveMode && searchOne != null)
+                {
+                    searchOne.setIMVChangePosition();
                 }
                 updateCtrlUI();
             }
@@ -331,9 +335,13 @@ namespace NVRClient
                 i = (uint)camera.ViewType;
                 if (++i > 2) i = 0;
                 camera.ViewType = (eViewType)i;
-                if (liveOne != null)
+                if (m_bLiveMode && liveOne != null)
                 {
                     liveOne.setIMVChangeMode();
+                }
+                else if (!m_bLiveMode && searchOne != null)
+                {
+                    searchOne.setIMVChangeMode();
                 }
                 updateCtrlUI();
             }
@@ -562,7 +570,7 @@ namespace NVRClient
 
                 backSurface.DrawPath(pen, graphPath);
                 backSurface.DrawRectangle(pen, 10, 10, 19, 14);
-                // Hit testing uses the last mouse-down point. A press picks the view to drag, and
+                // Hit testing uses the last mouse point. A press picks the view to drag, and
                 // a hover picks the view for the wheel. The index numbers 1 to 4 follow the order
                 // of the quadrants: top-left, top-right, bottom-left, bottom-right.
                 if (m_MouseLDown && graphPath.IsVisible(m_MousePoint))
@@ -666,8 +674,9 @@ namespace NVRClient
             }
             // Draws straight onto the panel's window handle instead of in a Paint handler, so the
             // image only lasts until the next timer tick.
-            Graphics graph = Graphics.FromHwnd(panelVideo.Handle);
-            graph.DrawImage(backbuffer, 0, 0);
+            using (Graphics graph = Graphics.FromHwnd(panelVideo.Handle))
+                graph.DrawImage(backbuffer, 0, 0);
+            backSurface.Dispose();
         }
 
         /// <summary>
@@ -921,6 +930,10 @@ namespace NVRClient
                     }
                 }
             }
+            else
+            {
+                m_MousePoint = e.Location;
+            }
         }
 
         private void panelVideo_MouseUp(object sender, MouseEventArgs e)
@@ -946,7 +959,7 @@ namespace NVRClient
             // After release, QUAD clears the selection (0) so the next press must hit a quadrant
             // again. The other modes have a single draggable view, 1.
             drawBitmap(this.bitmapBuff, bmWidth, bmHeight);
-            if (camera.ViewType != eViewType.E_VTYPE_QUAD)
+            if (camera == null || camera.ViewType != eViewType.E_VTYPE_QUAD)
                 m_ViewIndex = 1;
             else
                 m_ViewIndex = 0;
