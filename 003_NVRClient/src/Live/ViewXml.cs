@@ -72,7 +72,7 @@ namespace NVRClient.Live {
                         view = new XElement("View",
                             new XElement("Name", vi.Name),
                             new XElement("Mode", vi.Mode),
-                            new XElement("Cameras", vi.Cameras.ToString()));
+                            new XElement("Cameras", vi.Cameras));
                         myXml.Add(view);
                     }
                 }
