@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using NVRClient;
 using NVRClient.Server;
 using Xunit;
@@ -106,6 +107,11 @@ public class LiveTests : IDisposable
         Assert.Equal(0xFUL, m_client.Run(() => m_client.Local().FirstMask));
         foreach (int no in new[] { 1, 2, 3, 4 })
             Assert.Contains(m_client.Cam(no).Name, m_client.Run(() => Tile(m_client.Cam(no)).Controls["lbTitle"].Text));
+
+        // Drawing stops while the machine sleeps and starts again when it wakes.
+        foreach (PowerModes mode in new[] { PowerModes.Suspend, PowerModes.Resume })
+            m_client.Run(() => ClientFixture.Call(Main, "SystemEvents_PowerModeChanged", null, new PowerModeChangedEventArgs(mode)));
+        m_client.WaitUntil(() => Main.displayLive.NoDrawCount <= 0, 10);
 
         // Unticked, a camera's tile is empty and the recorder stops sending it.
         m_client.Select(1, 2);

@@ -302,8 +302,8 @@ namespace NVRClient
                 if (e.Reason == SessionSwitchReason.SessionLock)
                 {
                     // A very large count stops drawing for as long as the session is locked.
-                    // Unlock sets it back to 5. Resuming from suspend leaves it unchanged, and
-                    // only a display or session change resets it.
+                    // Unlock sets it back to 5. Resuming from suspend or a display change also
+                    // sets it back to 5.
                     displayLive.NoDrawCount = 99999999;
                 }
                 else if(e.Reason == SessionSwitchReason.SessionUnlock)
@@ -326,6 +326,10 @@ namespace NVRClient
                 if (e.Mode == Microsoft.Win32.PowerModes.Suspend)
                 {
                     displayLive.NoDrawCount = 99999999;
+                }
+                else if (e.Mode == Microsoft.Win32.PowerModes.Resume)
+                {
+                    displayLive.NoDrawCount = 5;
                 }
             }
             catch (Exception ex)
