@@ -378,11 +378,12 @@ namespace NVRClient
             }
             else
             {
-                // Show does not check for null, so asking to show the control after its form has
-                // closed and the field has been cleared throws.
+                // Asking to show the control after its form has closed and the field has been
+                // cleared does nothing.
                 if (bShow == true)
                 {
-                    m_imvCtrlForm.Show();
+                    if (m_imvCtrlForm != null)
+                        m_imvCtrlForm.Show();
                 }
                 else
                 {
