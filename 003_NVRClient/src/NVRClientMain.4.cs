@@ -421,6 +421,9 @@ namespace NVRClient
                                             int.TryParse(strValue[0], out nWebPort);
                                         }
 
+                                        if (nWebPort <= 0)
+                                            break;
+
                                         s.Port = (uint)nWebPort;
 
                                         Application.DoEvents();
@@ -454,6 +457,9 @@ namespace NVRClient
                                     {
                                         int.TryParse(strValue[0], out nPort);
                                     }
+
+                                    if (nPort <= 0)
+                                        break;
 
                                     s.Port = (uint)nPort;
 
