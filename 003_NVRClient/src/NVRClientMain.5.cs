@@ -309,7 +309,10 @@ namespace NVRClient
             // other case it is cleared and hidden.
             if (cam != null && cam.bUseIMV == true && cam.OpenCamera == true)
             {
-                this.m_imvCtrlForm.setCamera((Camera)sender);
+                if (m_imvCtrlForm != null)
+                {
+                    this.m_imvCtrlForm.setCamera((Camera)sender);
+                }
                 this.ShowPanomorphCtrl(true);
             }
             else
@@ -648,9 +651,12 @@ namespace NVRClient
                         s.EmergencyMask = nMask;
                         netCmd.Send_RelayCommand(s, strCmd);
 
-                        foreach (Camera c in s.cameras)
+                        if (s.cameras != null)
                         {
-                            c.Emergency = bEmergency;
+                            foreach (Camera c in s.cameras)
+                            {
+                                c.Emergency = bEmergency;
+                            }
                         }
                     }
                 }
@@ -1150,7 +1156,7 @@ namespace NVRClient
         /// </summary>
         public bool GetLiveSelectChannel(Camera c)
         {
-            uint mask = (uint)(1 << (c.No - 1));
+            ulong mask = 1UL << (c.No - 1);
             if ((mask & c.server.FirstMask) > 0)
             {
                 return true;
