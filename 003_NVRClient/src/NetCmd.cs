@@ -668,15 +668,15 @@ namespace NVRClient
             if (strCmd != "1200") DebugView.Out(strCmd);
             nArgs.Cmd = cmd;
 
-            // dataBegin is -1 when there is no "<?", which makes the Substring for 1000/1002
-            // throw.
+            // dataBegin is -1 when there is no "<?"; such a 1000/1002 is passed on like any
+            // other command.
             int dataBegin = strData.IndexOf("<?");
 
             foreach (Server.Server s in serverList)
             {
                 if (s.SockIdx == iSockidx && s.CompanyID == 0)
                 {
-                    if (nArgs.Cmd == 1000 || nArgs.Cmd == 1002)
+                    if ((nArgs.Cmd == 1000 || nArgs.Cmd == 1002) && dataBegin >= 0)
                     {
 						// Commands 1000 and 1002 carry an XML document, which is also written to a
 						// file named after the server's IP and port.
@@ -912,7 +912,6 @@ namespace NVRClient
         }
 
         readonly object vidDvrSync = new object();
-        readonly object audDvrSync = new object();
         readonly object dataDvrSync = new object();
         NetVidEventArgs vidDvrEventArgs = null;
         public unsafe void CB_RelayAudioDvrData(
@@ -938,10 +937,10 @@ namespace NVRClient
                 return;
             }
 
-            Monitor.Enter(audDvrSync);
+            Monitor.Enter(this);
 
-            // DVR audio shares AudBuff and audEventArgs with relay audio but takes a different
-            // lock, so the two can overwrite each other.
+            // DVR audio shares AudBuff and audEventArgs with relay audio, so it takes the same
+            // lock on this instance.
             if (size > AudBuffLength)
             {
                 AudBuff = null;
@@ -968,7 +967,7 @@ namespace NVRClient
                     break;
                 }
             }
-            Monitor.Exit(audDvrSync);
+            Monitor.Exit(this);
         }
 
         public unsafe void CB_RelayCommandDvr(
@@ -1060,7 +1059,7 @@ namespace NVRClient
 
                     // When no '|' follows, strPacket stays unset.
                     if (camIdx < strData.Length)
-                        sargs.strPacket = strData.Substring(camIdx + 1, strData.Length - (camIdx + 2));
+                        sargs.strPacket = strData.Substring(camIdx + 1, Math.Max(0, strData.Length - (camIdx + 2)));
                 }
                 else
                     sargs.strPacket = "";
@@ -1258,8 +1257,8 @@ namespace NVRClient
 						if (c != null && c.Connected)
                         {
                             // Bit No-1 of the mask is the camera's channel, e.g. camera 3 goes
-                            // with bit 2 (0x4); the shift is a 32-bit int.
-                            if (((long)(s.FirstMask | s.SecondMask) & (1 << (c.No-1))) != 0)
+                            // with bit 2 (0x4); the masks are 64 bits wide.
+                            if (((s.FirstMask | s.SecondMask) & (1UL << (c.No-1))) != 0)
                             {
                                 stm = c.bMainStream == true ? 0 : 1;
 
