@@ -121,7 +121,7 @@ namespace NVRClient
                 // Stores the time in whole seconds (Ticks are 100 ns, so 10,000,000 per second)
                 // just before the send; Utils.Waiting below gets this server and
                 // MAX_EVENT_TIMEOUT.
-                s.tmGeneralResponse = (int)(DateTime.Now.Ticks / 10000000);
+                s.tmGeneralResponse = (DateTime.Now.Ticks / 10000000);
                 netCmd.Send_RelayCommand(s, string.Format("3101<{0}|{1}>", camera, safeValue));
                 Utils.Waiting(s, MAX_EVENT_TIMEOUT);
             }
