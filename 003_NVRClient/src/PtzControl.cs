@@ -637,7 +637,7 @@ namespace NVRClient
 				else if (btnMenuOn.Equals(sender))
 				{
 					nPTZcmd = (int)Command.ptzMenuOn;
-					bMenuOn = false;
+					bMenuOn = true;
 				}
 				else if (btnMenuOff.Equals(sender))
 				{
@@ -1805,6 +1805,7 @@ namespace NVRClient
 				timerLongTouch.Stop();
 				if (ptzBeforeAction == btnPresetGo)
 				{
+					cbPtzPreset.SelectedIndexChanged -= cbPtzPreset_SelectedIndexChanged;
 					for (int num = 0; num < cbPtzPreset.Items.Count; num++)
 					{
 						if (cbPtzPreset.Items[num].ToString() == strSelectChannel)
@@ -1812,6 +1813,7 @@ namespace NVRClient
 							cbPtzPreset.Text = cbPtzPreset.Items[num].ToString();
 						}
 					}
+					cbPtzPreset.SelectedIndexChanged += cbPtzPreset_SelectedIndexChanged;
 					PanTiltCmd(btnPresetSet, null);
 				}
 				else if (ptzBeforeAction == btnPattenRun)
