@@ -538,7 +538,8 @@ namespace NVRClient
                 {
                     return;
                 }
-                while (this.m_bStillCapture)
+                int nStillWait = 0;
+                while (this.m_bStillCapture && (nStillWait++ < 300))
                 {
                     Application.DoEvents();
                     Thread.Sleep(10);
@@ -1524,12 +1525,15 @@ namespace NVRClient
 
         private void FreePlaybackData()
         {
-            for (int i = 0; i < this.mLstVideoData.Count; i++)
+            lock (this.mLstVideoData)
             {
-                this.mLstVideoData[i].data = null;
-                this.mLstVideoData[i] = null;
+                for (int i = 0; i < this.mLstVideoData.Count; i++)
+                {
+                    this.mLstVideoData[i].data = null;
+                    this.mLstVideoData[i] = null;
+                }
+                this.mLstVideoData.Clear();
             }
-            this.mLstVideoData.Clear();
         }
 
         public void SetData3(CS_DATA_REF DataRef, byte[] pbyData, int nDataSize)
@@ -1546,15 +1550,19 @@ namespace NVRClient
             if (!this.m_bWaitIFrame || (DataRef.byFrameType == 1))
             {
                 this.m_bWaitIFrame = false;
-                PlaybackData playbackData = this.GetPlaybackData();
-                playbackData.dataRef = DataRef.Clone();
-                if ((playbackData.data == null) || (playbackData.dataSize < nDataSize))
+                PlaybackData playbackData;
+                lock (this.mLstVideoData)
                 {
-                    playbackData.data = new byte[nDataSize];
+                    playbackData = this.GetPlaybackData();
+                    playbackData.dataRef = DataRef.Clone();
+                    if ((playbackData.data == null) || (playbackData.dataSize < nDataSize))
+                    {
+                        playbackData.data = new byte[nDataSize];
+                    }
+                    playbackData.bFill = true;
+                    playbackData.dataSize = nDataSize;
+                    Array.Copy(pbyData, playbackData.data, nDataSize);
                 }
-                playbackData.bFill = true;
-                playbackData.dataSize = nDataSize;
-                Array.Copy(pbyData, playbackData.data, nDataSize);
                 object syncRoot = ((ICollection) this.mQueue).SyncRoot;
                 Monitor.Enter(syncRoot);
                 try
