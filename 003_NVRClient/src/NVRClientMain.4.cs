@@ -67,6 +67,7 @@ namespace NVRClient
                 ServerXml xml = new ServerXml();
                 xml.Init(Program.mainWnd.curUser.ID);
                 xml.SaveServerList(serverList);
+                Crypto.MakeCrypto("D", xml.datFile, xml.xmlFile);
                 EMapCtrl.LoadDeviceInfo();
                 File.Delete(xml.xmlFile);        
             }

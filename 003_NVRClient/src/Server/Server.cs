@@ -99,8 +99,8 @@ namespace NVRClient.Server
         }
     }    
     /// <summary>
-    /// Keeps one server list per user, stored as an encrypted .dat file with a plain .xml file
-    /// beside it.
+    /// Keeps one server list per user, stored as an encrypted .dat file; a plain .xml file is
+    /// used only briefly while reading or writing it.
     /// </summary>
     class ServerXml
     {
@@ -133,6 +133,7 @@ namespace NVRClient.Server
                 Crypto.MakeCrypto("D", this.datFile, this.xmlFile);
 
                 XElement root = XElement.Load(xmlFile);
+                File.Delete(xmlFile);
 
                 if (root == null)
                     return null;
@@ -191,9 +192,10 @@ namespace NVRClient.Server
                     root.Add(xServer);
                 }
                 root.Save(xmlFile);
-                // The plain .xml is written first and then encrypted into the .dat file; the
-                // backup below copies only the .dat.
+                // The plain .xml is written first, encrypted into the .dat file and then removed;
+                // the backup below copies only the .dat.
                 Crypto.MakeCrypto("E", this.xmlFile, this.datFile);
+                File.Delete(xmlFile);
 
                 // Skips the backup during startup, before the main window exists.
                 if (Program.mainWnd != null)
