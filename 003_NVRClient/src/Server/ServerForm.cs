@@ -614,6 +614,11 @@ namespace NVRClient.Server
                     }
                 }
             }
+            if (!uint.TryParse(tbPort.Text, out _) || !uint.TryParse(tbHTTPPort.Text, out _))
+            {
+                TopMostMessageBox.Show(Program.mainWnd.m_ResourceManager.GetString("MSG38"));
+                return;
+            }
             // In add mode the duplicate check has already returned for a known name, so this
             // yields null and a new entry is appended.
             Server s = this.GetServer(this.serverList, strName);
@@ -900,6 +905,8 @@ namespace NVRClient.Server
 
         private void cbBoxCompany_SelectedIndexChanged(object sender, EventArgs e)
         {
+            if (cbBoxCompany.SelectedItem == null)
+                return;
             for (int i = 0; i < listDVR.Count; i++)
             {
                 // If dvrDB.xml repeats a model name, the first entry wins.
