@@ -369,6 +369,8 @@ namespace NVRClient
                         mshtml.HTMLDocument mDocument = new mshtml.HTMLDocumentClass();
                         mDocument = (mshtml.HTMLDocument)axWebBrowser1.Document;
                         mshtml.HTMLInputElement tQ = (mshtml.HTMLInputElement)mDocument.all.item("q", 0);
+                        if (tQ == null)
+                            break;
                         tQ.value = "intel corp";
                         mshtml.HTMLInputElement bnI = (mshtml.HTMLInputElement)mDocument.all.item("btnI", 0);
                         bnI.click();
