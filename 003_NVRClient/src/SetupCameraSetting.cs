@@ -905,7 +905,16 @@ namespace NVRClient
             if (m_strResolutionTable == null)
                 LoadCameraSetting_ResolutionTable(path);
 
-            string[] strSplit = m_strPacket[m_nSelectedRow].Split(new char[] { ',' });
+            int nPacketIndex = m_nSelectedRow;
+            for (int i = 0; i < m_strDeviceData.GetLength(0); i++)
+            {
+                if (m_strPacket[i].Split(new char[] { ',' })[0] == nRow.ToString())
+                {
+                    nPacketIndex = i;
+                    break;
+                }
+            }
+            string[] strSplit = m_strPacket[nPacketIndex].Split(new char[] { ',' });
             XmlNodeList NodeList = xmlDoc.SelectNodes("/PRODUCTS/CAMERA_GROUP/CODECS");
 
             DataGridViewCell dataGridViewCellCode = new DataGridViewComboBoxCell();
@@ -977,18 +986,19 @@ namespace NVRClient
             }
 
             string strResolution = dataGridViewCameraMain.Rows[nSelectRow].Cells[6].Value.ToString();
-            ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Items.Clear();
+            DataGridViewComboBoxCell cellRowResol = (DataGridViewComboBoxCell)dataGridViewCameraMain.Rows[nSelectRow].Cells[6];
+            cellRowResol.Items.Clear();
 
             for (int i = 0; i < ((DataGridViewComboBoxCell)dataGridViewCellResol).Items.Count; i++)
             {
-                    ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Items.Add(((DataGridViewComboBoxCell)dataGridViewCellResol).Items[i].ToString());
+                    cellRowResol.Items.Add(((DataGridViewComboBoxCell)dataGridViewCellResol).Items[i].ToString());
             }
-            ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Value = "";
-            for (int j = 0; j < ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Items.Count; j++)
+            cellRowResol.Value = "";
+            for (int j = 0; j < cellRowResol.Items.Count; j++)
             {
-                    if (strResolution == ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Items[j].ToString())
+                    if (strResolution == cellRowResol.Items[j].ToString())
                     {
-                        ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Value = ((DataGridViewComboBoxCell)cellResol[nSelectRow]).Items[j];
+                        cellRowResol.Value = cellRowResol.Items[j];
                     }
                 
             }
@@ -1183,8 +1193,11 @@ namespace NVRClient
                                 dataGridViewCameraMain.Rows[i].Cells[8].Value = chkBoxCell;
                                 ((DataGridViewCheckBoxCell)dataGridViewCameraMain.Rows[i].Cells[8]).Value = "false";
                             }
-                            dataGridViewCameraMain.Rows[0].Cells[0].Selected = true;
-                            dataGridViewCameraMain.Rows[0].Cells[0].Selected = false;
+                            if (dataGridViewCameraMain.Rows.Count > 0)
+                            {
+                                dataGridViewCameraMain.Rows[0].Cells[0].Selected = true;
+                                dataGridViewCameraMain.Rows[0].Cells[0].Selected = false;
+                            }
 
                             timer.Stop();
                             ControlUsed(true);
@@ -1577,7 +1590,7 @@ namespace NVRClient
                                 // The item count doubles as the marker for which range is present.
                                 // 20 means 1–20 and 30 means 1–30. When the count already matches
                                 // the target, nothing changes.
-                                if (nFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count) return;
+                                if (nFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count) return;
 
                                 string strSourceFPS = dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7].Value.ToString();
                                 // Items "21" to "30" are removed or appended by their text. For
@@ -1588,21 +1601,21 @@ namespace NVRClient
                                 {
                                     if (nFPS == 20)
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Remove(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Remove(i.ToString());
                                     }
                                     else
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Add(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Add(i.ToString());
                                       
                                     }
                                 }
-                                ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = "";
+                                ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = "";
 
-                                for (int j = 0; j < ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count; j++)
+                                for (int j = 0; j < ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count; j++)
                                 {
-                                    if (strSourceFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j].ToString())
+                                    if (strSourceFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j].ToString())
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j];
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j];
 
                                     }
                                 }
@@ -1632,27 +1645,27 @@ namespace NVRClient
                                 else
                                     nFPS = 30;
 
-                                if (nFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count) return;
+                                if (nFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count) return;
 
                                 string strSourceFPS = dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7].Value.ToString();
                                 for (int i = 21; i < 31; i++)
                                 {
                                     if (nFPS == 20)
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Remove(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Remove(i.ToString());
                                     }
                                     else
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Add(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Add(i.ToString());
                                     }
                                 }
-                                ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = "";
+                                ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = "";
 
-                                for (int j = 0; j < ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count; j++)
+                                for (int j = 0; j < ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count; j++)
                                 {
-                                    if (strSourceFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j].ToString())
+                                    if (strSourceFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j].ToString())
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j];
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j];
 
                                     }
                                 }
@@ -1695,22 +1708,22 @@ namespace NVRClient
                                 // This is the same count marker as in the codec branch. The 21–30
                                 // step only runs on an exact 30 or 20 items, so a list of any
                                 // other length is never resized here.
-                                if (((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count == 30)
+                                if (((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count == 30)
                                 {
                                     for (int i = 21; i < 31; i++)
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Remove(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Remove(i.ToString());
                                     }
-                                    ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = "";
+                                    ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = "";
                                 }
                             }
                             else
                             {
-                                if (((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count == 20)
+                                if (((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count == 20)
                                 {
                                     for (int i = 21; i < 31; i++)
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Add(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Add(i.ToString());
                                     }
 
                                 }
@@ -1718,11 +1731,11 @@ namespace NVRClient
 
                             if (strFPS != "")
                             {
-                                for (int j = 0; j < ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count; j++)
+                                for (int j = 0; j < ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count; j++)
                                 {
-                                    if (strFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j].ToString())
+                                    if (strFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j].ToString())
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j];
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j];
                                     }
                                 }
                             }
@@ -1741,22 +1754,22 @@ namespace NVRClient
                             string strFPS = dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7].Value.ToString();
                             if (strComboValue == "1280x720")
                             {
-                                if (((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count == 30)
+                                if (((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count == 30)
                                 {
                                     for (int i = 21; i < 31; i++)
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Remove(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Remove(i.ToString());
                                     }
-                                    ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = "";
+                                    ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = "";
                                 }
                             }
                             else
                             {
-                                if (((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count == 20)
+                                if (((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count == 20)
                                 {
                                     for (int i = 21; i < 31; i++)
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Add(i.ToString());
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Add(i.ToString());
                                     }
 
                                 }
@@ -1764,11 +1777,11 @@ namespace NVRClient
 
                             if (strFPS != "")
                             {
-                                for (int j = 0; j < ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count; j++)
+                                for (int j = 0; j < ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count; j++)
                                 {
-                                    if (strFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j].ToString())
+                                    if (strFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j].ToString())
                                     {
-                                        ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j];
+                                        ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j];
                                     }
                                 }
                             }
@@ -1782,22 +1795,22 @@ namespace NVRClient
                     {
                         // For this model, 15 items means 1–15 and 10 items means 1–10. Items 11–15
                         // are dropped at 2592x1944 and restored otherwise.
-                        if (((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count == 15)
+                        if (((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count == 15)
                         {
                             for (int i = 11; i < 16; i++)
                             {
-                                ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Remove(i.ToString());
+                                ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Remove(i.ToString());
                             }
-                            ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = "";
+                            ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = "";
                         }
                     }
                     else
                     {
-                        if (((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count == 10)
+                        if (((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count == 10)
                         {
                             for (int i = 11; i < 16; i++)
                             {
-                                ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Add(i.ToString());
+                                ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Add(i.ToString());
                             }
 
                         }
@@ -1805,11 +1818,11 @@ namespace NVRClient
 
                     if (strFPS != "")
                     {
-                        for (int j = 0; j < ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items.Count; j++)
+                        for (int j = 0; j < ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items.Count; j++)
                         {
-                            if (strFPS == ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j].ToString())
+                            if (strFPS == ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j].ToString())
                             {
-                                ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Value = ((DataGridViewComboBoxCell)(cellFPS[m_nSelectedRow])).Items[j];
+                                ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Value = ((DataGridViewComboBoxCell)(dataGridViewCameraMain.Rows[m_nSelectedRow].Cells[7])).Items[j];
 
                             }
                         }
