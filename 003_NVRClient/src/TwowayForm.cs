@@ -290,7 +290,7 @@ namespace NVRClient
                 OpenTwowayAudio(camera);
             }
             // Only company ID 0 captures local audio. Other companies only send the open command.
-            if( camera.server.CompanyID != 0 )
+            if( camera == null || camera.server.CompanyID != 0 )
                 return;
             try
             {
@@ -322,7 +322,7 @@ namespace NVRClient
         void CloseAll()
         {
             // Recording only ever starts for company 0, so only that case stops it.
-            if (camera.server.CompanyID == 0)
+            if (camera != null && camera.server.CompanyID == 0)
             {
                 if (waveIn != null)
                 {
