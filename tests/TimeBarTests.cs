@@ -62,6 +62,13 @@ public class TimeBarTests
             Raise(point, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 0, 5, 0));
             Assert.Equal(bar.m_npPix2Time[half - axis.Width / 4], dragged);
 
+            // A click on the axis whose handler fails does not shut out the clicks after it.
+            int nAxisClicks = 0;
+            bar.Event_panelAxisMouseClick += delegate { if (nAxisClicks++ == 0) throw new InvalidOperationException(); };
+            Raise(axis, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, half, 5, 0));
+            Raise(axis, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, half, 5, 0));
+            Assert.Equal(2, nAxisClicks);
+
             bar.setTimeIndex(630);
             Assert.Equal(630u, bar.getTimeIndex());
 

@@ -408,6 +408,7 @@ namespace TimeBarUserControl
         private void hScroller_ScrollBySeparateMode(int timeDispIndex)
         {
           int pos = 0;
+          int curIndex = timeBarCurIndex;
 
           for (int i = 0; i < m_nCameraNum; i++)
           {
@@ -417,6 +418,15 @@ namespace TimeBarUserControl
               if (i == 0)
               {
                 timeDataDispIndex = (uint)timeDispIndex;
+              }
+              if (curIndex > 0)
+              {
+                curIndex--;
+                data[i].myPanelSeekBar.Dispose();
+                data[i].myLabelTime.Dispose();
+                data[i].myPanelSeekBar = null;
+                data[i].myLabelTime = null;
+                continue;
               }
 
               // For each channel, a cursor at or past the window end pins its bar to the right
@@ -804,6 +814,19 @@ namespace TimeBarUserControl
             return -1;
         }
 
+        private int enabledRank(uint nCh)
+        {
+          int rank = 0;
+          for (int i = 0; i < (int)nCh; i++)
+          {
+            if (data[i].m_bCamOn == true)
+            {
+              rank++;
+            }
+          }
+          return rank;
+        }
+
         private delegate void setTimeIndexByChannelSafe(uint time, uint nCh_0);
         /// <summary>
         /// Moves one channel's own cursor in separate mode. A disabled channel, or a minute equal
@@ -861,7 +884,7 @@ namespace TimeBarUserControl
                   InitSeekBar_SeparateMode((int)nCh_0);
                   // A channel above the scroll position gets no bar: it is created here only to be
                   // disposed before returning.
-                  if (nCh_0 < timeBarCurIndex)
+                  if (enabledRank(nCh_0) < timeBarCurIndex)
                   {
 										data[nCh_0].myPanelSeekBar.Dispose();
 										data[nCh_0].myLabelTime.Dispose();
@@ -872,7 +895,7 @@ namespace TimeBarUserControl
                   }
                     // The bar is centred on the minute's pixel offset within the window.
                     int x1 = (index) - data[nCh_0].myPanelSeekBar.Width / 2;
-                    int y1 = (int)(nCh_0 - this.timeBarCurIndex + 1) * marginTimebar - data[nCh_0].myPanelSeekBar.Height / 2;
+                    int y1 = (enabledRank(nCh_0) - this.timeBarCurIndex + 1) * marginTimebar - data[nCh_0].myPanelSeekBar.Height / 2;
 
                     System.Diagnostics.Trace.TraceInformation("TimeBar setTimeIndexByChannel Move 1  ch {0}, time {1} {2}", nCh_0, x1, y1);
 
@@ -887,7 +910,7 @@ namespace TimeBarUserControl
                   if (data[nCh_0].m_bCamOn == true)
                   {
                       InitSeekBar_SeparateMode((int)nCh_0);
-                      if (nCh_0 < timeBarCurIndex)
+                      if (enabledRank(nCh_0) < timeBarCurIndex)
                       {
 												data[nCh_0].myPanelSeekBar.Dispose();
 												data[nCh_0].myLabelTime.Dispose();
@@ -899,7 +922,7 @@ namespace TimeBarUserControl
                       }
                       // A cursor at or past the window end pins the bar to the axis's right edge.
                       int x1 = panelAxis.Width - data[nCh_0].myPanelSeekBar.Width;
-                      int y1 = (int)(nCh_0 - this.timeBarCurIndex + 1) * marginTimebar - data[nCh_0].myPanelSeekBar.Height / 2;
+                      int y1 = (enabledRank(nCh_0) - this.timeBarCurIndex + 1) * marginTimebar - data[nCh_0].myPanelSeekBar.Height / 2;
 
                       System.Diagnostics.Trace.TraceInformation("TimeBar setTimeIndexByChannel Move 2  ch {0}, time {1} {2} ", nCh_0, x1, y1);
 
@@ -913,7 +936,7 @@ namespace TimeBarUserControl
                   if (data[nCh_0].m_bCamOn == true)
                   {
                       InitSeekBar_SeparateMode((int)nCh_0);
-                      if (nCh_0 < timeBarCurIndex)
+                      if (enabledRank(nCh_0) < timeBarCurIndex)
                       {
 												data[nCh_0].myPanelSeekBar.Dispose();
 												data[nCh_0].myLabelTime.Dispose();
@@ -923,7 +946,7 @@ namespace TimeBarUserControl
                       return;
                       }
                       int x1 = panelAxis.Width - data[nCh_0].myPanelSeekBar.Width;
-                      int y1 = (int)(nCh_0 - this.timeBarCurIndex + 1) * marginTimebar - data[nCh_0].myPanelSeekBar.Height / 2;
+                      int y1 = (enabledRank(nCh_0) - this.timeBarCurIndex + 1) * marginTimebar - data[nCh_0].myPanelSeekBar.Height / 2;
 
                       System.Diagnostics.Trace.TraceInformation("TimeBar setTimeIndexByChannel Move 3  ch {0}, time {1} {2} ", nCh_0, x1, y1);
 
@@ -1055,6 +1078,7 @@ namespace TimeBarUserControl
                     if (index < method)
                     {
                       method--;
+                      InitSeekBar_SeparateMode(i);
 											data[i].myPanelSeekBar.Dispose();
 											data[i].myLabelTime.Dispose();
 
@@ -1380,13 +1404,13 @@ namespace TimeBarUserControl
                             // filled with dots up to the original length. With marginName 100, a
                             // 30-character name 160 px wide keeps 15 characters followed by 15
                             // dots.
-                            SizeF size = e.Graphics.MeasureString(data[index + timeBarCurIndex].m_strCamName, this.Font);
+                            SizeF size = e.Graphics.MeasureString(data[i].m_strCamName, this.Font);
 
                             if (marginName - 10 < size.Width)
                             {
-                                int length = data[index + timeBarCurIndex].m_strCamName.Length;
+                                int length = data[i].m_strCamName.Length;
                                 int maxono = (int)((marginName - 20) / size.Width * length);
-                                string str = data[index + timeBarCurIndex].m_strCamName.Remove(maxono, length - maxono);
+                                string str = data[i].m_strCamName.Remove(maxono, length - maxono);
                                 for (int j = maxono; j < length; j++)
                                 {
                                     str += ".";
@@ -2078,7 +2102,7 @@ namespace TimeBarUserControl
             }
             catch (Exception)
             {
-
+                m_bLimitDoubleClick = false;
             }
         }
 
@@ -2223,6 +2247,7 @@ namespace TimeBarUserControl
             }
             catch (Exception)
             {
+                m_bLimitDoubleClick = false;
             }
         }
         private void panelVirtualLineMouseLeave(object sender, System.EventArgs e)
