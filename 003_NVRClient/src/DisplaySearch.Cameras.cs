@@ -614,9 +614,8 @@ namespace NVRClient
             }
             if (SelectedServer.CompanyID >= 1000)
             {
-                // Records the request time in whole seconds, since there are 10,000,000 ticks per
-                // second.
-                SelectedServer.tmGeneralResponse = DateTime.Now.Ticks / 10000000L;
+                // Records the request time in whole seconds.
+                SelectedServer.tmGeneralResponse = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
             }
 
             m_requestPB = 0;

@@ -118,10 +118,9 @@ namespace NVRClient
             }
             else if (s.CompanyID >= 1000)
             {
-                // Stores the time in whole seconds (Ticks are 100 ns, so 10,000,000 per second)
-                // just before the send; Utils.Waiting below gets this server and
-                // MAX_EVENT_TIMEOUT.
-                s.tmGeneralResponse = (DateTime.Now.Ticks / 10000000);
+                // Stores the time in whole seconds just before the send; Utils.Waiting below gets
+                // this server and MAX_EVENT_TIMEOUT.
+                s.tmGeneralResponse = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
                 netCmd.Send_RelayCommand(s, string.Format("3101<{0}|{1}>", camera, safeValue));
                 Utils.Waiting(s, MAX_EVENT_TIMEOUT);
             }
@@ -170,7 +169,7 @@ namespace NVRClient
                 // returns true.
                 if (Program.mainWnd.bNowClosing == false)
                 {
-                    s.tmGeneralResponse = (DateTime.Now.Ticks / 10000000);
+                    s.tmGeneralResponse = DateTime.Now.Ticks / TimeSpan.TicksPerSecond;
                     netCmd.Send_RelayCommand(s, "3103<99|0>");
                 }
 
