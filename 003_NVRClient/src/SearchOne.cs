@@ -405,7 +405,7 @@ namespace NVRClient
         {
             if (!this.imvUseIMV && ((this.m_byVideoBuffer != null) && (this.m_nDisplayIdx != -1)))
             {
-                if ((this.m_csCamera.server != null) && (this.m_csCamera.server.CompanyID != 0xfa0))
+                if ((this.m_csCamera.server != null) && (this.m_csCamera.server.CompanyID != 4000))
                 {
                     DxDraw.DrawImage2(this.m_nDisplayIdx, this.m_nWidth, this.m_nHeight, this.m_byVideoBuffer);
                 }
@@ -419,7 +419,7 @@ namespace NVRClient
             DebugView.Out(string.Format("SetFocusCamera {0}", enable));
             if (enable)
             {
-                if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && ((this.m_csCamera.server.CompanyID == 0x7d0) || (this.m_csCamera.server.CompanyID == 0xbb8)))
+                if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && ((this.m_csCamera.server.CompanyID == 2000) || (this.m_csCamera.server.CompanyID == 3000)))
                 {
                     if (this.m_csCamera.No == 1)
                     {
@@ -433,7 +433,7 @@ namespace NVRClient
                     }
                     this.lbAudio.ImageIndex = (this.bPlayAudio && this.Focused) ? 1 : 0;
                 }
-                else if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && (this.m_csCamera.server.CompanyID == 0x3e8))
+                else if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && (this.m_csCamera.server.CompanyID == 1000))
                 {
                     if (this.m_csCamera.No == 1)
                     {
@@ -458,7 +458,7 @@ namespace NVRClient
             this.OnMouseClick(e);
             try
             {
-                if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && (this.m_csCamera.server.CompanyID >= 0x3e8))
+                if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && (this.m_csCamera.server.CompanyID >= 1000))
                 {
                     return;
                 }
@@ -497,7 +497,7 @@ namespace NVRClient
         {
             StillImageForm form = Program.mainWnd.m_siForm;
             this.m_bStillCapture = true;
-            if ((this.m_csCamera.server.CompanyID >= 0x3e8) && (this.m_csCamera.server.CompanyID != 0xfa0))
+            if ((this.m_csCamera.server.CompanyID >= 1000) && (this.m_csCamera.server.CompanyID != 4000))
             {
                 string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "GaltaLix", string.Format("{0}_{1}_{2}.bmp", this.m_csCamera.server.IP, this.m_csCamera.No, this.m_csCamera.server.SockIdx));
                 if (File.Exists(path))
@@ -912,11 +912,11 @@ namespace NVRClient
             {
                 SystemTime tmLocal = DataRef.tmLocal;
                 string strTitle = string.Format("{0}. {1}, {2}-{3:00}-{4:00} {5:00}:{6:00}:{7:00}.{8:000}", new object[] { this.m_nDecoderIdx + 1, this.m_csCamera.Name.Trim(), tmLocal.year, tmLocal.month, tmLocal.day, tmLocal.hour, tmLocal.minute, tmLocal.second, tmLocal.millisecond });
-                if ((((this.m_csCamera.server.CompanyID == 0) || (this.m_csCamera.server.CompanyID == 0xbb8)) || (this.m_csCamera.server.CompanyID == 0xfa0)) && this.m_csCamera.server.bMediaConnected)
+                if ((((this.m_csCamera.server.CompanyID == 0) || (this.m_csCamera.server.CompanyID == 3000)) || (this.m_csCamera.server.CompanyID == 4000)) && this.m_csCamera.server.bMediaConnected)
                 {
                     this.SetTitle(strTitle);
                 }
-                else if ((this.m_csCamera.server.CompanyID >= 0x3e8) && this.m_csCamera.server.bConnected)
+                else if ((this.m_csCamera.server.CompanyID >= 1000) && this.m_csCamera.server.bConnected)
                 {
                     return;
                 }
@@ -1108,7 +1108,7 @@ namespace NVRClient
                                             {
                                                 this.bNowDrawing = true;
                                                 int nDrawHeight = this.m_nHeight;
-                                                if ((this.m_csCamera.server.CompanyID == 0xfa0) && (this.m_nHeight == 0x440))
+                                                if ((this.m_csCamera.server.CompanyID == 4000) && (this.m_nHeight == 1088))
                                                 {
                                                     nDrawHeight = 0x438;
                                                 }
@@ -1341,7 +1341,7 @@ namespace NVRClient
 
         private void SearchOne_Resize(object sender, EventArgs e)
         {
-            if (((this.m_csCamera != null) && (this.m_csCamera.server.CompanyID != 0)) && (this.m_csCamera.server.CompanyID != 0xfa0))
+            if (((this.m_csCamera != null) && (this.m_csCamera.server.CompanyID != 0)) && (this.m_csCamera.server.CompanyID != 4000))
             {
                 this.setResizePanelDisplay(!this.adjustDisplayRatioToolStripMenuItem.Checked);
             }
@@ -1357,7 +1357,7 @@ namespace NVRClient
 
         public void displayNvr2()
         {
-            if ((this.m_csCamera == null) || (this.m_csCamera.server.CompanyID != 0xfa0))
+            if ((this.m_csCamera == null) || (this.m_csCamera.server.CompanyID != 4000))
             {
                 this.m_WaitData.WaitOne();
                 if (!this.m_bExit)
@@ -1382,7 +1382,7 @@ namespace NVRClient
         {
             if (this._syncEvents.InputEvent.WaitOne(0))
             {
-                if ((this.m_csCamera != null) && (this.m_csCamera.server.CompanyID == 0xfa0))
+                if ((this.m_csCamera != null) && (this.m_csCamera.server.CompanyID == 4000))
                 {
                     int count;
                     do
@@ -1443,7 +1443,7 @@ namespace NVRClient
                     {
                         Thread.Sleep(100);
                     }
-                    else if (this.m_csCamera.server.CompanyID == 0xfa0)
+                    else if (this.m_csCamera.server.CompanyID == 4000)
                     {
                         this.displayQtum();
                         Thread.Sleep(1);
@@ -1634,7 +1634,7 @@ namespace NVRClient
                 this.m_DataRef = DataRef;
                 this.m_nDataSize = nDataSize;
                 this.m_WaitData.Set();
-                this.m_DecodingDone.WaitOne(0x3e8);
+                this.m_DecodingDone.WaitOne(1000);
                 this.m_DecodingDone.Reset();
             }
         }
@@ -1661,7 +1661,7 @@ namespace NVRClient
         {
             if (this.m_csCamera != null)
             {
-                if ((this.m_csCamera.server.CompanyID == 0) || (this.m_csCamera.server.CompanyID == 0xfa0))
+                if ((this.m_csCamera.server.CompanyID == 0) || (this.m_csCamera.server.CompanyID == 4000))
                 {
                     if (this.adjustDisplayRatioToolStripMenuItem.Checked)
                     {
@@ -1705,7 +1705,7 @@ namespace NVRClient
             this.adjustDisplayRatioAllToolStripMenuItem.Checked = bRatio;
             if (this.m_csCamera != null)
             {
-                if ((this.m_csCamera.server.CompanyID == 0) || (this.m_csCamera.server.CompanyID == 0xfa0))
+                if ((this.m_csCamera.server.CompanyID == 0) || (this.m_csCamera.server.CompanyID == 4000))
                 {
                     if (bRatio)
                     {
@@ -1777,7 +1777,7 @@ namespace NVRClient
                 if (this.m_bReDraw)
                 {
                     this.m_bReDraw = false;
-                    if ((this.m_csCamera != null) && (this.m_csCamera.server.CompanyID != 0xfa0))
+                    if ((this.m_csCamera != null) && (this.m_csCamera.server.CompanyID != 4000))
                     {
                         this.Redraw();
                     }
@@ -1855,7 +1855,7 @@ namespace NVRClient
         {
             this.bPlayAudio = !this.bPlayAudio;
             this.lbAudio.ImageIndex = (this.bPlayAudio && this.Focused) ? 1 : 0;
-            if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && ((this.m_csCamera.server.CompanyID == 0x7d0) || (this.m_csCamera.server.CompanyID == 0xbb8)))
+            if (((this.m_csCamera != null) && (this.m_csCamera.server != null)) && ((this.m_csCamera.server.CompanyID == 2000) || (this.m_csCamera.server.CompanyID == 3000)))
             {
                 if (!this.bPlayAudio)
                 {
