@@ -200,6 +200,9 @@ public class SiteTests
             m_client.WaitUntil(() => s.bConnected && s.MaxCamera == 8 && Node("T5Sdvr").Nodes.Count == 8, 30);
             Assert.Equal("Server Room", Node("T5Sdvr").Nodes[7].Text);
             Assert.Null(s.UserData);
+            // The camera file kept for the server holds its user but not its password.
+            System.Xml.Linq.XElement device = System.Xml.Linq.XElement.Load(Path.Combine(Main.NVR_REMOTEPATH + "127.0.0.3_9000", "device.xml"));
+            Assert.Equal(new[] { "admin", "" }, new[] { "UserID", "UserPW" }.Select(n => device.Element("device").Element(n).Value).ToArray());
         }
         finally
         {

@@ -556,7 +556,7 @@ namespace NVRClient
                         new XElement("CamVideoType", "ST_MAIN"),
                         new XElement("CamProtocol", "TRANSFER_RTPTCP"),
                         new XElement("UserID", s.ServerID),
-                        new XElement("UserPW", s.ServerPW)
+                        new XElement("UserPW", "")
                         );
                     xml.Add(xml1);
                 }
