@@ -241,10 +241,7 @@ namespace NVRClient
                 netCmd.Send_RelayCommand(s, string.Format("3113<{0}|{1}-{2}-{3} 00:00:00 0>",
                     strCamera, nYear.ToString("0000"), nMonth.ToString("00"), nDay.ToString("00")));
             }
-            // Unlike the string overload, this overload negates the wait, returning true when the
-            // wait timed out and false when a reply arrived, so callers of the two overloads read
-            // the result in opposite ways.
-            return !(m_EventComplete.WaitOne(MAX_EVENT_TIMEOUT));
+            return m_EventComplete.WaitOne(MAX_EVENT_TIMEOUT);
         }
 
         public bool REQUEST_HOUR(NVRClient.Server.Server s, string strCamera, int nYear, int nMonth, int nDay)
