@@ -199,6 +199,16 @@ public class LiveTests : IDisposable
         Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, ShownCameras());
         Assert.Equal(6, m_client.Run(() => Main.displayLive.viewMode));
         Assert.Equal(0x3FUL, m_client.Run(() => Main.displayLive.curMask));
+
+        // A camera at position 36 or further is shown in the 64-tile layout; in the one-tile
+        // layout, on its page behind empty tiles, it is view 1.
+        Restart(new LastScreen() { ViewIndex = -1, ViewMode = 16, Cameras = "LocalServer:7:36,", ShowMenu = true, AutoVideoSize = true, MultiCameras = "", MainPosition = "0,0,1024,768", MultiPosition = "0,0,1024,768" });
+        Assert.Equal(new[] { 7 }, ShownCameras());
+        Assert.Equal(64, m_client.Run(() => Main.displayLive.viewMode));
+        m_client.Run(() => ClientFixture.Call(Main, "viewModeForm_Event_SelectedLayout", 1, EventArgs.Empty));
+        m_client.Run(() => ClientFixture.Call(Main, "viewModeForm_Event_SelectedLayout", 1, EventArgs.Empty));
+        Assert.Equal(new[] { 7 }, ShownCameras());
+        Assert.Same(Tile(m_client.Cam(7)), m_client.Run(() => Main.displayLive.SelectDisplayCameraByArg(1)));
     }
 
     [Fact]
@@ -247,6 +257,8 @@ public class LiveTests : IDisposable
         LiveMultiForm multi = Main.leftMenu1.multiForm;
         Func<int, LiveOne> tile = no => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().FirstOrDefault(t => t.camera == m_client.Cam(no));
         m_client.WaitUntil(() => new[] { 5, 7 }.All(no => tile(no) != null && tile(no).Visible && tile(no).getfpsCount() > 0), 30);
+        // Its display has one tile per channel.
+        Assert.Equal(64, m_client.Run(() => multi.Controls.OfType<DisplayLive>().Single().Controls.OfType<LiveOne>().Count()));
         Assert.Equal(0x50UL, m_client.Run(() => m_client.Local().SecondMask));
         LastScreen last = new LastScreenXml().LoadLastScreen();
         Assert.True(last.MultiView);

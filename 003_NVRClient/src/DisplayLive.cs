@@ -138,8 +138,8 @@ namespace NVRClient
 							1, 4, 4, 4, 6, 6, 8, 8, 9, 10,
 							12, 12, 16, 16, 16, 16, 25, 25, 25, 25,
 							25, 25, 25, 25, 25, 32, 32, 32, 32, 32,
-							32, 32, 36, 36, 36, 36, 36, 36, 36, 36,
-							36, 64, 64, 64, 64, 64, 64, 64, 64, 64,
+							32, 32, 36, 36, 36, 36, 64, 64, 64, 64,
+							64, 64, 64, 64, 64, 64, 64, 64, 64, 64,
 							64, 64, 64, 64, 64, 64, 64, 64, 64, 64,
 							64, 64, 64, 64
 						};
@@ -339,7 +339,7 @@ namespace NVRClient
 			if (AudioBuffer == null)
 				AudioBuffer = new byte[AudioBufferSize];
 
-			if (AudioPlayBuffer == null)
+			if (AudioPlayBuffer == null || AudioPlayBuffer.Length < AudioBufferSize)
 				AudioPlayBuffer = new byte[AudioBufferSize];
 
 			// Example with 6400 bytes and 640-byte packets: ten packets fill it to 6400. The
@@ -1379,7 +1379,7 @@ namespace NVRClient
 		{
 			try
 			{
-				for (var i = 0; i < MAX_LIVE_CH; i++)
+				for (var i = liveList.Count; i < MAX_LIVE_CH; i++)
 				{
 					var one = new LiveOne();
 
@@ -2255,7 +2255,7 @@ namespace NVRClient
 				{
 					for (var i = 0; i < MAX_LIVE_CH; i++)
 					{
-						if (liveList[i].camera.No == viewCameras[0].No)
+						if (liveList[i].camera != null && liveList[i].camera.No == viewCameras[0].No)
 						{
 							selectedOne = liveList[i];
 							break;
