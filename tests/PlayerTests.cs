@@ -109,6 +109,18 @@ public class PlayerTests : IDisposable
         Assert.Equal(marked, m_player.MarkedDays());
         Assert.Equal(120, m_player.MarkedMinutes());
         Assert.True(m_player.IsMarked(10 * 60) && m_player.IsMarked(11 * 60 + 59) && !m_player.IsMarked(12 * 60));
+        Stop();
+
+        // Without the company, ID and password: the recorder's cameras, where it was asked.
+        Start("Remote 2 127.0.0.1 " + Port + " 30 40 0");
+        WaitUntil(() => m_player.Cameras().Length == 8, 30);
+        Assert.Equal("30,40", m_player.Location());
+        Stop();
+
+        // A recorder of company 1000 lists its cameras when connected; the timers still tick once.
+        Start("Remote 2 127.0.0.3 9000 0 0 1000 admin admin");
+        WaitUntil(() => m_player.Cameras().Length == 8, 30);
+        Assert.Equal(new[] { 1, 1 }, m_player.TimerHandlers());
     }
 
     [Fact]
@@ -544,6 +556,15 @@ public class PlayerRunner : MarshalByRefObject
     {
         Run(() => Main.BeginInvoke((MethodInvoker)delegate { ((Button)Find(name)).PerformClick(); }), null);
         Thread.Sleep(200);
+    }
+
+    /// <summary>
+    /// How many handlers each of the main window's two timers runs at a tick.
+    /// </summary>
+    public int[] TimerHandlers()
+    {
+        FieldInfo tick = typeof(System.Windows.Forms.Timer).GetField("Tick", BindingFlags.NonPublic | BindingFlags.Instance);
+        return Run(() => new[] { "timer_1sec", "timer_100ms" }.Select(n => ((Delegate)tick.GetValue(Get(Main, n))).GetInvocationList().Length).ToArray(), new int[0]);
     }
 
     public DateTime Shown()

@@ -131,7 +131,7 @@ namespace InstantPlayer
 
             SetSplashMsg("Start InstantPlay.....");
 
-            if (args.Length > 3)
+            if (args.Length > 5)
             {
                 if (args[0].IndexOf("Remote") >= 0)
                 {
@@ -145,7 +145,7 @@ namespace InstantPlayer
                 int x, y;
                 x = int.Parse(args[4]);
                 y = int.Parse(args[5]);
-                if (args.Length > 6)
+                if (args.Length > 8)
                 {
                     netCmd.Server_COMPANYID = int.Parse(args[6]);
                     netCmd.Server_ID = args[7];
@@ -1094,10 +1094,12 @@ namespace InstantPlayer
                 SetCameras(this.cameras);
             }
 
+            timer_1sec.Tick -= new EventHandler(timer_1sec_Tick);
             timer_1sec.Tick += new EventHandler(timer_1sec_Tick);
             timer_1sec.Interval = 1000;
             timer_1sec.Start();
 
+            timer_100ms.Tick -= new EventHandler(timer_100ms_Tick);
             timer_100ms.Tick += new EventHandler(timer_100ms_Tick);
             timer_100ms.Interval = 100;
             timer_100ms.Start();
@@ -1670,7 +1672,7 @@ namespace InstantPlayer
                 netFS.RequestEventCancel(SelectedCamera.No);
             }
             bNowClosing = true;
-            one.ShowPanomorphCtrl(false);
+            one?.ShowPanomorphCtrl(false);
             Application.DoEvents();
             Thread.Sleep(10);
 
