@@ -111,7 +111,7 @@ public class PlayerTests : IDisposable
         Assert.True(m_player.IsMarked(10 * 60) && m_player.IsMarked(11 * 60 + 59) && !m_player.IsMarked(12 * 60));
         Stop();
 
-        // Without the company, ID and password: the recorder's cameras, where it was asked.
+        // Started without company, ID and password, it opens where asked with the recorder's cameras.
         Start("Remote 2 127.0.0.1 " + Port + " 30 40 0");
         WaitUntil(() => m_player.Cameras().Length == 8, 30);
         Assert.Equal("30,40", m_player.Location());

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using NVRClient;
 using NVRClient.Server;
 using Xunit;
@@ -201,7 +202,7 @@ public class SiteTests
             Assert.Equal("Server Room", Node("T5Sdvr").Nodes[7].Text);
             Assert.Null(s.UserData);
             // The camera file kept for the server holds its user but not its password.
-            System.Xml.Linq.XElement device = System.Xml.Linq.XElement.Load(Path.Combine(Main.NVR_REMOTEPATH + "127.0.0.3_9000", "device.xml"));
+            XElement device = XElement.Load(Path.Combine(Main.NVR_REMOTEPATH + "127.0.0.3_9000", "device.xml"));
             Assert.Equal(new[] { "admin", "" }, new[] { "UserID", "UserPW" }.Select(n => device.Element("device").Element(n).Value).ToArray());
         }
         finally
